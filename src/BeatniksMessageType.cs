@@ -1,0 +1,8 @@
+/// <summary>
+/// The severity of a BeatniksDebugMgr line.
+/// </summary>
+public enum BeatniksMessageType {
+	kLog,
+	kWarning,
+	kError,
+}

@@ -1,0 +1,114 @@
+// Stand-in for UnityEngine's Animator, AnimatorStateInfo and AnimationCurve (Unity 4): an Animator records the state played, its triggers and bools; every state lasts one second.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		const float StateLength = 1f;
+
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		readonly HashSet<string> triggers = new HashSet<string>();
+		string state = "";
+		float markNormalizedTime;
+		float markTime = Time.time;
+		float speedField = 1f;
+
+		float normalizedTime { get { return markNormalizedTime + (Time.time - markTime) * speedField / StateLength; } }
+
+		public float speed
+		{
+			get { return speedField; }
+			set
+			{
+				markNormalizedTime = normalizedTime;
+				markTime = Time.time;
+				speedField = value;
+			}
+		}
+
+		// Without a time, playing the state already current lets it run on, as in Unity.
+		public void Play(string stateName) { Play(stateName, -1); }
+		public void Play(string stateName, int layer)
+		{
+			if (stateName != state)
+				Play(stateName, layer, 0f);
+		}
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			state = stateName;
+			markNormalizedTime = normalizedTime;
+			markTime = Time.time;
+		}
+
+		// The fade is instant: IsInTransition is always false.
+		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
+
+		public bool IsInTransition(int layerIndex) { return false; }
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo(state, StateLength, normalizedTime);
+		}
+
+		public void SetBool(string name, bool value) { bools[name] = value; }
+		public bool GetBool(string name) { bool b; return triggers.Contains(name) || bools.TryGetValue(name, out b) && b; }
+		public void SetTrigger(string name) { triggers.Add(name); }
+		public void ResetTrigger(string name) { triggers.Remove(name); }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		readonly string stateName;
+
+		internal AnimatorStateInfo(string stateName, float length, float normalizedTime)
+		{
+			this.stateName = stateName;
+			this.length = length;
+			this.normalizedTime = normalizedTime;
+		}
+
+		public float length { get; }
+		public float normalizedTime { get; }
+
+		// Takes "State" or "Layer.State".
+		public bool IsName(string name)
+		{
+			return !string.IsNullOrEmpty(stateName) && (name == stateName || name.EndsWith("." + stateName));
+		}
+	}
+
+	[System.Serializable]
+	public class AnimationCurve
+	{
+		float[] times = new float[0];
+		float[] values = new float[0];
+
+		internal AnimationCurve() { }
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve { times = new float[] { timeStart, timeEnd }, values = new float[] { valueStart, valueEnd } };
+		}
+
+		// Linear between the keys, held flat outside them.
+		public float Evaluate(float time)
+		{
+			int n = times.Length;
+			if (n == 0)
+				return 0f;
+			if (time <= times[0])
+				return values[0];
+			for (int i = 1; i < n; i++)
+			{
+				if (time <= times[i])
+				{
+					float span = times[i] - times[i - 1];
+					float t = span > 0f ? (time - times[i - 1]) / span : 1f;
+					return values[i - 1] + (values[i] - values[i - 1]) * t;
+				}
+			}
+			return values[n - 1];
+		}
+	}
+}

@@ -1,0 +1,236 @@
+// The engine stand-in's own entry points, which Unity has no name for: the world's objects, frames, levels, taps, and a reset for tests.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine {
+	public static class UnityHost {
+		static readonly List<GameObject> gameObjects = new List<GameObject>();
+		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+		static readonly List<(string name, bool additive)> levelQueue = new List<(string, bool)>();
+		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly List<string> openedURLs = new List<string>();
+		internal static int tick;
+
+		// Builds a level by name when Application.LoadLevel* asks for it (the start sets it): name, additive.
+		public static Action<string, bool> SceneBuilder;
+
+		// Where Resources.Load reads from; null means Resources/ in the output folder.
+		public static string ResourcesFolder;
+
+		// Game time that one frame advances.
+		public static float FrameSeconds {
+			get { return Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 30f; }
+		}
+
+		public static IReadOnlyList<string> OpenedURLs { get { return openedURLs; } }
+
+		internal static void Register(GameObject go) { gameObjects.Add(go); }
+		internal static void Register(Component c) { if (c is MonoBehaviour mb) behaviours.Add(mb); }
+		internal static IEnumerable<GameObject> AllGameObjects() { return gameObjects.Where(g => !g.destroyed).ToArray(); }
+		public static IEnumerable<GameObject> Roots() { return AllGameObjects().Where(g => g.transform.parent == null); }
+
+		// --- activation -----------------------------------------------------------------------
+
+		internal static void Activate(GameObject go) {
+			if (!go.activeInHierarchy) return;
+			foreach (Component c in go.components.ToArray()) if (!c.destroyed) Awaken(c);
+			foreach (Transform child in go.transform.children.ToArray()) Activate(child.gameObject);
+		}
+
+		internal static void Awaken(Component c) {
+			if (!(c is MonoBehaviour mb) || !mb.gameObject.activeInHierarchy) return;
+			if (!mb.awoken) {
+				mb.awoken = true;
+				Messages.Call(mb, "Awake", null, false);
+			}
+			if (mb.enabledField && !mb.destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
+		}
+
+		internal static void Enable(MonoBehaviour mb) { Messages.Call(mb, "OnEnable", null, false); }
+
+		internal static void Deactivate(GameObject go) {
+			foreach (Transform child in go.transform.children.ToArray())
+				if (child.gameObject.activeSelf) Deactivate(child.gameObject);
+			foreach (Component c in go.components.ToArray())
+				if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) {
+					mb.StopAllCoroutines();
+					if (mb.enabledField) Messages.Call(mb, "OnDisable", null, false);
+				}
+		}
+
+		// --- destruction ----------------------------------------------------------------------
+
+		internal static void QueueDestroy(Object obj, float delay) { destroyQueue.Add((obj, Time.time + delay)); }
+
+		internal static void DestroyNow(Object obj) {
+			if (obj.destroyed) return;
+			if (obj is GameObject go) {
+				if (go.activeInHierarchy) Deactivate(go);
+				DestroyTree(go);
+				go.transform.AttachTo(null);
+			}
+			else if (obj is Transform t) {
+				DestroyNow(t.gameObject);
+			}
+			else if (obj is Component c) {
+				if (c is MonoBehaviour mb && mb.awoken) {
+					mb.StopAllCoroutines();
+					if (mb.enabledField && c.gameObject.activeInHierarchy) Messages.Call(mb, "OnDisable", null, false);
+					Messages.Call(mb, "OnDestroy", null, false);
+					behaviours.Remove(mb);
+				}
+				c.destroyed = true;
+				c.gameObject.components.Remove(c);
+			}
+			else {
+				obj.destroyed = true;
+			}
+		}
+
+		static void DestroyTree(GameObject go) {
+			foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
+			foreach (Component c in go.components.ToArray()) {
+				if (c is MonoBehaviour mb) {
+					if (mb.awoken) Messages.Call(mb, "OnDestroy", null, false);
+					behaviours.Remove(mb);
+				}
+				c.destroyed = true;
+			}
+			go.destroyed = true;
+			gameObjects.Remove(go);
+		}
+
+		// --- levels ---------------------------------------------------------------------------
+
+		internal static void QueueLevel(string name, bool additive) { levelQueue.Add((name, additive)); }
+
+		static void LoadQueuedLevels() {
+			while (levelQueue.Count > 0) {
+				var (name, additive) = levelQueue[0];
+				levelQueue.RemoveAt(0);
+				if (!additive) foreach (GameObject root in Roots()) DestroyNow(root);
+				if (SceneBuilder == null) Debug.LogError("Level '" + name + "' couldn't be loaded: no scene builder");
+				else SceneBuilder(name, additive);
+			}
+		}
+
+		// --- frames ---------------------------------------------------------------------------
+
+		public static void Step(int frames = 1) {
+			for (int i = 0; i < frames; i++) Frame();
+		}
+
+		static void Frame() {
+			Time.Advance(FrameSeconds);
+			tick++;
+			RunStarts();
+			Broadcast("Update");
+			foreach (Coroutine c in coroutines.ToArray()) c.Resume(false);
+			Broadcast("LateUpdate");
+			tick++;
+			foreach (Coroutine c in coroutines.ToArray()) c.Resume(true);
+			ProcessDestroys();
+			LoadQueuedLevels();
+		}
+
+		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabledField && mb.awoken && mb.gameObject.activeInHierarchy; }
+
+		static void RunStarts() {
+			foreach (MonoBehaviour mb in behaviours.ToArray()) {
+				if (mb.started || !Live(mb)) continue;
+				mb.started = true;
+				Messages.Call(mb, "Start", null, true);
+			}
+		}
+
+		static void Broadcast(string message) {
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (mb.started && Live(mb) && Messages.Has(mb, message)) Messages.Call(mb, message, null, false);
+		}
+
+		static void ProcessDestroys() {
+			var due = destroyQueue.Where(d => d.at <= Time.time).ToList();
+			destroyQueue.RemoveAll(d => d.at <= Time.time);
+			foreach (var d in due) DestroyNow(d.obj);
+		}
+
+		// Sends an application message (OnApplicationPause, OnApplicationFocus, OnApplicationQuit) to every live script.
+		public static void SendApplicationMessage(string message, object arg = null) {
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (!mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Call(mb, message, arg, false);
+		}
+
+		// --- the touch screen's stand-in --------------------------------------------------------
+
+		// Presses and releases on an object, as a finger on the touch screen would: NGUI's OnPress/OnClick and the OnMouse messages.
+		public static void Tap(GameObject go) {
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// Finds an active object by its path of names from a root ("Root/Child/Grandchild").
+		public static GameObject FindPath(string path) {
+			string[] parts = path.Split(new[] { '/' }, 2);
+			foreach (GameObject root in Roots()) {
+				if (root.name != parts[0] || !root.activeInHierarchy) continue;
+				if (parts.Length == 1) return root;
+				Transform t = root.transform.Find(parts[1]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+
+		// The screen's stand-in: every active object, indented under its parent, with the text its components show.
+		public static string Tree() {
+			var sb = new StringBuilder();
+			foreach (GameObject root in Roots()) Describe(root, 0, sb);
+			return sb.ToString();
+		}
+
+		static void Describe(GameObject go, int depth, StringBuilder sb) {
+			if (!go.activeInHierarchy) return;
+			sb.Append(new string(' ', depth * 2)).Append(go.name);
+			var scripts = go.components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
+			if (scripts.Length > 0) sb.Append(" [").Append(string.Join(", ", scripts)).Append(']');
+			foreach (Component c in go.components) {
+				PropertyInfo text = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));
+				if (text != null && text.CanRead && !(c is MonoBehaviour mb && !mb.awoken)) {
+					string value = text.GetValue(c) as string;
+					if (!string.IsNullOrEmpty(value)) sb.Append(" \"").Append(value.Replace("\n", "\\n")).Append('"');
+				}
+			}
+			sb.AppendLine();
+			foreach (Transform child in go.transform.children.ToArray()) Describe(child.gameObject, depth + 1, sb);
+		}
+
+		// --- tests ----------------------------------------------------------------------------
+
+		// Empties the world and the engine's clocks and caches, as a new start of the program would.
+		public static void Reset() {
+			foreach (GameObject go in gameObjects.ToArray()) { foreach (Component c in go.components) c.destroyed = true; go.destroyed = true; }
+			gameObjects.Clear();
+			behaviours.Clear();
+			destroyQueue.Clear();
+			levelQueue.Clear();
+			coroutines.Clear();
+			openedURLs.Clear();
+			Time.Reset();
+			PlayerPrefs.Reset();
+			Input.Reset();
+			GUI.Reset();
+			Screen.Reset();
+			AudioListener.Reset();
+			Physics2D.Reset();
+			Application.targetFrameRate = 0;
+			SceneBuilder = null;
+			ResourcesFolder = null;
+		}
+	}
+}
