@@ -43,7 +43,7 @@ namespace UnityEngine {
 				bool standIn = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly)) {
 					if (f.IsInitOnly || f.IsLiteral) continue;
-					if (!standIn && !IsSerialized(f)) continue;
+					if (standIn ? f.IsDefined(typeof(NonSerializedAttribute)) : !IsSerialized(f)) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map));
 				}
 			}

@@ -8,7 +8,7 @@ namespace UnityEngine {
 
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelfField = true;
+		internal bool activeSelfField = true, keepOnLoad;
 		Transform tr;
 
 		public GameObject() : this("New Game Object") { }

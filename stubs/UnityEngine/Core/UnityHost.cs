@@ -112,7 +112,7 @@ namespace UnityEngine {
 			while (levelQueue.Count > 0) {
 				var (name, additive) = levelQueue[0];
 				levelQueue.RemoveAt(0);
-				if (!additive) foreach (GameObject root in Roots()) DestroyNow(root);
+				if (!additive) foreach (GameObject root in Roots()) if (!root.keepOnLoad) DestroyNow(root);
 				if (SceneBuilder == null) Debug.LogError("Level '" + name + "' couldn't be loaded: no scene builder");
 				else SceneBuilder(name, additive);
 			}
@@ -168,6 +168,7 @@ namespace UnityEngine {
 
 		// Presses and releases on an object, as a finger on the touch screen would: NGUI's OnPress/OnClick and the OnMouse messages.
 		public static void Tap(GameObject go) {
+			UICamera.selectedObject = go;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
