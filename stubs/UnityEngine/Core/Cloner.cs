@@ -15,6 +15,7 @@ namespace UnityEngine {
 				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
 			}
 			copy.name = original.name + "(Clone)";
+			if (AssetBundle.IsAsset(original)) copy.activeSelfField = true;
 			copy.transform.localPosition = original.transform.localPosition;
 			UnityHost.Activate(copy);
 			return copy;

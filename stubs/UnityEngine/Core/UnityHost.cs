@@ -126,6 +126,7 @@ namespace UnityEngine {
 
 		static void Frame() {
 			Time.Advance(FrameSeconds);
+			AndroidBridge.Pump();
 			tick++;
 			RunStarts();
 			Broadcast("Update");
@@ -229,6 +230,7 @@ namespace UnityEngine {
 			Screen.Reset();
 			AudioListener.Reset();
 			Physics2D.Reset();
+			AndroidBridge.Reset();
 			Application.targetFrameRate = 0;
 			SceneBuilder = null;
 			ResourcesFolder = null;
