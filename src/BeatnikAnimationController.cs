@@ -75,8 +75,8 @@ public class BeatnikAnimationController : Pettable
 
 	public override void Start()
 	{
-		beatnikAnimator = UniExtensions.Utl.GetOrAddComponent<BeatnikAnimator>( gameObject );
-		beatnik = UniExtensions.Utl.GetOrAddComponent<Beatnik>( gameObject );
+		beatnikAnimator = Utl.GetOrAddComponent<BeatnikAnimator>( gameObject );
+		beatnik = Utl.GetOrAddComponent<Beatnik>( gameObject );
 		// Forced instant start so the animator matches the initial state before base.Start runs.
 		RequestAnimationState( GetBaseState(), true, false );
 
@@ -117,8 +117,8 @@ public class BeatnikAnimationController : Pettable
 
 	void OnEnable()
 	{
-		beatnikAnimator = UniExtensions.Utl.GetOrAddComponent<BeatnikAnimator>( gameObject );
-		beatnik = UniExtensions.Utl.GetOrAddComponent<Beatnik>( gameObject );
+		beatnikAnimator = Utl.GetOrAddComponent<BeatnikAnimator>( gameObject );
+		beatnik = Utl.GetOrAddComponent<Beatnik>( gameObject );
 		// On the first enable state is still kNone, so a real state is chosen. Later enables
 		// replay the current state, forced, because the animator may have reset.
 		if( state == AnimationState.kNone )
@@ -308,7 +308,7 @@ public class BeatnikAnimationController : Pettable
 	/// retried from a coroutine once the transition ends. Every real change resets canPokePet to
 	/// true before the switch, so only the states that clear it again block poking and petting.
 	/// </summary>
-	private void RequestAnimationState( AnimationState state, bool instant, bool force = false, bool queue = false )
+	private void RequestAnimationState( AnimationState state, bool instant = false, bool force = false, bool queue = false )
 	{
 		// Without this guard the per-frame calls from Update would restart the same animation
 		// every frame.
@@ -575,41 +575,41 @@ public class BeatnikAnimationController : Pettable
 		case AnimationState.kWalking:
 			if(instant)
 			{
-				beatnikAnimator.PlayWalk( false );
+				beatnikAnimator.PlayWalk( null, false );
 			}
 			else
 			{
-				beatnikAnimator.XFadeWalk( false );
+				beatnikAnimator.XFadeWalk( null, false );
 			}
 			break;
 		case AnimationState.kBaseWalking:
 			if(instant)
 			{
-				beatnikAnimator.PlayWalk( true );
+				beatnikAnimator.PlayWalk( null, true );
 			}
 			else
 			{
-				beatnikAnimator.XFadeWalk( true );
+				beatnikAnimator.XFadeWalk( null, true );
 			}
 			break;
 		case AnimationState.kRunning:
 			if(instant)
 			{
-				beatnikAnimator.PlayRun( false );
+				beatnikAnimator.PlayRun( null, false );
 			}
 			else
 			{
-				beatnikAnimator.XFadeRun( false );
+				beatnikAnimator.XFadeRun( null, false );
 			}
 			break;
 		case AnimationState.kBaseRunning:
 			if(instant)
 			{
-				beatnikAnimator.PlayRun( true );
+				beatnikAnimator.PlayRun( null, true );
 			}
 			else
 			{
-				beatnikAnimator.XFadeRun( true );
+				beatnikAnimator.XFadeRun( null, true );
 			}
 			break;
 

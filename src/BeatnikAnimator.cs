@@ -394,17 +394,17 @@ public class BeatnikAnimator : MonoBehaviour
 
   int framesSinceLastPlay;
 
-  public void PlayLowIdle(string propPath)
+  public void PlayLowIdle(string propPath = null)
   {
     Play(idle.GetIdleLowAnimsForPersonality(GetPersonality()));
   }
 
-  public void PlayMediumIdle(string propPath)
+  public void PlayMediumIdle(string propPath = null)
   {
     Play(idle.GetIdleMediumAnimsForPersonality(GetPersonality()));
   }
 
-  public void PlayHighIdle(string propPath)
+  public void PlayHighIdle(string propPath = null)
   {
     Play(idle.GetIdleHighAnimsForPersonality(GetPersonality()));
   }
@@ -413,7 +413,7 @@ public class BeatnikAnimator : MonoBehaviour
   /// Low-excitement pets draw from the general interrupt list. Anything higher uses the
   /// medium-and-higher list, which falls back to the general one when it is empty.
   /// </summary>
-  public void PlayIdleInterrupt(string propPath)
+  public void PlayIdleInterrupt(string propPath = null)
   {
     if(brain.IsLowExcited())
     {
@@ -425,7 +425,7 @@ public class BeatnikAnimator : MonoBehaviour
     }
   }
 
-  public void PlayDance(string propPath)
+  public void PlayDance(string propPath = null)
   {
     Play(dance);
   }
@@ -434,7 +434,7 @@ public class BeatnikAnimator : MonoBehaviour
   /// With useBaseOnly set, the first walk entry always plays instead of a random pick, so walk must
   /// have at least one entry.
   /// </summary>
-  public void PlayWalk(string propPath, bool useBaseOnly = false)
+  public void PlayWalk(string propPath = null, bool useBaseOnly = false)
   {
     if(useBaseOnly)
     {
@@ -446,7 +446,7 @@ public class BeatnikAnimator : MonoBehaviour
     }
   }
 
-  public void PlayRun(string propPath, bool useBaseOnly = false)
+  public void PlayRun(string propPath = null, bool useBaseOnly = false)
   {
     if(useBaseOnly)
     {
@@ -458,132 +458,132 @@ public class BeatnikAnimator : MonoBehaviour
     }
   }
 
-  public void PlayPoke(string propPath)
+  public void PlayPoke(string propPath = null)
   {
     Play(poke);
   }
 
-  public void PlayBoredPoke(string propPath)
+  public void PlayBoredPoke(string propPath = null)
   {
     Play(boredPoke);
   }
 
-  public void PlayPet(string propPath)
+  public void PlayPet(string propPath = null)
   {
     Play(pet);
   }
 
-  public void PlayBoredPet(string propPath)
+  public void PlayBoredPet(string propPath = null)
   {
     Play(boredPet);
   }
 
-  public void PlayBoredom(string propPath)
+  public void PlayBoredom(string propPath = null)
   {
     Play(boredom);
   }
 
-  public void PlaySuperHappy(string propPath)
+  public void PlaySuperHappy(string propPath = null)
   {
     Play(superHappy);
   }
 
-  public void PlaySuperHappyInterrupt(string propPath)
+  public void PlaySuperHappyInterrupt(string propPath = null)
   {
     Play(superHappyInterrupts);
   }
 
-  public void PlayWin(string propPath)
+  public void PlayWin(string propPath = null)
   {
     Play(win);
   }
 
-  public void PlayWinAlt(string propPath)
+  public void PlayWinAlt(string propPath = null)
   {
     Play(winAlt);
   }
 
-  public void PlayLose(string propPath)
+  public void PlayLose(string propPath = null)
   {
     Play(lose);
   }
 
-  public void PlayThink(string propPath)
+  public void PlayThink(string propPath = null)
   {
     Play(think);
   }
 
-  public void PlayKitchenIdle(string propPath)
+  public void PlayKitchenIdle(string propPath = null)
   {
     Play(kitchenIdle);
   }
 
-  public void PlayKitchenExcited(string propPath)
+  public void PlayKitchenExcited(string propPath = null)
   {
     Play(kitchenExcited);
   }
 
-  public void PlayKitchenHorrified(string propPath)
+  public void PlayKitchenHorrified(string propPath = null)
   {
     Play(kitchenHorrified);
   }
 
-  public void PlayEatGoodFood(string propPath)
+  public void PlayEatGoodFood(string propPath = null)
   {
     Play(eatGoodFood);
   }
 
-  public void PlayEatBadFood(string propPath)
+  public void PlayEatBadFood(string propPath = null)
   {
     Play(eatBadFood);
   }
 
-  public void PlaySadNoFood(string propPath)
+  public void PlaySadNoFood(string propPath = null)
   {
     Play(sadNoFood);
   }
 
-  public void PlayHappyNoFood(string propPath)
+  public void PlayHappyNoFood(string propPath = null)
   {
     Play(happyNoFood);
   }
 
-  public void PlayWillNotEat(string propPath)
+  public void PlayWillNotEat(string propPath = null)
   {
     Play(willNotEat);
   }
 
-  public void PlayInTheTub(string propPath)
+  public void PlayInTheTub(string propPath = null)
   {
     Play(inTheTub);
   }
 
-  public void PlayCleaned(string propPath)
+  public void PlayCleaned(string propPath = null)
   {
     Play(cleaned);
   }
 
-  public void PlayMusicWalk(string propPath)
+  public void PlayMusicWalk(string propPath = null)
   {
     Play(musicWalk);
   }
 
-  public void PlayReadyToEat(string propPath)
+  public void PlayReadyToEat(string propPath = null)
   {
     Play(kitchenReadyToEat);
   }
 
-  public void PlaySleeping(string propPath)
+  public void PlaySleeping(string propPath = null)
   {
     Play(sleeping);
   }
 
-  public void PlayMining(string propPath)
+  public void PlayMining(string propPath = null)
   {
     Play(mining);
   }
 
-  public void PlayMiningFast(string propPath)
+  public void PlayMiningFast(string propPath = null)
   {
     Play(miningFast);
   }
@@ -603,32 +603,32 @@ public class BeatnikAnimator : MonoBehaviour
     Play(incrementalEvolution);
   }
 
-  public void XFadeLowIdle(string propPath)
+  public void XFadeLowIdle(string propPath = null)
   {
     CrossFade(idle.GetIdleLowAnimsForPersonality(GetPersonality()), crossFadeTime);
   }
 
-  public void XFadeMediumIdle(string propPath)
+  public void XFadeMediumIdle(string propPath = null)
   {
     CrossFade(idle.GetIdleMediumAnimsForPersonality(GetPersonality()), crossFadeTime);
   }
 
-  public void XFadeHighIdle(string propPath)
+  public void XFadeHighIdle(string propPath = null)
   {
     CrossFade(idle.GetIdleHighAnimsForPersonality(GetPersonality()), crossFadeTime);
   }
 
-  public void XfadeIdleInterrupt(string propPath)
+  public void XfadeIdleInterrupt(string propPath = null)
   {
     CrossFade(idle.GetInterruptAnimsForPersonality(GetPersonality()), crossFadeTime);
   }
 
-  public void XFadeDance(string propPath)
+  public void XFadeDance(string propPath = null)
   {
     CrossFade(dance, crossFadeTime);
   }
 
-  public void XFadeWalk(string propPath, bool useBaseOnly = false)
+  public void XFadeWalk(string propPath = null, bool useBaseOnly = false)
   {
     if(useBaseOnly)
     {
@@ -640,7 +640,7 @@ public class BeatnikAnimator : MonoBehaviour
     }
   }
 
-  public void XFadeRun(string propPath, bool useBaseOnly = false)
+  public void XFadeRun(string propPath = null, bool useBaseOnly = false)
   {
     if(useBaseOnly)
     {
@@ -652,132 +652,132 @@ public class BeatnikAnimator : MonoBehaviour
     }
   }
 
-  public void XFadePoke(string propPath)
+  public void XFadePoke(string propPath = null)
   {
     CrossFade(poke, crossFadeTime);
   }
 
-  public void XFadeBoredPoke(string propPath)
+  public void XFadeBoredPoke(string propPath = null)
   {
     CrossFade(boredPoke, crossFadeTime);
   }
 
-  public void XFadePet(string propPath)
+  public void XFadePet(string propPath = null)
   {
     CrossFade(pet, crossFadeTime);
   }
 
-  public void XFadeBoredPet(string propPath)
+  public void XFadeBoredPet(string propPath = null)
   {
     CrossFade(boredPet, crossFadeTime);
   }
 
-  public void XFadeBoredom(string propPath)
+  public void XFadeBoredom(string propPath = null)
   {
     CrossFade(boredom, crossFadeTime);
   }
 
-  public void XFadeSuperHappy(string propPath)
+  public void XFadeSuperHappy(string propPath = null)
   {
     CrossFade(superHappy, crossFadeTime);
   }
 
-  public void XFadeSuperHappyInterrupt(string propPath)
+  public void XFadeSuperHappyInterrupt(string propPath = null)
   {
     CrossFade(superHappyInterrupts, crossFadeTime);
   }
 
-  public void XFadeWin(string propPath)
+  public void XFadeWin(string propPath = null)
   {
     CrossFade(win, crossFadeTime);
   }
 
-  public void XFadeWinAlt(string propPath)
+  public void XFadeWinAlt(string propPath = null)
   {
     CrossFade(winAlt, crossFadeTime);
   }
 
-  public void XFadeLose(string propPath)
+  public void XFadeLose(string propPath = null)
   {
     CrossFade(lose, crossFadeTime);
   }
 
-  public void XFadeThink(string propPath)
+  public void XFadeThink(string propPath = null)
   {
     CrossFade(think, crossFadeTime);
   }
 
-  public void XFadeKitchenIdle(string propPath)
+  public void XFadeKitchenIdle(string propPath = null)
   {
     CrossFade(kitchenIdle, crossFadeTime);
   }
 
-  public void XFadeKitchenExcited(string propPath)
+  public void XFadeKitchenExcited(string propPath = null)
   {
     CrossFade(kitchenExcited, crossFadeTime);
   }
 
-  public void XFadeKitchenHorrified(string propPath)
+  public void XFadeKitchenHorrified(string propPath = null)
   {
     CrossFade(kitchenHorrified, crossFadeTime);
   }
 
-  public void XFadeEatGoodFood(string propPath)
+  public void XFadeEatGoodFood(string propPath = null)
   {
     CrossFade(eatGoodFood, crossFadeTime);
   }
 
-  public void XFadeEatBadFood(string propPath)
+  public void XFadeEatBadFood(string propPath = null)
   {
     CrossFade(eatBadFood, crossFadeTime);
   }
 
-  public void XFadeSadNoFood(string propPath)
+  public void XFadeSadNoFood(string propPath = null)
   {
     CrossFade(sadNoFood, crossFadeTime);
   }
 
-  public void XFadeHappyNoFood(string propPath)
+  public void XFadeHappyNoFood(string propPath = null)
   {
     CrossFade(happyNoFood, crossFadeTime);
   }
 
-  public void XFadeWillNotEat(string propPath)
+  public void XFadeWillNotEat(string propPath = null)
   {
     CrossFade(willNotEat, crossFadeTime);
   }
 
-  public void XFadeInTheTub(string propPath)
+  public void XFadeInTheTub(string propPath = null)
   {
     CrossFade(inTheTub, crossFadeTime);
   }
 
-  public void XFadeCleaned(string propPath)
+  public void XFadeCleaned(string propPath = null)
   {
     CrossFade(cleaned, crossFadeTime);
   }
 
-  public void XFadeMusicWalk(string propPath)
+  public void XFadeMusicWalk(string propPath = null)
   {
     CrossFade(musicWalk, crossFadeTime);
   }
 
-  public void XFadeReadyToEat(string propPath)
+  public void XFadeReadyToEat(string propPath = null)
   {
     CrossFade(kitchenReadyToEat, crossFadeTime);
   }
 
-  public void XFadeSleeping(string propPath)
+  public void XFadeSleeping(string propPath = null)
   {
     CrossFade(sleeping, crossFadeTime);
   }
 
-  public void XFadeMining(string propPath)
+  public void XFadeMining(string propPath = null)
   {
     CrossFade(mining, crossFadeTime);
   }
 
-  public void XFadeMiningFast(string propPath)
+  public void XFadeMiningFast(string propPath = null)
   {
     CrossFade(miningFast, crossFadeTime);
   }

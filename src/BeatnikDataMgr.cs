@@ -72,7 +72,7 @@ public class BeatnikDataMgr : MonoBehaviour {
         configArr = DataMgr.Instance.GetFileArray("body_config");
         partsArr = DataMgr.Instance.GetFileArray("body_parts");
         brainArr = DataMgr.Instance.GetFileArray("brain_config");
-        accessoriesArr = DataMgr.Instance.GetFileArray("accessories");
+        this.accessoriesArr = DataMgr.Instance.GetFileArray("accessories");
 
         DataArray dataArr = configArr.GetArrayWithTag("part_data");
         partTags = new Dictionary<BeatnikParts, string>();

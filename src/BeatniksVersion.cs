@@ -72,7 +72,7 @@ public class BeatniksVersion : IComparable, IComparable<BeatniksVersion>
 	/// null.
 	/// </summary>
 	public int CompareTo(BeatniksVersion other) {
-        if (Object.ReferenceEquals (other, null)) {
+        if (object.ReferenceEquals (other, null)) {
             return 1;
         }
 
@@ -126,11 +126,11 @@ public class BeatniksVersion : IComparable, IComparable<BeatniksVersion>
 	/// null.
 	/// </summary>
 	public static int Compare(BeatniksVersion left, BeatniksVersion right) {
-        if (Object.ReferenceEquals (left, right)) {
+        if (object.ReferenceEquals (left, right)) {
             return 0;
         }
 
-        if (Object.ReferenceEquals (left, null)) {
+        if (object.ReferenceEquals (left, null)) {
             return -1;
         }
         return left.CompareTo(right);

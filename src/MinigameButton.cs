@@ -164,8 +164,8 @@ public class MinigameButton : MonoBehaviour
         // hidden so it is the only choice.
         dlg2.ConfigureCenterButton(true, TextDataMgr.Instance.GetString("minigame_level_locked_skip"), delegate {
             HUDMgr.Instance.storeUI.OpenIAPStoreAtTabIndex(DataMgr.Instance.GetFileArray("global").GetTaggedInt("minigame_unlock_tab")); });
-        dlg2.ConfigureLeftButton(false, string.Empty);
-        dlg2.ConfigureRightButton(false, string.Empty);
+        dlg2.ConfigureLeftButton(false, string.Empty, null);
+        dlg2.ConfigureRightButton(false, string.Empty, null);
     }
 
     public void OpenLeaderboard()

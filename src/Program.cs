@@ -5,10 +5,28 @@ using UnityEngine;
 // The start: plays the host's part and no more. It builds the first scene around ApplicationLoader, holds the
 // scene builder that Application.LoadLevel* call, and runs frames while it reads typed lines, the stand-in for
 // the touch screen: frames N, tap PATH, send PATH MESSAGE [ARG], scene TYPE, tree, quit.
+// Engine scenes and prefabs are not written: where a job needs an object that a scene or prefab would have
+// wired, the start gives it a blank placeholder carrying just the components that the code looks up.
 public static class Program {
-	// The game's singletons, each on its own inactive object that ApplicationLoader activates.
+	// The game's singletons, each on its own inactive object that ApplicationLoader activates, in this order.
 	static readonly Type[] singletons = {
-		typeof(InitializePlatforms),
+		typeof(DataMgr), typeof(SaveData), typeof(TimeMgr), typeof(TextDataMgr), typeof(SkinMgr), typeof(EventMgr),
+		typeof(Analytics), typeof(EffectsMgr), typeof(FocusMgr), typeof(InputFilter), typeof(UnlockMgr), typeof(CheatMgr),
+		typeof(InventoryMgr), typeof(XPMgr), typeof(BeatnikDataMgr), typeof(BeatnikMgr), typeof(PetcareMgr),
+		typeof(CookingMgr), typeof(EvolutionMgr), typeof(TaskMgr), typeof(TimedEventMgr), typeof(NotificationMgr),
+		typeof(AchievementMgr), typeof(GameServicesMgr), typeof(DingoMgr), typeof(OTAAssetMgr), typeof(FriendDataMgr),
+		typeof(NewsfeedMgr), typeof(LeaderboardMgr), typeof(BeatniksIAPMgr), typeof(BeatniksFacebookMgr),
+		typeof(BeatniksTwitterMgr), typeof(BeatniksChartboostMgr), typeof(BeatniksHelpshiftMgr), typeof(AudioMgr),
+		typeof(MasterMusicPlayer), typeof(SongCreditor), typeof(GenreListenCounter), typeof(GenreDataMgr),
+		typeof(BeatClock), typeof(MiningMgr), typeof(OrientationMgr), typeof(TitleClickSFX), typeof(InitializePlatforms),
+	};
+
+	// Each scene type's own scripts, on the scene's root object beside Scene.
+	static readonly Dictionary<string, Type[]> sceneScripts = new Dictionary<string, Type[]> {
+		{ "title", new[] { typeof(Title) } },
+		{ "loading_screen", new[] { typeof(LoadingScreen) } },
+		{ "intro", new[] { typeof(IntroCutscene) } },
+		{ "credits", new[] { typeof(Credits) } },
 	};
 
 	public static int Main(string[] args) {
@@ -38,7 +56,30 @@ public static class Program {
 			BuildFirstScene();
 			return;
 		}
-		Debug.LogError("Scene '" + name + "' has no builder");
+		string type = SceneTypeOfFile(name);
+		if (type == null) {
+			Debug.LogError("Scene '" + name + "' has no builder");
+			return;
+		}
+		var root = new GameObject(name);
+		root.SetActive(false);
+		Scene scene = root.AddComponent<Scene>();
+		scene.sceneType = type;
+		scene.sceneCam = Placeholder<Camera>(name + "Camera", root.transform);
+		Type[] scripts;
+		if (sceneScripts.TryGetValue(type, out scripts))
+			foreach (Type script in scripts) root.AddComponent(script);
+		root.SetActive(true);
+	}
+
+	// The scene type whose "file" in the "scenes" data is this scene file.
+	static string SceneTypeOfFile(string file) {
+		DataArray scenes = DataMgr.Instance.GetFileArray("scenes").GetArrayWithTag("scenes");
+		for (int i = 1; i < scenes.GetNumNodes(); i++) {
+			DataArray scene = scenes.GetArray(i);
+			if (scene.GetTaggedString("file") == file) return scene.GetString(0);
+		}
+		return null;
 	}
 
 	static void BuildFirstScene() {
@@ -49,18 +90,107 @@ public static class Program {
 			holder.AddComponent(type);
 			activateOnLoad.Add(holder);
 		}
+		activateOnLoad.Add(BuildHud());
+		var sceneMgr = new GameObject("SceneMgr");
+		sceneMgr.SetActive(false);
+		sceneMgr.AddComponent<SceneMgr>();
+		activateOnLoad.Add(sceneMgr);
 		Make<ApplicationLoader>("ApplicationLoader", loader => loader.activateOnLoad = activateOnLoad);
+	}
+
+	// The HUD and its UI roots, as the main scene would hold them: blank placeholders with the components the code looks up.
+	static GameObject BuildHud() {
+		var go = new GameObject("HUDMgr");
+		go.SetActive(false);
+		HUDMgr hud = go.AddComponent<HUDMgr>();
+		Transform t = go.transform;
+		hud.uiCamera = Placeholder<Camera>("UICamera", t);
+		hud.uiRoot = Blank("UIRoot", t);
+		hud.dialogRoot = Placeholder<UIPanel>("DialogRoot", t).gameObject;
+		hud.toastRoot = Placeholder<DialogUIParent>("ToastRoot", t, r => r.enqueueChildren = true);
+		hud.uiTutorialArrowRoot = Placeholder<UIPanel>("UITutorialArrowRoot", t).gameObject;
+		hud.uiTutorialArrowRoot.AddComponent<UITutorialArrowRoot>();
+		hud.worldTutorialArrowRoot = Blank("WorldTutorialArrowRoot", t);
+		hud.xpTarget = Blank("XPTarget", t);
+		hud.currencyTarget = Blank("CurrencyTarget", t);
+		hud.currencyParent = Blank("CurrencyParent", t);
+		hud.newTaskIndicator = Blank("NewTaskIndicator", t);
+		hud.newNewsfeedIndicator = Blank("NewNewsfeedIndicator", t);
+		hud.settingsUI = Blank("SettingsUI", t, false);
+		hud.leaderboardsUI = Blank("LeaderboardsUI", t, false);
+		hud.taskList = Blank("TaskList", t, false);
+		hud.xpAndCurrencyPanel = Placeholder<UIPanel>("XPAndCurrencyPanel", t);
+		hud.petcarePanel = Placeholder<UIPanel>("PetcarePanel", t);
+		hud.xpMeter = Placeholder<Unlockable>("XPMeter", t);
+		hud.happinessMeter = Placeholder<Unlockable>("HappinessMeter", t);
+		hud.fullnessMeter = Placeholder<Unlockable>("FullnessMeter", t);
+		hud.cleanlinessMeter = Placeholder<Unlockable>("CleanlinessMeter", t);
+		hud.minigameHUD = Placeholder<Unlockable>("MinigameHUD", t, m => m.gameObject.SetActive(false));
+		hud.positiveDialogPrefab = DialogPrefab("PositiveDialog", t);
+		hud.positiveChoicePrefab = DialogPrefab("PositiveChoiceDialog", t);
+		hud.negativeDialogPrefab = DialogPrefab("NegativeDialog", t);
+		hud.negativeChoicePrefab = DialogPrefab("NegativeChoiceDialog", t);
+		hud.rateUsPrefab = DialogPrefab("RateUsDialog", t);
+		hud.visitStorePrefab = DialogPrefab("VisitStoreDialog", t);
+		hud.toastPrefab = Prefab<ToastUI>("Toast", t, toast => {
+			toast.text = Placeholder<UILabel>("Text", toast.transform);
+			toast.icon = Placeholder<UITexture>("Icon", toast.transform);
+		}).gameObject;
+		return go;
+	}
+
+	// A generic dialog prefab with its labels and buttons.
+	static GameObject DialogPrefab(string name, Transform parent) {
+		return Prefab<GenericDialogUI>(name, parent, d => {
+			Transform t = d.transform;
+			d.titleObj = Blank("Title", t);
+			d.titleText = Placeholder<UILabel>("TitleText", d.titleObj.transform);
+			d.descText = Placeholder<UILabel>("DescText", t);
+			d.tex = Placeholder<UITexture>("Texture", t);
+			d.leftButton = Blank("LeftButton", t);
+			d.leftText = Placeholder<UILabel>("Text", d.leftButton.transform);
+			d.rightButton = Blank("RightButton", t);
+			d.rightText = Placeholder<UILabel>("Text", d.rightButton.transform);
+			d.centerButton = Blank("CenterButton", t);
+			d.centerText = Placeholder<UILabel>("Text", d.centerButton.transform);
+			d.helpButton = Blank("HelpButton", t);
+			d.closeButton = Blank("CloseButton", t);
+		}).gameObject;
 	}
 
 	// Makes an object carrying T with its inspector fields set before Awake, as a scene file would.
 	public static T Make<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component {
+		T component = Placeholder(name, parent, setup);
+		component.gameObject.SetActive(true);
+		return component;
+	}
+
+	// An inactive object carrying T: a prefab for Instantiate, which activates its copies.
+	static T Prefab<T>(string name, Transform parent, Action<T> setup) where T : Component {
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.parent = parent;
+		T component = go.AddComponent<T>();
+		setup(component);
+		return component;
+	}
+
+	// A blank placeholder carrying T, made under parent (its activity follows the parent's).
+	static T Placeholder<T>(string name, Transform parent, Action<T> setup = null) where T : Component {
 		var go = new GameObject(name);
 		go.SetActive(false);
 		if (parent != null) go.transform.parent = parent;
 		T component = go.AddComponent<T>();
 		if (setup != null) setup(component);
-		go.SetActive(true);
+		if (parent != null) go.SetActive(true);
 		return component;
+	}
+
+	static GameObject Blank(string name, Transform parent, bool active = true) {
+		var go = new GameObject(name);
+		go.SetActive(active);
+		go.transform.parent = parent;
+		return go;
 	}
 
 	// Runs one typed line; returns false on quit.
@@ -77,6 +207,9 @@ public static class Program {
 				if (target == null) Console.WriteLine("no active object at " + (words.Length > 1 ? words[1] : "(none)"));
 				else if (words[0] == "tap") UnityHost.Tap(target);
 				else if (words.Length > 2) target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.DontRequireReceiver);
+				break;
+			case "scene":
+				if (words.Length > 1) SceneMgr.Instance.GoToScene(words[1]);
 				break;
 			case "tree":
 				Console.Write(UnityHost.Tree());

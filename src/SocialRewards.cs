@@ -286,7 +286,7 @@ public class SpecificUnlockTaskReward : TaskReward
     {
         // A None type is a no-op, so a caller can build this reward for entries that have nothing
         // to unlock.
-        if(blingerType != CityNewBlinger.BlingerType.None)
+        if(blingerType != CityNewBlinger.BlingerType.kUndefined)
         {
             CityNewBlinger.SetBlinger(blingerType, true);
         }

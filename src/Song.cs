@@ -102,6 +102,11 @@ public class Song : SerializableData
 		this.year = year; 
 	}
 
+	// A song of no playable kind makes no playlist and prepares nothing; LocalSong overrides both.
+	public virtual Playlist MakePlaylist() { return null; }
+
+	public virtual void PrepareForMusicPlayer(MusicPlayer mp) { }
+
 	public string GetGenreBucket()
 	{
 		if (genreBucket == string.Empty)

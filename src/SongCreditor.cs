@@ -70,7 +70,7 @@ public class SongCreditor : MonoBehaviour
         // Save the in-app plays in local user data
         if (SaveData.Instance.hasLoaded)
         {
-            SaveData.LocalData localUserData = SaveData.Instance.GetPrivateData().GetLocalData();
+            LocalSerializedData localUserData = SaveData.Instance.GetPrivateData().GetLocalData();
             localUserData.ModifyValue("in_app_songs_finished", 1);
         }
     }
@@ -87,7 +87,7 @@ public class SongCreditor : MonoBehaviour
 
         if (SaveData.Instance.hasLoaded)
         {
-            SaveData.LocalData localUserData = SaveData.Instance.GetPrivateData().GetLocalData();
+            LocalSerializedData localUserData = SaveData.Instance.GetPrivateData().GetLocalData();
             localUserData.ModifyValue("songs_finished", 1);
         }
 
@@ -96,7 +96,7 @@ public class SongCreditor : MonoBehaviour
         if (source == SongSource.kOutOfAppFacebook || source == SongSource.kOutOfAppLocal)
         {
             // Save the Out-of-app plays in local user data
-            SaveData.LocalData localUserData = SaveData.Instance.GetPrivateData().GetLocalData();
+            LocalSerializedData localUserData = SaveData.Instance.GetPrivateData().GetLocalData();
             localUserData.ModifyValue("out_of_app_songs_finished", 1);
         }
     }

@@ -351,7 +351,7 @@ public class TimedEvent : SerializableData
             (event {0})
          ", eventId, curr, rewardAmount);
         } else {
-            JSONArray minigames = DataMgr.Instance.GetFileArray("minigames");
+            DataArray minigames = DataMgr.Instance.GetFileArray("minigames");
             // Looks up the scene name by minigame id. An id with no matching entry fails here.
             string minigameClassName = minigames.GetArrayWithTag(minigameId).GetTaggedString("scene");
             
