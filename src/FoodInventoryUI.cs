@@ -31,7 +31,10 @@ public class FoodInventoryUI : MonoBehaviour
 	[HideInInspector]
 	public bool mixing;
 
-	private string selectedTab = kFoodTab;
+	/// <summary>
+	/// The panel opens on the ingredients; the kitchen switches a hungry pet to the food.
+	/// </summary>
+	private string selectedTab = kIngredientsTab;
 	private string selectedFood = string.Empty;
 	private bool foodOnTable;
 	private string[] slots = { string.Empty, string.Empty };

@@ -90,7 +90,7 @@ public class LeaderboardMgr : MonoBehaviour
 		posting.Add(eventId);
 
 		DingoJSONBuilder builder = new DingoJSONBuilder();
-		builder.AddField("score", score, false);
+		builder.AddField("score", score);
 		HTTP.Request req = new HTTP.Request("POST", EventURL(eventId, "score"), builder.GetBytes());
 		DataContainer<JSONNode> response = new DataContainer<JSONNode>();
 		yield return StartCoroutine(DingoMgr.Instance.SendRequest(req, response));

@@ -7,7 +7,7 @@ using UnityEngine;
 // the touch screen: frames N, tap PATH, send PATH MESSAGE [ARG], scene TYPE, tree, quit.
 // Engine scenes and prefabs are not written: where a job needs an object that a scene or prefab would have
 // wired, the start gives it a blank placeholder carrying just the components that the code looks up.
-public static class Program {
+public static partial class Program {
 	// The game's singletons, each on its own inactive object that ApplicationLoader activates, in this order.
 	static readonly Type[] singletons = {
 		typeof(DataMgr), typeof(SaveData), typeof(TimeMgr), typeof(TextDataMgr), typeof(SkinMgr), typeof(EventMgr),
@@ -21,26 +21,59 @@ public static class Program {
 		typeof(BeatClock), typeof(MiningMgr), typeof(OrientationMgr), typeof(TitleClickSFX), typeof(InitializePlatforms),
 	};
 
-	// Each scene type's own scripts, on the scene's root object beside Scene.
-	static readonly Dictionary<string, Type[]> sceneScripts = new Dictionary<string, Type[]> {
-		{ "title", new[] { typeof(Title) } },
-		{ "loading_screen", new[] { typeof(LoadingScreen) } },
-		{ "intro", new[] { typeof(IntroCutscene) } },
-		{ "credits", new[] { typeof(Credits) } },
+	// Each scene type's own scripts and placeholders, made on the scene's root object beside Scene (inactive until done).
+	static readonly Dictionary<string, Action<GameObject>> sceneBuilders = new Dictionary<string, Action<GameObject>> {
+		{ "loading_screen", root => root.AddComponent<LoadingScreen>() },
+		{ "intro", root => root.AddComponent<IntroCutscene>() },
+		{ "credits", root => root.AddComponent<Credits>() },
 	};
+
+	// Each area of the game adds its scenes' builders and the HUD screens it needs (Program.<Area>.cs).
+	static partial void AddTitleScenes();
+	static partial void AddSaveScenes();
+	static partial void AddPetScenes();
+	static partial void AddCityScenes();
+	static partial void AddProgressScenes();
+	static partial void AddMusicScenes();
+	static partial void AddMinigameScenes();
+	static partial void AddMineScenes();
+	static partial void AddSocialScenes();
+	static partial void SetUpTitleHud(HUDMgr hud);
+	static partial void SetUpSaveHud(HUDMgr hud);
+	static partial void SetUpPetHud(HUDMgr hud);
+	static partial void SetUpCityHud(HUDMgr hud);
+	static partial void SetUpProgressHud(HUDMgr hud);
+	static partial void SetUpMusicHud(HUDMgr hud);
+	static partial void SetUpMinigameHud(HUDMgr hud);
+	static partial void SetUpMineHud(HUDMgr hud);
+	static partial void SetUpSocialHud(HUDMgr hud);
+
+	static Program() {
+		AddTitleScenes();
+		AddSaveScenes();
+		AddPetScenes();
+		AddCityScenes();
+		AddProgressScenes();
+		AddMusicScenes();
+		AddMinigameScenes();
+		AddMineScenes();
+		AddSocialScenes();
+	}
 
 	public static int Main(string[] args) {
 		int framesAtEnd = args.Length > 0 ? int.Parse(args[0]) : 0;
+		GameServer server = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL"))) {
+			server = GameServer.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+		}
 		Boot();
 		string line;
-		while ((line = Console.ReadLine()) != null) {
-			if (!Command(line)) {
-				Quit();
-				return 0;
-			}
-		}
-		UnityHost.Step(framesAtEnd);
+		bool quit = false;
+		while (!quit && (line = Console.ReadLine()) != null) quit = !Command(line);
+		if (!quit) UnityHost.Step(framesAtEnd);
 		Quit();
+		if (server != null) server.Dispose();
 		return 0;
 	}
 
@@ -66,9 +99,8 @@ public static class Program {
 		Scene scene = root.AddComponent<Scene>();
 		scene.sceneType = type;
 		scene.sceneCam = Placeholder<Camera>(name + "Camera", root.transform);
-		Type[] scripts;
-		if (sceneScripts.TryGetValue(type, out scripts))
-			foreach (Type script in scripts) root.AddComponent(script);
+		Action<GameObject> build;
+		if (sceneBuilders.TryGetValue(type, out build)) build(root);
 		root.SetActive(true);
 	}
 
@@ -136,11 +168,20 @@ public static class Program {
 			toast.text = Placeholder<UILabel>("Text", toast.transform);
 			toast.icon = Placeholder<UITexture>("Icon", toast.transform);
 		}).gameObject;
+		SetUpTitleHud(hud);
+		SetUpSaveHud(hud);
+		SetUpPetHud(hud);
+		SetUpCityHud(hud);
+		SetUpProgressHud(hud);
+		SetUpMusicHud(hud);
+		SetUpMinigameHud(hud);
+		SetUpMineHud(hud);
+		SetUpSocialHud(hud);
 		return go;
 	}
 
 	// A generic dialog prefab with its labels and buttons.
-	static GameObject DialogPrefab(string name, Transform parent) {
+	internal static GameObject DialogPrefab(string name, Transform parent) {
 		return Prefab<GenericDialogUI>(name, parent, d => {
 			Transform t = d.transform;
 			d.titleObj = Blank("Title", t);
@@ -166,7 +207,7 @@ public static class Program {
 	}
 
 	// An inactive object carrying T: a prefab for Instantiate, which activates its copies.
-	static T Prefab<T>(string name, Transform parent, Action<T> setup) where T : Component {
+	internal static T Prefab<T>(string name, Transform parent, Action<T> setup) where T : Component {
 		var go = new GameObject(name);
 		go.SetActive(false);
 		go.transform.parent = parent;
@@ -176,7 +217,7 @@ public static class Program {
 	}
 
 	// A blank placeholder carrying T, made under parent (its activity follows the parent's).
-	static T Placeholder<T>(string name, Transform parent, Action<T> setup = null) where T : Component {
+	internal static T Placeholder<T>(string name, Transform parent, Action<T> setup = null) where T : Component {
 		var go = new GameObject(name);
 		go.SetActive(false);
 		if (parent != null) go.transform.parent = parent;
@@ -186,7 +227,7 @@ public static class Program {
 		return component;
 	}
 
-	static GameObject Blank(string name, Transform parent, bool active = true) {
+	internal static GameObject Blank(string name, Transform parent, bool active = true) {
 		var go = new GameObject(name);
 		go.SetActive(active);
 		go.transform.parent = parent;

@@ -1,24 +1,51 @@
 using System;
 using System.IO;
+using ChartboostSDK;
+using Prime31;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Starts the game as Program does, with a fresh GAME_DATA_DIR, and removes that folder afterwards.
+// Starts the game as Program does, with a fresh GAME_DATA_DIR (and, when asked, the stand-in game server), and
+// afterwards empties the world, the plugins' state and that folder.
 public abstract class GameTest : IDisposable {
 	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	protected GameServer server;
 
 	protected GameTest() {
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
+
+	protected void StartServer() {
+		server = GameServer.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 	}
 
 	protected void Start() {
 		Program.Boot();
 	}
 
+	// The program quits and starts again on the same device.
+	protected void Restart() {
+		Program.Quit();
+		UnityHost.Reset();
+		Program.Boot();
+	}
+
 	public virtual void Dispose() {
 		UnityHost.Reset();
+		TwitterCombo.TestReset();
+		FacebookCombo.TestReset();
+		GoogleIAB.TestReset();
+		PlayGameServices.TestReset();
+		EtceteraAndroid.TestReset();
+		Chartboost.TestReset();
+		Bugsnag.TestReset();
+		Helpshift.TestReset();
+		if (server != null) server.Dispose();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 		if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
 	}
 }
