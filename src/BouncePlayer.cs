@@ -6,7 +6,7 @@ using UnityEngine;
 /// The pet of the Bounce minigame. It bounces from platform to platform along BounceLevel's list,
 /// each Jump landing on the next platform's beat. A platform the player has turned on holds it;
 /// one still off when the landing time (plus Jump's slop) has passed is a miss, and the pet falls,
-/// then jumps up to the platform after it. The main camera follows the pet up the level.
+/// then jumps up to the platform after it. The main camera follows the pet's next platform up the level.
 /// </summary>
 public class BouncePlayer : MonoBehaviour
 {
@@ -138,8 +138,10 @@ public class BouncePlayer : MonoBehaviour
 	{
 		if (!active || jump == null || falling || !Camera.main)
 			return;
+		// The camera rises with the platform the pet is jumping to, not with its arc, so that platform stays in view.
 		Transform cam = Camera.main.transform;
-		float y = Mathf.Lerp(cam.position.y, transform.position.y + cameraOffset, 1f - (float)Math.Exp(-cameraSmoothing * Time.deltaTime));
+		float focus = target != null ? target.position.y + mStandHeight - 0.65f : transform.position.y;
+		float y = Mathf.Lerp(cam.position.y, focus + cameraOffset, 1f - (float)Math.Exp(-cameraSmoothing * Time.deltaTime));
 		cam.position = new Vector3(cam.position.x, y, cam.position.z);
 	}
 

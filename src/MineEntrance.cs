@@ -54,6 +54,7 @@ public class MineEntrance : MonoBehaviour
 				rewardIcon.mainTexture = reward.GetTexture();
 
 			bool newCollectible = reward.RewardRequiresAction();
+			BeatniksDebugMgr.Log("Ore opened: " + reward.GetRewardType() + " " + reward.GetRewardName());
 			reward.Award(rewardIcon ? rewardIcon.transform : transform);
 
 			if (newCollectible)

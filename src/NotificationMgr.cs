@@ -302,7 +302,7 @@ public class NotificationMgr : MonoBehaviour
         ScheduleNotification(kSecondsInDay * 3, TextDataMgr.Instance.GetString("local_3d_absence_title"), TextDataMgr.Instance.GetString("local_3d_absence"), LocalNotificationId.k3Days);
         ScheduleNotification(kSecondsInDay * 7, TextDataMgr.Instance.GetString("local_7d_absence_title"), TextDataMgr.Instance.GetString("local_7d_absence"), LocalNotificationId.k7Days);
         LocalSerializedData local = SaveData.Instance.GetPrivateData().GetLocalData();
-        float musicBuffTime = (float)local.GetCountdownTimer("xp_music_buff_mult");
+        float musicBuffTime = (float)local.GetCountdownTimer("xp_buff_timer");
         if (musicBuffTime > buffNotificationLeadTime + buffNotificationMinTime)
         {
             ScheduleNotification((int)(musicBuffTime - buffNotificationLeadTime), TextDataMgr.Instance.GetString("local_music_xp_buff_title"), TextDataMgr.Instance.GetString("local_music_xp_buff"), LocalNotificationId.kPassiveMusicBuff);

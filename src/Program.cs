@@ -24,8 +24,16 @@ public static partial class Program {
 	// Each scene type's own scripts and placeholders, made on the scene's root object beside Scene (inactive until done).
 	static readonly Dictionary<string, Action<GameObject>> sceneBuilders = new Dictionary<string, Action<GameObject>> {
 		{ "loading_screen", root => root.AddComponent<LoadingScreen>() },
-		{ "intro", root => root.AddComponent<IntroCutscene>() },
-		{ "credits", root => root.AddComponent<Credits>() },
+		{ "intro", root => {
+			root.AddComponent<AudioSource>();
+			root.AddComponent<Animator>();
+			root.AddComponent<IntroCutscene>();
+		} },
+		{ "credits", root => {
+			TextMesh text = Placeholder<TextMesh>("CreditsText", root.transform);
+			text.gameObject.AddComponent<MeshRenderer>();
+			root.AddComponent<Credits>().creditsText = text;
+		} },
 	};
 
 	// Each area of the game adds its scenes' builders and the HUD screens it needs (Program.<Area>.cs).
@@ -98,7 +106,7 @@ public static partial class Program {
 		root.SetActive(false);
 		Scene scene = root.AddComponent<Scene>();
 		scene.sceneType = type;
-		scene.sceneCam = Placeholder<Camera>(name + "Camera", root.transform);
+		scene.sceneCam = Placeholder<Camera>(name + "Camera", root.transform, cam => cam.tag = "MainCamera");
 		Action<GameObject> build;
 		if (sceneBuilders.TryGetValue(type, out build)) build(root);
 		root.SetActive(true);
@@ -188,15 +196,20 @@ public static partial class Program {
 			d.titleText = Placeholder<UILabel>("TitleText", d.titleObj.transform);
 			d.descText = Placeholder<UILabel>("DescText", t);
 			d.tex = Placeholder<UITexture>("Texture", t);
-			d.leftButton = Blank("LeftButton", t);
+			d.leftButton = Button("LeftButton", t, d, "LeftButtonClicked");
 			d.leftText = Placeholder<UILabel>("Text", d.leftButton.transform);
-			d.rightButton = Blank("RightButton", t);
+			d.rightButton = Button("RightButton", t, d, "RightButtonClicked");
 			d.rightText = Placeholder<UILabel>("Text", d.rightButton.transform);
-			d.centerButton = Blank("CenterButton", t);
+			d.centerButton = Button("CenterButton", t, d, "CenterButtonClicked");
 			d.centerText = Placeholder<UILabel>("Text", d.centerButton.transform);
-			d.helpButton = Blank("HelpButton", t);
-			d.closeButton = Blank("CloseButton", t);
+			d.helpButton = Button("HelpButton", t, d, "HelpClicked");
+			d.closeButton = Button("CloseButton", t, d, "CloseClicked");
 		}).gameObject;
+	}
+
+	// A button whose click calls the named method of target, as NGUI's inspector wires it.
+	internal static GameObject Button(string name, Transform parent, MonoBehaviour target, string method) {
+		return Placeholder<UIButton>(name, parent, b => b.onClick.Add(new EventDelegate(target, method))).gameObject;
 	}
 
 	// Makes an object carrying T with its inspector fields set before Awake, as a scene file would.
@@ -208,8 +221,7 @@ public static partial class Program {
 
 	// An inactive object carrying T: a prefab for Instantiate, which activates its copies.
 	internal static T Prefab<T>(string name, Transform parent, Action<T> setup) where T : Component {
-		var go = new GameObject(name);
-		go.SetActive(false);
+		GameObject go = UnityHost.AsPrefab(new GameObject(name));
 		go.transform.parent = parent;
 		T component = go.AddComponent<T>();
 		setup(component);

@@ -146,12 +146,11 @@ public class SkinMgr : MonoBehaviour
 	
 	void Start()
 	{
-		if (SceneMgr.Instance)
-			SceneMgr.Instance.OnSceneAboutToSwitchConfirmed += new DefaultHandler(Instance_OnSceneAboutToSwitchConfirmed);
 	}
 
 	/// <summary>
-	/// Invoked just before a scene switch (not really used anymore since this object persists now).
+	/// Not used anymore since this object persists now: clearing Instance on a switch would leave
+	/// the persistent manager unreachable.
 	/// </summary>
 	void Instance_OnSceneAboutToSwitchConfirmed (object sender, EventArgs e)
 	{

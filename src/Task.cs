@@ -6,9 +6,9 @@ using UnityEngine;
 /// One task, built from its "tasks" entry:
 /// (name (activation cond) (objectives (obj ...) ...) (start_rewards (reward) ...)
 ///  (end_rewards (reward) ...) (group g) (weight w) (title_token t) (visible 0|1) (event id))
-/// A task without objectives completes as soon as it is activated. Its state lives in the profile (TaskSerializedData under its name) and moves
-/// hidden -> activating -> activated -> completed -> redeeming -> redeemed, or to failed, with
-/// TaskMgr told at each step.
+/// A task without objectives completes as soon as it is activated. Its state lives in the
+/// profile (TaskSerializedData under its name) and moves hidden -> activating -> activated ->
+/// completed -> redeeming -> redeemed, or to failed, with TaskMgr told at each step.
 /// </summary>
 public class Task
 {
@@ -205,7 +205,10 @@ public class Task
 		if (serializedData != null && serializedData.isNew)
 		{
 			serializedData.isNew = false;
-			SaveData.Instance.DataDirtied();
+			if (SaveData.Instance)
+			{
+				SaveData.Instance.DataDirtied();
+			}
 		}
 	}
 

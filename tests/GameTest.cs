@@ -16,6 +16,8 @@ public abstract class GameTest : IDisposable {
 	protected GameTest() {
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		// A new process: the game's process-wide flag that only the first start signs in to Play Games starts over.
+		typeof(GameServicesMgr).GetField("hasStarted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	protected void StartServer() {
@@ -25,6 +27,12 @@ public abstract class GameTest : IDisposable {
 
 	protected void Start() {
 		Program.Boot();
+	}
+
+	// Runs frames until done holds (at most the given number), then asserts it.
+	protected static void Until(Func<bool> done, int frames = 900) {
+		for (int i = 0; i < frames && !done(); i++) UnityHost.Step(1);
+		Assert.True(done());
 	}
 
 	// The program quits and starts again on the same device.

@@ -40,6 +40,7 @@ namespace Android {
 		[JavaMethod] internal void beginDownloading() {
 			foreach (Download d in Downloads.Where(d => !d.Started)) {
 				d.Started = true;
+				UnityEngine.UnityHost.NetworkBegin();
 				Task.Run(() => Run(d));
 			}
 		}
@@ -86,6 +87,9 @@ namespace Android {
 				d.Error = e.Message;
 				d.Failed = true;
 				try { File.Delete(part); } catch (Exception) { }
+			}
+			finally {
+				UnityEngine.UnityHost.NetworkEnd();
 			}
 		}
 	}

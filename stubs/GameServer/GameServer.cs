@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 public sealed class GameServer : IDisposable {
@@ -56,6 +57,7 @@ public sealed class GameServer : IDisposable {
 	readonly List<string> friends = new List<string>();
 	readonly Dictionary<string, Bundle> bundles = new Dictionary<string, Bundle>();
 	readonly List<(string id, string file, float seconds)> songs = new List<(string, string, float)>();
+	readonly Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
 	readonly List<NewsfeedCard> newsfeed = new List<NewsfeedCard>();
 	readonly List<Event> events = new List<Event>();
 	readonly Dictionary<int, Dictionary<string, int>> eventScores = new Dictionary<int, Dictionary<string, int>>();
@@ -92,6 +94,7 @@ public sealed class GameServer : IDisposable {
 		this.listener = listener;
 		Url = "http://127.0.0.1:" + port + "/";
 		foreach (string key in BundleKeys) bundles[key] = new Bundle { Version = 1, Assets = new[] { "*" } };
+		AddGameSongs();
 		Task.Run(Serve);
 	}
 
@@ -169,6 +172,31 @@ public sealed class GameServer : IDisposable {
 	// A song of the "songs" data (its id), served as a silent WAV file of that length.
 	public void AddSong(string id, string file, float seconds = 30f) { lock (gate) { songs.RemoveAll(s => s.id == id); songs.Add((id, file, seconds)); } }
 	public void RemoveSong(string id) { lock (gate) songs.RemoveAll(s => s.id == id); }
+	// An image file (PNG or JPEG bytes) served at Url + "images/" + name, as from the game's content host.
+	public void AddImage(string name, byte[] data) { lock (gate) images[name] = data; }
+
+	// The game's own songs, as the real server lists them: each entry of the game's "songs" data,
+	// (<id> ... (path <file>) ... (duration <seconds>)), is served as a silent WAV file of that length.
+	void AddGameSongs() {
+		string file = Path.Combine(UnityEngine.Resources.Folder, "Data", "songs.dta");
+		if (!File.Exists(file)) return;
+		string text = Regex.Replace(File.ReadAllText(file), "\"[^\"]*\"|;[^\n]*", m => m.Value[0] == ';' ? "" : m.Value);
+		int depth = 0, start = 0;
+		for (int i = 0; i < text.Length; i++) {
+			if (text[i] == '"') {
+				i = text.IndexOf('"', i + 1);
+				if (i < 0) break;
+			}
+			else if (text[i] == '(' && depth++ == 0) start = i;
+			else if (text[i] == ')' && --depth == 0) {
+				string entry = text.Substring(start + 1, i - start - 1);
+				Match id = Regex.Match(entry, "^\\s*\"?([^\\s()\"]+)"), path = Regex.Match(entry, "\\(path\\s+\"?([^\"()]+?)\"?\\s*\\)");
+				Match seconds = Regex.Match(entry, "\\(duration\\s+([0-9.]+)\\s*\\)");
+				if (id.Success && path.Success)
+					AddSong(id.Groups[1].Value, path.Groups[1].Value, seconds.Success ? float.Parse(seconds.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 30f);
+			}
+		}
+	}
 
 	// --- HTTP ---------------------------------------------------------------------------------
 
@@ -213,6 +241,10 @@ public sealed class GameServer : IDisposable {
 		if (seg.Length == 2 && seg[0] == "bundles" && seg[1].EndsWith(".unity3d")) {
 			string key = seg[1].Substring(0, seg[1].Length - ".unity3d".Length);
 			if (bundles.TryGetValue(key, out Bundle b)) return Encoding.UTF8.GetBytes(UnityEngine.AssetBundle.Header + " " + key + "\n" + string.Join("\n", b.Assets) + "\n");
+		}
+		if (seg.Length == 2 && seg[0] == "images" && images.TryGetValue(seg[1], out byte[] image)) {
+			type = "image/png";
+			return image;
 		}
 		if (seg.Length == 2 && seg[0] == "songs") {
 			var song = songs.FirstOrDefault(s => s.file == seg[1]);

@@ -86,8 +86,15 @@ public class UIInput : MonoBehaviour
 		UpdateLabel();
 	}
 
-	// NGUI reads the keyboard here; the stand-in has none (the value is set through value and Submit).
+	// NGUI reads the keyboard here; the stand-in has none (the value is set through value, Insert and Submit).
 	protected virtual void Update() { }
+
+	// NGUI's keyboard path: typed text replaces the selection (the typed line "send PATH Insert TEXT").
+	protected virtual void Insert(string text)
+	{
+		string v = value;
+		value = v.Substring(0, selectionStart) + text + v.Substring(selectionEnd);
+	}
 
 	protected virtual void OnSelect(bool isSelected)
 	{

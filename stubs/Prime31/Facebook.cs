@@ -35,6 +35,7 @@ namespace Prime31 {
 		internal static bool initialized;
 		internal static bool sessionOpen;
 		internal static readonly List<string> permissions = new List<string>();
+		internal static readonly List<string> friends = new List<string>();
 
 		public static void init() { initialized = true; }
 
@@ -75,8 +76,11 @@ namespace Prime31 {
 			});
 		}
 
-		// Test hook: back to a fresh device (not initialized, no session).
-		public static void TestReset() { initialized = false; logout(); }
+		// Test hook: the player has this Facebook friend (listed by "me/friends").
+		public static void TestAddFriend(string id) { friends.Add(id); }
+
+		// Test hook: back to a fresh device (not initialized, no session, no friends).
+		public static void TestReset() { initialized = false; logout(); friends.Clear(); }
 	}
 
 	public class Facebook {
@@ -101,11 +105,12 @@ namespace Prime31 {
 			});
 		}
 
-		// The result is JSON text: "me" is the signed-in user; every other path is an empty list.
+		// The result is JSON text: "me" is the signed-in user, "me/friends" the test's friends; every other path is an empty list.
 		public void graphRequest(string path, Action<string, object> completionHandler) {
 			PluginCallbacks.Later(() => {
 				if (!FacebookCombo.sessionOpen) completionHandler?.Invoke("Session is not open", null);
 				else if (path.Trim('/') == "me") completionHandler?.Invoke(null, "{\"id\":\"" + FacebookCombo.userId + "\",\"name\":\"" + FacebookCombo.userName + "\"}");
+				else if (path.Trim('/') == "me/friends") completionHandler?.Invoke(null, "{\"data\":[" + string.Join(",", FacebookCombo.friends.Select(f => "{\"id\":\"" + f + "\"}")) + "]}");
 				else completionHandler?.Invoke(null, "{\"data\":[]}");
 			});
 		}

@@ -23,7 +23,8 @@ public static class GPGManager {
 }
 
 public static class PlayGameServices {
-	const string playerId = "g01234567890123456789";
+	const string firstPlayerId = "g01234567890123456789";
+	static string playerId = firstPlayerId;
 	const string playerName = "Player";
 	static bool signedIn;
 	static readonly HashSet<string> unlocked = new HashSet<string>();
@@ -62,6 +63,9 @@ public static class PlayGameServices {
 		});
 	}
 
-	// Test hook: back to a fresh device (signed out, nothing unlocked or submitted).
-	public static void TestReset() { signedIn = false; unlocked.Clear(); bestScores.Clear(); }
+	// Test hook: the next sign-in picks this account (the player chooses another Google account).
+	public static void TestUseAccount(string id) { playerId = id; }
+
+	// Test hook: back to a fresh device (signed out, nothing unlocked or submitted, the first account).
+	public static void TestReset() { signedIn = false; unlocked.Clear(); bestScores.Clear(); playerId = firstPlayerId; }
 }

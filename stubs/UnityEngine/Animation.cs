@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Animator, AnimatorStateInfo and AnimationCurve (Unity 4): an Animator records the state played, its triggers and bools; every state lasts one second.
+// Stand-in for UnityEngine's Animator, AnimatorStateInfo and AnimationCurve (Unity 4): an Animator records the state played, its triggers and bools; every state lasts one second
+// and stays current unless its controller has an exit transition from it (UnityHost.SetExitTransition).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
 
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		readonly HashSet<string> triggers = new HashSet<string>();
+		internal readonly Dictionary<string, string> exits = new Dictionary<string, string>();
 		string state = "";
 		float markNormalizedTime;
 		float markTime = Time.time;
@@ -31,6 +33,7 @@ namespace UnityEngine
 		public void Play(string stateName) { Play(stateName, -1); }
 		public void Play(string stateName, int layer)
 		{
+			FollowExits();
 			if (stateName != state)
 				Play(stateName, layer, 0f);
 		}
@@ -48,7 +51,21 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
+			FollowExits();
 			return new AnimatorStateInfo(state, StateLength, normalizedTime);
+		}
+
+		// A state with an exit transition hands over to the next state once it has played through.
+		void FollowExits()
+		{
+			string next;
+			while (speedField > 0f && exits.TryGetValue(state, out next) && normalizedTime >= 1f)
+			{
+				float ended = markTime + (1f - markNormalizedTime) * StateLength / speedField;
+				state = next;
+				markNormalizedTime = 0f;
+				markTime = ended;
+			}
 		}
 
 		public void SetBool(string name, bool value) { bools[name] = value; }

@@ -56,6 +56,8 @@ namespace UnityEngine {
 			if (type == typeof(GameObject) || type == typeof(Object)) {
 				var go = new GameObject(name);
 				go.SetActive(false);
+				// A prefab of the game's bundles carries a collider, which the code reads for its bounds.
+				go.AddComponent<BoxCollider>();
 				placeholders.Add(go, this);
 				return go;
 			}

@@ -13,10 +13,14 @@ namespace UnityEngine
 		{
 			get
 			{
+				// The camera tagged MainCamera, as in Unity; without one, the first active camera.
+				Camera first = null;
 				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-					if (c && c.enabled && c.gameObject.activeInHierarchy)
-						return c;
-				return null;
+					if (c && c.enabled && c.gameObject.activeInHierarchy) {
+						if (c.tag == "MainCamera") return c;
+						if (first == null) first = c;
+					}
+				return first;
 			}
 		}
 

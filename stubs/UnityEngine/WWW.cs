@@ -19,6 +19,7 @@ namespace UnityEngine {
 		public WWW(string url, WWWForm form) : this(url, form == null ? null : form.data, form == null ? null : form.headers) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			urlField = url;
+			UnityHost.NetworkBegin();
 			Task.Run(() => Run(postData, headers));
 		}
 
@@ -92,6 +93,7 @@ namespace UnityEngine {
 			}
 			finally {
 				done = true;
+				UnityHost.NetworkEnd();
 			}
 		}
 

@@ -31,6 +31,7 @@ namespace HTTP {
 			response = null;
 			exception = null;
 			done = false;
+			UnityHost.NetworkBegin();
 			Task.Run(Run);
 			return this;
 		}
@@ -53,6 +54,7 @@ namespace HTTP {
 			finally {
 				cts.Dispose();
 				done = true;
+				UnityHost.NetworkEnd();
 			}
 		}
 	}

@@ -14,8 +14,10 @@ namespace UnityEngine {
 			foreach (var pair in map) {
 				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
 			}
+			// The copy is a root, whatever the original's parent (its Transform's fields came over with the rest).
+			copy.transform.AttachTo(null);
 			copy.name = original.name + "(Clone)";
-			if (AssetBundle.IsAsset(original)) copy.activeSelfField = true;
+			if (original.isPrefab || AssetBundle.IsAsset(original)) copy.activeSelfField = true;
 			copy.transform.localPosition = original.transform.localPosition;
 			UnityHost.Activate(copy);
 			return copy;

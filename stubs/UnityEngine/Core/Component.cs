@@ -10,7 +10,7 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return gameObjectField; } }
 		public Transform transform { get { return gameObjectField.transform; } }
 		public override string name { get { return gameObjectField != null ? gameObjectField.name : base.name; } set { if (gameObjectField != null) gameObjectField.name = value; else base.name = value; } }
-		public string tag { get; set; }
+		public string tag { get { return gameObjectField.tag; } set { gameObjectField.tag = value; } }
 
 		public T GetComponent<T>() { return gameObjectField.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObjectField.GetComponent(type); }

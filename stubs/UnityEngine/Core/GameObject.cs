@@ -8,7 +8,7 @@ namespace UnityEngine {
 
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelfField = true, keepOnLoad;
+		internal bool activeSelfField = true, keepOnLoad, isPrefab;
 		Transform tr;
 
 		public GameObject() : this("New Game Object") { }
@@ -29,6 +29,7 @@ namespace UnityEngine {
 		public bool activeSelf { get { return activeSelfField; } }
 		public bool activeInHierarchy { get { return !destroyed && activeSelfField && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
 		public int layer { get; set; }
+		public string tag { get; set; }
 
 		public void SetActive(bool value) {
 			if (value == activeSelfField) return;

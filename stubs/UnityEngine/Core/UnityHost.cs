@@ -93,11 +93,11 @@ namespace UnityEngine {
 
 		static void DestroyTree(GameObject go) {
 			foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
+			// Every script hears OnDestroy before any component of the object is gone.
+			foreach (Component c in go.components.ToArray())
+				if (c is MonoBehaviour mb && mb.awoken) Messages.Call(mb, "OnDestroy", null, false);
 			foreach (Component c in go.components.ToArray()) {
-				if (c is MonoBehaviour mb) {
-					if (mb.awoken) Messages.Call(mb, "OnDestroy", null, false);
-					behaviours.Remove(mb);
-				}
+				if (c is MonoBehaviour mb) behaviours.Remove(mb);
 				c.destroyed = true;
 			}
 			go.destroyed = true;
@@ -124,7 +124,25 @@ namespace UnityEngine {
 			for (int i = 0; i < frames; i++) Frame();
 		}
 
+		// Network work in flight (HTTP.Request, WWW, the Java downloader): while some is, a frame lasts up to its real
+		// time, so the device's clock and the network's run together.
+		static int networkBusy;
+		static readonly object networkGate = new object();
+		internal static void NetworkBegin() { lock (networkGate) networkBusy++; }
+		internal static void NetworkEnd() { lock (networkGate) { networkBusy--; System.Threading.Monitor.PulseAll(networkGate); } }
+
+		static void WaitForNetwork() {
+			DateTime until = DateTime.UtcNow.AddSeconds(FrameSeconds);
+			lock (networkGate)
+				while (networkBusy > 0) {
+					TimeSpan left = until - DateTime.UtcNow;
+					if (left <= TimeSpan.Zero) break;
+					System.Threading.Monitor.Wait(networkGate, left);
+				}
+		}
+
 		static void Frame() {
+			WaitForNetwork();
 			Time.Advance(FrameSeconds);
 			AndroidBridge.Pump();
 			tick++;
@@ -132,6 +150,7 @@ namespace UnityEngine {
 			Broadcast("Update");
 			foreach (Coroutine c in coroutines.ToArray()) c.Resume(false);
 			Broadcast("LateUpdate");
+			Broadcast("OnGUI");
 			tick++;
 			foreach (Coroutine c in coroutines.ToArray()) c.Resume(true);
 			ProcessDestroys();
@@ -163,6 +182,17 @@ namespace UnityEngine {
 		public static void SendApplicationMessage(string message, object arg = null) {
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (!mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Call(mb, message, arg, false);
+		}
+
+		// The animator controller's part that the code relies on: once the state from has played through, the
+		// animator goes on to the state to (as a transition with exit time does).
+		public static void SetExitTransition(Animator animator, string from, string to) { animator.exits[from] = to; }
+
+		// Makes an inactive object stand for a prefab asset: it stays out of play, and Instantiate gives active copies.
+		public static GameObject AsPrefab(GameObject go) {
+			go.SetActive(false);
+			go.isPrefab = true;
+			return go;
 		}
 
 		// --- the touch screen's stand-in --------------------------------------------------------
@@ -216,6 +246,8 @@ namespace UnityEngine {
 
 		// Empties the world and the engine's clocks and caches, as a new start of the program would.
 		public static void Reset() {
+			// As when Unity quits: every object is destroyed, its scripts hearing OnDisable and OnDestroy.
+			foreach (GameObject root in Roots().ToArray()) DestroyNow(root);
 			foreach (GameObject go in gameObjects.ToArray()) { foreach (Component c in go.components) c.destroyed = true; go.destroyed = true; }
 			gameObjects.Clear();
 			behaviours.Clear();
