@@ -91,11 +91,20 @@ namespace UnityEngine {
 			}
 		}
 
+		// Every script of the tree hears OnDestroy before any component of the tree is gone.
 		static void DestroyTree(GameObject go) {
-			foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
-			// Every script hears OnDestroy before any component of the object is gone.
+			HearOnDestroy(go);
+			RemoveTree(go);
+		}
+
+		static void HearOnDestroy(GameObject go) {
+			foreach (Transform child in go.transform.children.ToArray()) HearOnDestroy(child.gameObject);
 			foreach (Component c in go.components.ToArray())
 				if (c is MonoBehaviour mb && mb.awoken) Messages.Call(mb, "OnDestroy", null, false);
+		}
+
+		static void RemoveTree(GameObject go) {
+			foreach (Transform child in go.transform.children.ToArray()) RemoveTree(child.gameObject);
 			foreach (Component c in go.components.ToArray()) {
 				if (c is MonoBehaviour mb) behaviours.Remove(mb);
 				c.destroyed = true;
@@ -246,8 +255,11 @@ namespace UnityEngine {
 
 		// Empties the world and the engine's clocks and caches, as a new start of the program would.
 		public static void Reset() {
-			// As when Unity quits: every object is destroyed, its scripts hearing OnDisable and OnDestroy.
-			foreach (GameObject root in Roots().ToArray()) DestroyNow(root);
+			// As when Unity quits: every object is destroyed, its scripts hearing OnDisable, then OnDestroy, before any is gone.
+			GameObject[] roots = Roots().ToArray();
+			foreach (GameObject root in roots) if (root.activeInHierarchy) Deactivate(root);
+			foreach (GameObject root in roots) HearOnDestroy(root);
+			foreach (GameObject root in roots) RemoveTree(root);
 			foreach (GameObject go in gameObjects.ToArray()) { foreach (Component c in go.components) c.destroyed = true; go.destroyed = true; }
 			gameObjects.Clear();
 			behaviours.Clear();
