@@ -10,10 +10,8 @@ public static partial class Program {
 		Transform t = hud.transform;
 		Transform prefabs = Blank("ProgressPrefabs", t, false).transform;
 
-		// The scene holds TimeMgr's serialized list empty (Unity never deserializes a public List as null), and
-		// TaskMgr's tutorial arrow prefabs.
+		// The scene holds TaskMgr's tutorial arrow prefabs.
 		GameObject[] holders = UnityHost.Roots().ToArray();
-		holders.First(g => g.name == "TimeMgr").GetComponent<TimeMgr>().timersCompletedWhileAway = new List<string>();
 		TaskMgr taskMgr = holders.First(g => g.name == "TaskMgr").GetComponent<TaskMgr>();
 		taskMgr.tutorialTapPrefab = ArrowPrefab("TutorialTap", prefabs);
 		taskMgr.tutorialPokePrefab = ArrowPrefab("TutorialPoke", prefabs);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 // The start: plays the host's part and no more. It builds the first scene around ApplicationLoader, holds the
@@ -127,7 +128,7 @@ public static partial class Program {
 		foreach (Type type in singletons) {
 			var holder = new GameObject(type.Name);
 			holder.SetActive(false);
-			holder.AddComponent(type);
+			SceneDefaults(holder.AddComponent(type));
 			activateOnLoad.Add(holder);
 		}
 		activateOnLoad.Add(BuildHud());
@@ -136,6 +137,13 @@ public static partial class Program {
 		sceneMgr.AddComponent<SceneMgr>();
 		activateOnLoad.Add(sceneMgr);
 		Make<ApplicationLoader>("ApplicationLoader", loader => loader.activateOnLoad = activateOnLoad);
+	}
+
+	// A scene file never holds a public list as null: Unity deserializes it empty.
+	static void SceneDefaults(Component c) {
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			if (f.GetValue(c) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+				f.SetValue(c, Activator.CreateInstance(f.FieldType));
 	}
 
 	// The HUD and its UI roots, as the main scene would hold them: blank placeholders with the components the code looks up.

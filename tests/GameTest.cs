@@ -15,7 +15,8 @@ public abstract class GameTest : IDisposable {
 
 	protected GameTest() {
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		// Without the stand-in server, the game's hosts go to a closed port on this machine.
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:1/");
 		// A new process: the game's process-wide flag that only the first start signs in to Play Games starts over.
 		typeof(GameServicesMgr).GetField("hasStarted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}

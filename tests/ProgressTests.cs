@@ -471,6 +471,14 @@ public class ProgressTests : GameTest {
 		}, "minigame_completed_all_attempts_today bounce");
 		Assert.False(Conditions("minigame_not_attempted_today bounce")[0].IsSatisfied());
 		Assert.False(Conditions("minigame_has_attempts_remaining_today bounce")[0].IsSatisfied());
+		// The catalogue's: true while an unlocked piece is not owned, false once all are.
+		TaskCondition[] shop = Conditions("has_available_furniture_of_type_in_store seating", "has_unpurchased_unlocked_furniture");
+		UnityHost.Step(1);
+		Assert.All(shop, c => Assert.True(c.IsSatisfied()));
+		InventoryMgr.Instance.AcquireFurniture("seating", "sofa");
+		InventoryMgr.Instance.AcquireFurniture("wall", "poster");
+		UnityHost.Step(1);
+		Assert.All(shop, c => Assert.False(c.IsSatisfied()));
 		Assert.False(Conditions("false")[0].IsSatisfied());
 		Assert.Null(TaskCondition.ConditionFromDta(new DataArray("(no_such_condition)")));
 	}
