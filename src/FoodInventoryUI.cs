@@ -44,11 +44,11 @@ public class FoodInventoryUI : MonoBehaviour
 	{
 		if (foodTabButton)
 		{
-			Hook(foodTabButton, FoodTabClicked, false);
+			Utl.Hook(foodTabButton, FoodTabClicked, false);
 		}
 		if (ingredientsTabButton)
 		{
-			Hook(ingredientsTabButton, IngredientsTabClicked, false);
+			Utl.Hook(ingredientsTabButton, IngredientsTabClicked, false);
 		}
 		if (InventoryMgr.Instance)
 		{
@@ -298,7 +298,7 @@ public class FoodInventoryUI : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		ClearCells();
+		Utl.ClearCells(cells);
 		if (!InventoryMgr.Instance || !CookingMgr.Instance || CookingMgr.Instance.food == null)
 		{
 			return;
@@ -364,42 +364,9 @@ public class FoodInventoryUI : MonoBehaviour
 		{
 			label.text = text;
 		}
-		Hook(cell, onClick, true);
+		Utl.Hook(cell, onClick, true);
 		cells.Add(cell);
 	}
 
-	void ClearCells()
-	{
-		foreach (GameObject cell in cells)
-		{
-			if (cell)
-			{
-				cell.SetActive(false);
-				cell.transform.parent = null;
-				Destroy(cell);
-			}
-		}
-		cells.Clear();
-	}
-
-	/// <summary>
-	/// Cells always call back for their own item; a fixed button keeps the prefab's wiring.
-	/// </summary>
-	static void Hook(GameObject button, EventDelegate.Callback callback, bool replace)
-	{
-		UIButton uiButton = button.GetComponent<UIButton>();
-		if (uiButton == null)
-		{
-			uiButton = button.AddComponent<UIButton>();
-		}
-		if (replace)
-		{
-			EventDelegate.Set(uiButton.onClick, callback);
-		}
-		else if (uiButton.onClick.Count == 0)
-		{
-			EventDelegate.Add(uiButton.onClick, callback);
-		}
-	}
 	#endregion
 }

@@ -37,19 +37,19 @@ public class FoodStoreInventoryUI : MonoBehaviour
 	{
 		if (foodTabButton)
 		{
-			Hook(foodTabButton, () => SwitchToNamedTab(kFoodTab), false);
+			Utl.Hook(foodTabButton, () => SwitchToNamedTab(kFoodTab), false);
 		}
 		if (ingredientsTabButton)
 		{
-			Hook(ingredientsTabButton, () => SwitchToNamedTab(kIngredientsTab), false);
+			Utl.Hook(ingredientsTabButton, () => SwitchToNamedTab(kIngredientsTab), false);
 		}
 		if (recipesTabButton)
 		{
-			Hook(recipesTabButton, () => SwitchToNamedTab(kRecipesTab), false);
+			Utl.Hook(recipesTabButton, () => SwitchToNamedTab(kRecipesTab), false);
 		}
 		if (buyButton)
 		{
-			Hook(buyButton, BuyClicked, false);
+			Utl.Hook(buyButton, BuyClicked, false);
 		}
 		Refresh();
 	}
@@ -219,7 +219,7 @@ public class FoodStoreInventoryUI : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		ClearCells();
+		Utl.ClearCells(cells);
 		if (!CookingMgr.Instance || CookingMgr.Instance.food == null || !XPMgr.Instance)
 		{
 			return;
@@ -311,41 +311,7 @@ public class FoodStoreInventoryUI : MonoBehaviour
 		{
 			label.text = text;
 		}
-		Hook(cell, () => SelectNamedElement(itemName), true);
+		Utl.Hook(cell, () => SelectNamedElement(itemName), true);
 		cells.Add(cell);
-	}
-
-	void ClearCells()
-	{
-		foreach (GameObject cell in cells)
-		{
-			if (cell)
-			{
-				cell.SetActive(false);
-				cell.transform.parent = null;
-				Destroy(cell);
-			}
-		}
-		cells.Clear();
-	}
-
-	/// <summary>
-	/// Cells always call back for their own item; a fixed button keeps the prefab's wiring.
-	/// </summary>
-	static void Hook(GameObject button, EventDelegate.Callback callback, bool replace)
-	{
-		UIButton uiButton = button.GetComponent<UIButton>();
-		if (uiButton == null)
-		{
-			uiButton = button.AddComponent<UIButton>();
-		}
-		if (replace)
-		{
-			EventDelegate.Set(uiButton.onClick, callback);
-		}
-		else if (uiButton.onClick.Count == 0)
-		{
-			EventDelegate.Add(uiButton.onClick, callback);
-		}
 	}
 }

@@ -59,8 +59,8 @@ public class FurnitureInventoryUI : MonoBehaviour
 			}
 			if (tabGrid)
 			{
-				GameObject tab = NewCell(tabPrefab, tabGrid, type, null, Furniture.GetNameString(type));
-				Hook(tab, () => SwitchToNamedTab(type), true);
+				GameObject tab = Utl.NewCell(tabPrefab, tabGrid, transform, type, null, Furniture.GetNameString(type));
+				Utl.Hook(tab, () => SwitchToNamedTab(type), true);
 			}
 		}
 		if (tabGrid)
@@ -69,11 +69,11 @@ public class FurnitureInventoryUI : MonoBehaviour
 		}
 		if (addButton)
 		{
-			Hook(addButton, AddClicked, false);
+			Utl.Hook(addButton, AddClicked, false);
 		}
 		if (removeButton)
 		{
-			Hook(removeButton, RemoveClicked, false);
+			Utl.Hook(removeButton, RemoveClicked, false);
 		}
 		Refresh();
 	}
@@ -189,7 +189,7 @@ public class FurnitureInventoryUI : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		ClearCells();
+		Utl.ClearCells(cells);
 		if (selectedType != string.Empty && InventoryMgr.Instance)
 		{
 			List<string> owned = new List<string>(InventoryMgr.Instance.GetOwnedFurniture(selectedType));
@@ -198,8 +198,8 @@ public class FurnitureInventoryUI : MonoBehaviour
 			{
 				string item = furnitureName;
 				Texture2D icon = OTAAssetMgr.Instance ? Furniture.GetFurnitureIcon(selectedType, item) : null;
-				GameObject cell = NewCell(itemPrefab, grid, item, icon, Furniture.GetNameString(item));
-				Hook(cell, () => SelectNamedElement(item), true);
+				GameObject cell = Utl.NewCell(itemPrefab, grid, transform, item, icon, Furniture.GetNameString(item));
+				Utl.Hook(cell, () => SelectNamedElement(item), true);
 				cells.Add(cell);
 			}
 		}
@@ -208,61 +208,5 @@ public class FurnitureInventoryUI : MonoBehaviour
 			grid.Reposition();
 		}
 		UpdateSelectionState();
-	}
-
-	GameObject NewCell(GameObject prefab, UIGrid parent, string cellName, Texture2D icon, string text)
-	{
-		GameObject cell = prefab ? Instantiate(prefab) as GameObject : new GameObject();
-		cell.name = cellName;
-		cell.transform.parent = parent ? parent.transform : transform;
-		cell.transform.localPosition = Vector3.zero;
-		cell.transform.localScale = prefab ? prefab.transform.localScale : Vector3.one;
-		cell.SetActive(true);
-
-		UITexture tex = cell.GetComponentInChildren<UITexture>();
-		if (tex)
-		{
-			tex.mainTexture = icon;
-		}
-		UILabel label = cell.GetComponentInChildren<UILabel>();
-		if (label)
-		{
-			label.text = text;
-		}
-		return cell;
-	}
-
-	void ClearCells()
-	{
-		foreach (GameObject cell in cells)
-		{
-			if (cell)
-			{
-				cell.SetActive(false);
-				cell.transform.parent = null;
-				Destroy(cell);
-			}
-		}
-		cells.Clear();
-	}
-
-	/// <summary>
-	/// Cells always call back for their own item; a fixed button keeps the prefab's wiring.
-	/// </summary>
-	static void Hook(GameObject button, EventDelegate.Callback callback, bool replace)
-	{
-		UIButton uiButton = button.GetComponent<UIButton>();
-		if (uiButton == null)
-		{
-			uiButton = button.AddComponent<UIButton>();
-		}
-		if (replace)
-		{
-			EventDelegate.Set(uiButton.onClick, callback);
-		}
-		else if (uiButton.onClick.Count == 0)
-		{
-			EventDelegate.Add(uiButton.onClick, callback);
-		}
 	}
 }

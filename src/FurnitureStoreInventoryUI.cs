@@ -37,8 +37,8 @@ public class FurnitureStoreInventoryUI : MonoBehaviour
 			}
 			if (tabGrid)
 			{
-				GameObject tab = NewCell(tabPrefab, tabGrid, type, null, Furniture.GetNameString(type));
-				Hook(tab, () => SwitchToNamedTab(type), true);
+				GameObject tab = Utl.NewCell(tabPrefab, tabGrid, transform, type, null, Furniture.GetNameString(type));
+				Utl.Hook(tab, () => SwitchToNamedTab(type), true);
 			}
 		}
 		if (tabGrid)
@@ -47,7 +47,7 @@ public class FurnitureStoreInventoryUI : MonoBehaviour
 		}
 		if (buyButton)
 		{
-			Hook(buyButton, BuyClicked, false);
+			Utl.Hook(buyButton, BuyClicked, false);
 		}
 		Refresh();
 	}
@@ -148,7 +148,7 @@ public class FurnitureStoreInventoryUI : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		ClearCells();
+		Utl.ClearCells(cells);
 		DataArray typeArr = selectedType == string.Empty ? null : DataMgr.Instance.GetFileArray("furniture").GetArrayWithTag(selectedType);
 		if (typeArr != null && InventoryMgr.Instance)
 		{
@@ -163,8 +163,8 @@ public class FurnitureStoreInventoryUI : MonoBehaviour
 				int cost, premiumCost;
 				GetPrice(selectedType, furnitureName, out cost, out premiumCost);
 				Texture2D icon = OTAAssetMgr.Instance ? Furniture.GetFurnitureIcon(selectedType, furnitureName) : null;
-				GameObject cell = NewCell(itemPrefab, grid, furnitureName, icon, (cost > 0 ? cost : premiumCost).ToString());
-				Hook(cell, () => SelectNamedElement(furnitureName), true);
+				GameObject cell = Utl.NewCell(itemPrefab, grid, transform, furnitureName, icon, (cost > 0 ? cost : premiumCost).ToString());
+				Utl.Hook(cell, () => SelectNamedElement(furnitureName), true);
 				cells.Add(cell);
 			}
 		}
@@ -180,62 +180,6 @@ public class FurnitureStoreInventoryUI : MonoBehaviour
 		if (grid)
 		{
 			grid.Reposition();
-		}
-	}
-
-	GameObject NewCell(GameObject prefab, UIGrid parent, string cellName, Texture2D icon, string text)
-	{
-		GameObject cell = prefab ? Instantiate(prefab) as GameObject : new GameObject();
-		cell.name = cellName;
-		cell.transform.parent = parent ? parent.transform : transform;
-		cell.transform.localPosition = Vector3.zero;
-		cell.transform.localScale = prefab ? prefab.transform.localScale : Vector3.one;
-		cell.SetActive(true);
-
-		UITexture tex = cell.GetComponentInChildren<UITexture>();
-		if (tex)
-		{
-			tex.mainTexture = icon;
-		}
-		UILabel label = cell.GetComponentInChildren<UILabel>();
-		if (label)
-		{
-			label.text = text;
-		}
-		return cell;
-	}
-
-	void ClearCells()
-	{
-		foreach (GameObject cell in cells)
-		{
-			if (cell)
-			{
-				cell.SetActive(false);
-				cell.transform.parent = null;
-				Destroy(cell);
-			}
-		}
-		cells.Clear();
-	}
-
-	/// <summary>
-	/// Cells always call back for their own item; a fixed button keeps the prefab's wiring.
-	/// </summary>
-	static void Hook(GameObject button, EventDelegate.Callback callback, bool replace)
-	{
-		UIButton uiButton = button.GetComponent<UIButton>();
-		if (uiButton == null)
-		{
-			uiButton = button.AddComponent<UIButton>();
-		}
-		if (replace)
-		{
-			EventDelegate.Set(uiButton.onClick, callback);
-		}
-		else if (uiButton.onClick.Count == 0)
-		{
-			EventDelegate.Add(uiButton.onClick, callback);
 		}
 	}
 }

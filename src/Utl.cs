@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -322,5 +323,65 @@ public static class Utl
 		}
 		backActionFrame = Time.frameCount;
 		return true;
+	}
+
+	/// <summary>
+	/// A store or inventory screen's item cell: made from its prefab (or a bare object) under the grid (or the
+	/// screen), showing the icon and text.
+	/// </summary>
+	public static GameObject NewCell(GameObject prefab, UIGrid parent, Transform screen, string cellName, Texture2D icon, string text)
+	{
+		GameObject cell = prefab ? UnityEngine.Object.Instantiate(prefab) as GameObject : new GameObject();
+		cell.name = cellName;
+		cell.transform.parent = parent ? parent.transform : screen;
+		cell.transform.localPosition = Vector3.zero;
+		cell.transform.localScale = prefab ? prefab.transform.localScale : Vector3.one;
+		cell.SetActive(true);
+
+		UITexture tex = cell.GetComponentInChildren<UITexture>();
+		if (tex)
+		{
+			tex.mainTexture = icon;
+		}
+		UILabel label = cell.GetComponentInChildren<UILabel>();
+		if (label)
+		{
+			label.text = text;
+		}
+		return cell;
+	}
+
+	public static void ClearCells(List<GameObject> cells)
+	{
+		foreach (GameObject cell in cells)
+		{
+			if (cell)
+			{
+				cell.SetActive(false);
+				cell.transform.parent = null;
+				UnityEngine.Object.Destroy(cell);
+			}
+		}
+		cells.Clear();
+	}
+
+	/// <summary>
+	/// Cells always call back for their own item; a fixed button keeps the prefab's wiring.
+	/// </summary>
+	public static void Hook(GameObject button, EventDelegate.Callback callback, bool replace)
+	{
+		UIButton uiButton = button.GetComponent<UIButton>();
+		if (uiButton == null)
+		{
+			uiButton = button.AddComponent<UIButton>();
+		}
+		if (replace)
+		{
+			EventDelegate.Set(uiButton.onClick, callback);
+		}
+		else if (uiButton.onClick.Count == 0)
+		{
+			EventDelegate.Add(uiButton.onClick, callback);
+		}
 	}
 }
