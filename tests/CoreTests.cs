@@ -35,11 +35,17 @@ public class CoreTests : GameTest {
 	}
 
 	[Fact]
-	public void J5_TokensAreLookedUpAndAProfaneNameIsCaught() {
+	public void J5_TokensAreLookedUpWithThePetsNameAndAProfaneNameIsCaught() {
 		StartWithSave();
 		string toast = TextDataMgr.Instance.GetString("toast_new_song").Replace("%0", "Song").Replace("%1", "Band");
+		Assert.Equal("This is my place now. I am @name.", TextDataMgr.Instance.GetProcessedString("just_moved_in_grumpy"));
+		Beatnik pet = BeatnikMgr.Instance.CreateNewBeatnik();
+		BeatnikMgr.Instance.AddBeatnikToSaveData(pet);
+		BeatnikMgr.Instance.SetCurrentBeatnik(pet);
+		pet.GetBrain().SetName("Ziggy");
 
 		Assert.Equal("Now playing: Song by Band", toast);
+		Assert.Equal("This is my place now. I am Ziggy.", TextDataMgr.Instance.GetProcessedString("just_moved_in_grumpy"));
 		Assert.True(TextDataMgr.Instance.IsStringProfane("D a-r n1t"));
 		Assert.False(TextDataMgr.Instance.IsStringProfane("Ziggy"));
 		Assert.Equal("no_such_token", TextDataMgr.Instance.GetString("no_such_token"));
