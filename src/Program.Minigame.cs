@@ -334,12 +334,4 @@ public static partial class Program {
 			handler.missThresholdY = -4f;
 		}).gameObject;
 	}
-
-	// A prefab as Unity holds it: active itself, so its copies are active, under an inactive holder so that it runs
-	// no script of its own.
-	static T MinigamePrefab<T>(string name, Transform parent, Action<T> setup) where T : Component {
-		T prefab = Prefab(name, Blank(name + "Prefab", parent, false).transform, setup);
-		prefab.gameObject.SetActive(true);
-		return prefab;
-	}
 }

@@ -48,7 +48,7 @@ public static partial class Program {
 		Button("TaskListButton", t, hud, "OpenTaskList");
 
 		// The level-up popup (SharedResources.levelUpPopup) and its reward widgets, indexed by LevelRewardType.
-		LevelUpUI popup = ProgressPrefab<LevelUpUI>("LevelUpPopup", prefabs, p => {
+		LevelUpUI popup = Prefab<LevelUpUI>("LevelUpPopup", prefabs, p => {
 			Transform u = p.transform;
 			p.levelLabel = Placeholder<UILabel>("Level", u);
 			p.topLeft = Blank("TopLeft", u).transform;
@@ -59,20 +59,20 @@ public static partial class Program {
 			p.scalePerCount = new[] { 1f, 1f, 1f, 1f, 0.8f, 0.7f };
 			Button("CloseButton", u, p, "Close");
 		});
-		GameObject special = ProgressPrefab<LevelUpUISpecialReward>("SpecialReward", prefabs, r => {
+		GameObject special = Prefab<LevelUpUISpecialReward>("SpecialReward", prefabs, r => {
 			r.evolutionObject = Blank("Evolution", r.transform);
 			r.evolutionIcon = Placeholder<UITexture>("Icon", r.evolutionObject.transform);
 			r.buildingObject = Blank("Building", r.transform);
 			r.buildingIcon = Placeholder<UITexture>("Icon", r.buildingObject.transform);
 			r.minigameObject = Blank("Minigame", r.transform);
 		}).gameObject;
-		GameObject currency = ProgressPrefab<LevelUpUICurrencyReward>("CurrencyReward", prefabs, r => {
+		GameObject currency = Prefab<LevelUpUICurrencyReward>("CurrencyReward", prefabs, r => {
 			r.currencyIcon = Blank("Beatnickels", r.transform);
 			r.premiumCurrencyIcon = Blank("Beatbux", r.transform);
 			r.countLabel = Placeholder<UILabel>("Count", r.transform);
 		}).gameObject;
-		GameObject item = ProgressPrefab<LevelUpUIItemReward>("ItemReward", prefabs, r => r.texIcon = Placeholder<UITexture>("Icon", r.transform)).gameObject;
-		GameObject buff = ProgressPrefab<LevelUpUIMusicBuffReward>("MusicBuffReward", prefabs, r => r.buffLabel = Placeholder<UILabel>("Label", r.transform)).gameObject;
+		GameObject item = Prefab<LevelUpUIItemReward>("ItemReward", prefabs, r => r.texIcon = Placeholder<UITexture>("Icon", r.transform)).gameObject;
+		GameObject buff = Prefab<LevelUpUIMusicBuffReward>("MusicBuffReward", prefabs, r => r.buffLabel = Placeholder<UILabel>("Label", r.transform)).gameObject;
 		popup.levelRewardPrefabs = new[] { special, special, special, currency, currency, item, item, item, item, item, item, item, item, buff };
 		// SharedResources may have been made by another area already.
 		SharedResources shared = hud.GetComponentsInChildren<SharedResources>(true).FirstOrDefault()
@@ -82,7 +82,7 @@ public static partial class Program {
 
 	// A tutorial arrow: the arrow art (its bounce sound) is a child, shown once the target is.
 	static GameObject ArrowPrefab(string name, Transform parent) {
-		return ProgressPrefab<TutorialArrow>(name, parent, a => {
+		return Prefab<TutorialArrow>(name, parent, a => {
 			GameObject art = Blank("Arrow", a.transform);
 			art.AddComponent<Animator>();
 			art.AddComponent<AudioSource>();
@@ -94,7 +94,7 @@ public static partial class Program {
 		sceneBuilders["level_map"] = BuildLevelMap;
 		sceneBuilders["lab"] = root => {
 			Transform prefabs = Blank("Prefabs", root.transform, false).transform;
-			root.AddComponent<Lab>().requirementsPrefab = ProgressPrefab<EvolutionRequirements>("EvolutionRequirements", prefabs, r => {
+			root.AddComponent<Lab>().requirementsPrefab = Prefab<EvolutionRequirements>("EvolutionRequirements", prefabs, r => {
 				Transform u = r.transform;
 				r.levelCheck = Blank("LevelCheck", u);
 				r.levelUncheck = Blank("LevelUncheck", u);
@@ -137,10 +137,10 @@ public static partial class Program {
 		map.rewardHorizontalSeparation = 1f;
 		map.specialRewardHorizontalSeparation = 1.5f;
 		map.snapshotVerticalSeparation = 3f;
-		map.statsPrefab = ProgressPrefab<Transform>("Stats", prefabs, s => { }).gameObject;
-		map.upPath = ProgressPrefab<Transform>("UpPath", prefabs, s => { }).gameObject;
-		map.downPath = ProgressPrefab<Transform>("DownPath", prefabs, s => { }).gameObject;
-		map.levelMapLevelPrefab = ProgressPrefab<LevelMapLevelIcon>("Level", prefabs, icon => {
+		map.statsPrefab = Prefab<Transform>("Stats", prefabs, s => { }).gameObject;
+		map.upPath = Prefab<Transform>("UpPath", prefabs, s => { }).gameObject;
+		map.downPath = Prefab<Transform>("DownPath", prefabs, s => { }).gameObject;
+		map.levelMapLevelPrefab = Prefab<LevelMapLevelIcon>("Level", prefabs, icon => {
 			icon.gameObject.AddComponent<Animator>();
 			icon.levelLabel = Placeholder<TextMesh>("Label", icon.transform);
 			icon.activeIcon = Blank("Active", icon.transform);
@@ -148,10 +148,10 @@ public static partial class Program {
 		}).gameObject;
 		map.levelMapRewardPrefabs = new GameObject[14];
 		for (int i = 0; i < map.levelMapRewardPrefabs.Length; i++) {
-			map.levelMapRewardPrefabs[i] = ProgressPrefab<LevelMapRewardIcon>("Reward" + (LevelRewardType)i, prefabs,
+			map.levelMapRewardPrefabs[i] = Prefab<LevelMapRewardIcon>("Reward" + (LevelRewardType)i, prefabs,
 				r => r.targetRenderer = r.gameObject.AddComponent<MeshRenderer>()).gameObject;
 		}
-		map.snapshotPrefab = ProgressPrefab<Transform>("Snapshot", prefabs, s => Placeholder<LevelMapBeatnikSnapshot>("Beatnik", s)).gameObject;
+		map.snapshotPrefab = Prefab<Transform>("Snapshot", prefabs, s => Placeholder<LevelMapBeatnikSnapshot>("Beatnik", s)).gameObject;
 		map.snapshotData = new LevelMap.SnapshotData[0];
 	}
 
@@ -166,8 +166,8 @@ public static partial class Program {
 		machine.sparkClips = new AudioClip[0];
 		machine.sparkSfx = Placeholder<AudioSource>("SparkSfx", t);
 		machine.screenSfx = Placeholder<AudioSource>("ScreenSfx", t);
-		machine.junctionPrefab = ProgressPrefab<EvolutionMachineJunction>("Junction", prefabs, j => { }).gameObject;
-		machine.spark = ProgressPrefab<Transform>("Spark", prefabs, s => Placeholder<TrailRenderer>("Trail", s)).gameObject;
+		machine.junctionPrefab = Prefab<EvolutionMachineJunction>("Junction", prefabs, j => { }).gameObject;
+		machine.spark = Prefab<Transform>("Spark", prefabs, s => Placeholder<TrailRenderer>("Trail", s)).gameObject;
 		machine.rows = new EvolutionMachineRow[5];
 		for (int i = 0; i < machine.rows.Length; i++) {
 			EvolutionMachineRow row = Placeholder<EvolutionMachineRow>("Row" + i, t, r => {
@@ -211,17 +211,5 @@ public static partial class Program {
 		machine.retryButton = Button("RetryButton", t, machine, "TryAgain");
 		machine.retryButton.SetActive(false);
 		machine.retryCostLabel = Placeholder<TextMesh>("Cost", machine.retryButton.transform);
-	}
-
-	// A prefab as Unity holds it: active itself, so its copies are active, under an inactive holder so that it
-	// runs no script of its own.
-	static T ProgressPrefab<T>(string name, Transform holder, System.Action<T> setup) where T : Component {
-		var go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.parent = holder;
-		T component = go.GetComponent<T>() ?? go.AddComponent<T>();
-		setup(component);
-		go.SetActive(true);
-		return component;
 	}
 }

@@ -231,7 +231,7 @@ public static partial class Program {
 	internal static T Prefab<T>(string name, Transform parent, Action<T> setup) where T : Component {
 		GameObject go = UnityHost.AsPrefab(new GameObject(name));
 		go.transform.parent = parent;
-		T component = go.AddComponent<T>();
+		T component = go.GetComponent<T>() ?? go.AddComponent<T>();
 		setup(component);
 		return component;
 	}
