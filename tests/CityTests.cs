@@ -7,7 +7,6 @@ using Xunit;
 // The city, its shops, the kitchen and the economy.
 public class CityTests : GameTest {
 	static InventoryMgr Inventory { get { return InventoryMgr.Instance; } }
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 
 	public override void Dispose() {
 		base.Dispose();

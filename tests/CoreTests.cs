@@ -6,14 +6,6 @@ using Xunit;
 
 // The start-and-data jobs: data tables, text, scene navigation, the clock, skins, credits, dialogs.
 public class CoreTests : GameTest {
-	void StartWithSave() {
-		Start();
-		UnityHost.Step(2);
-		DataMgr.Instance.FinalizeData();
-		SaveData.Instance.LoadLocalSave();
-	}
-
-	LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 
 	[Fact]
 	public void J4_ServerConfigPatchIsAppliedForThePlayersGroupAndKeptForTheNextStart() {

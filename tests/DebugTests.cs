@@ -9,7 +9,6 @@ using Xunit;
 // The debug and editor jobs: the conversation test screen (its IMGUI buttons) and tester, the inspector buttons,
 // the cheats; and every scene of the "scenes" data shown through the scene builder.
 public class DebugTests : GameTest {
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 
 	// The debug language, skin and unlock-all are process-wide: a new start has them off (and no music library).
 	public override void Dispose() {

@@ -30,6 +30,28 @@ public abstract class GameTest : IDisposable {
 		Program.Boot();
 	}
 
+	protected static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
+
+	// The start, then the local save set once the data is final, as Title does.
+	protected void StartWithSave() {
+		Start();
+		LoadSave();
+	}
+
+	protected static void LoadSave() {
+		UnityHost.Step(2);
+		DataMgr.Instance.FinalizeData();
+		SaveData.Instance.LoadLocalSave();
+	}
+
+	// A finger held on the screen for a frame, then lifted.
+	protected static void Touch() {
+		Input.SetMouseButton(0, true);
+		UnityHost.Step(1);
+		Input.SetMouseButton(0, false);
+		UnityHost.Step(2);
+	}
+
 	// Runs frames until done holds (at most the given number), then asserts it.
 	protected static void Until(Func<bool> done, int frames = 900) {
 		for (int i = 0; i < frames && !done(); i++) UnityHost.Step(1);

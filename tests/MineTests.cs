@@ -5,7 +5,6 @@ using Xunit;
 // The mine and its collections, and the uScript graphs: the Wheel of Stuff and the city props.
 public class MineTests : GameTest {
 	static InventoryMgr Inventory { get { return InventoryMgr.Instance; } }
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 
 	// From the start as a player: the title's Play button, a pet (as the creator adds it), then the scene.
 	void StartAt(string scene) {

@@ -25,7 +25,6 @@ public class MinigameTests : GameTest {
 		Environment.SetEnvironmentVariable("MUSIC_DIR", null);
 	}
 
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	static Minigame Game { get { return SceneMgr.Instance.GetCurrentScene().GetComponent<Minigame>(); } }
 	static MinigameResultsUI Results { get { return Object.FindObjectOfType<MinigameResultsUI>(); } }
 	static GenericDialogUI Dialog { get { return HUDMgr.Instance.dialogRoot.GetComponentsInChildren<GenericDialogUI>(true).LastOrDefault(); } }

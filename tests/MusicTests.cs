@@ -57,7 +57,6 @@ public class MusicTests : GameTest {
 	}
 
 	static MasterMusicPlayer Player { get { return MasterMusicPlayer.Instance; } }
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	static string[] Toasts {
 		get { return HUDMgr.Instance.toastRoot.GetComponentsInChildren<ToastUI>(true).Select(t => t.text.text).ToArray(); }
 	}

@@ -8,7 +8,6 @@ using Xunit;
 // the care engine, the need meters and the bath. Each starts as Program does and plays from the title.
 public class PetTests : GameTest {
 	const string Popups = "HUDMgr/PopupMgr/UIRoot/";
-	LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	Beatnik Pet { get { return BeatnikMgr.Instance.currentBeatnik; } }
 	string SceneType { get { return SceneMgr.Instance.currentSceneType; } }
 

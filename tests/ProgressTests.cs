@@ -5,7 +5,6 @@ using Xunit;
 
 // XP and levels, the level-up popup and level map, evolution, tasks, timed events and notifications.
 public class ProgressTests : GameTest {
-	LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	XPMgr XP { get { return XPMgr.Instance; } }
 
 	// Starts as Program does, does what the title does once the save is picked, and gives the player a pet past
@@ -256,14 +255,6 @@ public class ProgressTests : GameTest {
 		Assert.True(evo.GetActiveBeatnikHasPaidForEvolution());
 		Assert.Equal(BeatnikParts.kArms, evo.GetActiveBeatnikPendingEvolution());
 		Assert.Equal(2, evo.GetTotalSkipCostForPart(BeatnikParts.kArms));
-	}
-
-	// A finger held on the screen for a frame, then lifted (a narrator popup types its text, then closes).
-	static void Touch() {
-		Input.SetMouseButton(0, true);
-		UnityHost.Step(1);
-		Input.SetMouseButton(0, false);
-		UnityHost.Step(2);
 	}
 
 	[Fact]

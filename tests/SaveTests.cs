@@ -6,28 +6,7 @@ using Xunit;
 
 // Saves and the profile, save records, the stats screen, unlocks, narrator popups and toasts.
 public class SaveTests : GameTest {
-	// The start, then the local save set once the data is final, as Title does.
-	void StartWithSave() {
-		Start();
-		LoadSave();
-	}
-
-	void LoadSave() {
-		UnityHost.Step(2);
-		DataMgr.Instance.FinalizeData();
-		SaveData.Instance.LoadLocalSave();
-	}
-
-	LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	string PrivateFile { get { return Path.Combine(Application.persistentDataPath, "private.sav"); } }
-
-	// A finger held on the screen for a frame, then lifted.
-	static void Touch() {
-		Input.SetMouseButton(0, true);
-		UnityHost.Step(1);
-		Input.SetMouseButton(0, false);
-		UnityHost.Step(2);
-	}
 
 	[Fact]
 	public void J12_AValueSetIsReadBackByTheNextStartAndADirtySaveWritesByItself() {

@@ -8,7 +8,6 @@ using Xunit;
 // Social, store and services: Play Games and achievements, Facebook, Twitter, the photo booth and share screen, the
 // in-app store and exchange, the ad input blocker and help, from the start against the stand-in server and plugins.
 public class SocialTests : GameTest {
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	static string SceneType { get { return SceneMgr.Instance.currentSceneType; } }
 	static ShareScreenshotUI Share { get { return HUDMgr.Instance.socialShareUI; } }
 

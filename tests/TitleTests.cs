@@ -9,7 +9,6 @@ using Xunit;
 // the newsfeed, the remote banner and the debug auth tests, against the stand-in game server.
 public class TitleTests : GameTest {
 	static JavaAuthentication Google { get { return AndroidBridge.Activity.Authentication; } }
-	static LocalSerializedData Profile { get { return SaveData.Instance.GetPrivateData().GetLocalData(); } }
 	static string SceneType { get { return SceneMgr.Instance.currentSceneType; } }
 	int BundleGets { get { return server.Requests.Count(r => r.Path.StartsWith("/bundles/")); } }
 
