@@ -347,23 +347,7 @@ public class FoodInventoryUI : MonoBehaviour
 
 	void AddCell(string cellName, Texture2D icon, string text, EventDelegate.Callback onClick)
 	{
-		GameObject cell = itemPrefab ? Instantiate(itemPrefab) as GameObject : new GameObject();
-		cell.name = cellName;
-		cell.transform.parent = grid ? grid.transform : transform;
-		cell.transform.localPosition = Vector3.zero;
-		cell.transform.localScale = itemPrefab ? itemPrefab.transform.localScale : Vector3.one;
-		cell.SetActive(true);
-
-		UITexture tex = cell.GetComponentInChildren<UITexture>();
-		if (tex)
-		{
-			tex.mainTexture = icon;
-		}
-		UILabel label = cell.GetComponentInChildren<UILabel>();
-		if (label)
-		{
-			label.text = text;
-		}
+		GameObject cell = Utl.NewCell(itemPrefab, grid, transform, cellName, icon, text);
 		Utl.Hook(cell, onClick, true);
 		cells.Add(cell);
 	}

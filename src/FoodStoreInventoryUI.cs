@@ -294,23 +294,7 @@ public class FoodStoreInventoryUI : MonoBehaviour
 
 	void AddCell(string itemName, Texture2D icon, string text)
 	{
-		GameObject cell = itemPrefab ? Instantiate(itemPrefab) as GameObject : new GameObject();
-		cell.name = itemName;
-		cell.transform.parent = grid ? grid.transform : transform;
-		cell.transform.localPosition = Vector3.zero;
-		cell.transform.localScale = itemPrefab ? itemPrefab.transform.localScale : Vector3.one;
-		cell.SetActive(true);
-
-		UITexture tex = cell.GetComponentInChildren<UITexture>();
-		if (tex)
-		{
-			tex.mainTexture = icon;
-		}
-		UILabel label = cell.GetComponentInChildren<UILabel>();
-		if (label)
-		{
-			label.text = text;
-		}
+		GameObject cell = Utl.NewCell(itemPrefab, grid, transform, itemName, icon, text);
 		Utl.Hook(cell, () => SelectNamedElement(itemName), true);
 		cells.Add(cell);
 	}
