@@ -15,8 +15,8 @@ public static partial class Program {
 		sceneBuilders["coffee_shop"] = root => {
 			CityScene(root, false);
 			CoffeeShop shop = root.AddComponent<CoffeeShop>();
-			CityButton("PhotoboothButton", root.transform, shop, "GoToCoffeeShop");
-			CityButton("InviteButton", root.transform, shop, "InviteFriends");
+			Button("PhotoboothButton", root.transform, shop, "GoToCoffeeShop");
+			Button("InviteButton", root.transform, shop, "InviteFriends");
 		};
 	}
 
@@ -191,9 +191,9 @@ public static partial class Program {
 			ui.right = Placeholder<UITexture>("Right", u);
 			ui.rightAnimator = ui.right.gameObject.AddComponent<Animator>();
 			ui.rightAnimationName = "mix_slot_right";
-			ui.mixButton = CityButton("MixButton", u, ui, "Mix").gameObject;
-			CityButton("RemoveLeft", u, ui, "RemoveLeftIngredient");
-			CityButton("RemoveRight", u, ui, "RemoveRightIngredient");
+			ui.mixButton = Button("MixButton", u, ui, "Mix");
+			Button("RemoveLeft", u, ui, "RemoveLeftIngredient");
+			Button("RemoveRight", u, ui, "RemoveRightIngredient");
 		}).gameObject;
 		kitchen.food = Placeholder<KitchenFood>("Food", t, f => {
 			f.gameObject.AddComponent<Animator>();
@@ -270,10 +270,5 @@ public static partial class Program {
 		}).gameObject;
 		cell.SetActive(false);
 		return cell;
-	}
-
-	// A button whose click calls the named method of a script, as NGUI's onClick list does.
-	static UIButton CityButton(string name, Transform parent, MonoBehaviour target, string method) {
-		return Placeholder<UIButton>(name, parent, b => b.onClick.Add(new EventDelegate(target, method)));
 	}
 }
