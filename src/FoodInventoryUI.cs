@@ -261,8 +261,16 @@ public class FoodInventoryUI : MonoBehaviour
 		}
 		selectedFood = string.Empty;
 		Refresh();
+		StartCoroutine(RaiseSelectionCleared());
+	}
 
-		if (OnFoodSelected != null)
+	/// <summary>
+	/// Tells of the cleared selection a frame later, once the caller (Kitchen.EatFood) is done with the food it had.
+	/// </summary>
+	System.Collections.IEnumerator RaiseSelectionCleared()
+	{
+		yield return null;
+		if (selectedFood == string.Empty && OnFoodSelected != null)
 		{
 			OnFoodSelected(string.Empty);
 		}

@@ -95,13 +95,15 @@ namespace Android {
 		}
 
 		// WAV: from its header; MP3: from the size and the first frame's bitrate; other files: the size at 128 kbit/s.
+		// 0 for a file that does not start as its format does: it does not decode.
 		internal static float DurationSeconds(string path) {
 			try {
 				long length = new FileInfo(path).Length;
 				byte[] b = new byte[Math.Min(length, 256 * 1024)];
 				using (FileStream f = File.OpenRead(path)) f.ReadExactly(b, 0, b.Length);
 				string ext = Path.GetExtension(path).ToLowerInvariant();
-				if (ext == ".wav" && b.Length >= 12 && Tag(b, 0) == "RIFF" && Tag(b, 8) == "WAVE") {
+				if (ext == ".wav") {
+					if (b.Length < 12 || Tag(b, 0) != "RIFF" || Tag(b, 8) != "WAVE") return 0f;
 					int byteRate = 0;
 					for (int at = 12; at + 8 <= b.Length;) {
 						int size = BitConverter.ToInt32(b, at + 4);
@@ -114,6 +116,7 @@ namespace Android {
 				}
 				int start = 0, bitrate = 128000;
 				if (ext == ".mp3") {
+					bitrate = 0;
 					if (b.Length > 10 && Tag(b, 0).StartsWith("ID3")) start = 10 + ((b[6] & 0x7f) << 21 | (b[7] & 0x7f) << 14 | (b[8] & 0x7f) << 7 | (b[9] & 0x7f));
 					for (int i = start; i + 2 < b.Length; i++) {
 						if (b[i] != 0xFF || (b[i + 1] & 0xE0) != 0xE0) continue;
@@ -122,13 +125,24 @@ namespace Android {
 						if (rate > 0 && (b[i + 1] & 0x06) == 0x02) { bitrate = rate * 1000; start = i; break; }
 					}
 				}
-				return (float)Math.Max(0, length - start) * 8 / bitrate;
+				else if (!Starts(b, ext)) return 0f;
+				return bitrate == 0 ? 0f : (float)Math.Max(0, length - start) * 8 / bitrate;
 			}
 			catch (IOException) { return 0f; }
 		}
 
 		static readonly int[] Mpeg1Layer3 = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 0 };
 		static readonly int[] Mpeg2Layer3 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
+
+		// The signature that a file of the other formats starts with (AAC: an ADTS frame or ADIF).
+		static bool Starts(byte[] b, string ext) {
+			switch (ext) {
+				case ".ogg": return Tag(b, 0) == "OggS";
+				case ".flac": return Tag(b, 0) == "fLaC";
+				case ".m4a": return Tag(b, 4) == "ftyp";
+				default: return b.Length > 1 && b[0] == 0xFF && (b[1] & 0xF6) == 0xF0 || Tag(b, 0) == "ADIF";
+			}
+		}
 
 		static string Tag(byte[] b, int at) { return at + 4 <= b.Length ? System.Text.Encoding.ASCII.GetString(b, at, 4) : string.Empty; }
 

@@ -31,7 +31,7 @@ namespace Android {
 			if (activity.MusicPlayerObjectName != null) AndroidBridge.UnitySendMessage(activity.MusicPlayerObjectName, method, arg);
 		}
 
-		// Opens entry i: a library song by its id, or else the file at its path; OnSongErrorMsg when there is none.
+		// Opens entry i: a library song by its id, or else the file at its path; OnSongErrorMsg when there is none or it does not decode.
 		bool Open(int i) {
 			Index = i;
 			IsPrepared = IsPlaying = false;
@@ -43,8 +43,13 @@ namespace Android {
 				Send("OnSongErrorMsg", "Unable to open " + (string.IsNullOrEmpty(path) ? "song " + id : path));
 				return false;
 			}
-			CurrentPath = path;
 			durationMs = JavaMusicLibrary.DurationSeconds(path) * 1000.0;
+			if (durationMs <= 0) {
+				CurrentPath = null;
+				Send("OnSongErrorMsg", "Unable to decode " + path);
+				return false;
+			}
+			CurrentPath = path;
 			IsPrepared = true;
 			return true;
 		}
