@@ -38,6 +38,7 @@ public class HUDMgr : MonoBehaviour
 	public NewMusicPlayerUI musicPlayerUI;
 	public GameObject settingsUI;
 	public GameObject leaderboardsUI;
+	public UILabel leaderboardRankLabel;
 	public GameObject taskList;
 	public ChartboostInputBlocker adInputBlocker;
 
@@ -412,8 +413,8 @@ public class HUDMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the leaderboards screen on a minigame's board, on a timed event's board when ev is
-	/// given; the screen reads the request from the leaderboard* properties.
+	/// Opens a minigame's board on Google Play Games, or, when ev is given, the leaderboards screen
+	/// on the timed event's board with the player's rank from the game server.
 	/// </summary>
 	public void OpenLeaderboardsWithEvent(string titleToken, string minigameTag, TimedEvent ev)
 	{
@@ -421,7 +422,14 @@ public class HUDMgr : MonoBehaviour
 		leaderboardMinigameTag = minigameTag;
 		leaderboardEvent = ev;
 		PlayClickOn();
+		if (ev == null)
+		{
+			GameServicesMgr.Instance.OpenLeaderboard(Minigame.GetHighScoreProfileIntName(minigameTag));
+			return;
+		}
 		leaderboardsUI.SetActive(true);
+		leaderboardRankLabel.text = string.Empty;
+		LeaderboardMgr.Instance.GetEventRank(ev.GetEventId(), rank => leaderboardRankLabel.text = rank > 0 ? rank.ToString() : "-", () => { });
 	}
 
 	public void CloseLeaderboards()

@@ -28,6 +28,13 @@ public static partial class Program {
 		hud.xpTarget.transform.localPosition = new Vector3(-1f, 1f, 0f);
 		hud.currencyParent.AddComponent<Animator>();
 		hud.currencyParent.AddComponent<CurrencyBarUI>();
+		// SkinMgr's materials: a blank one for each skin, by the names the city's SkinnedMaterials give.
+		foreach (GameObject root in UnityHost.Roots()) {
+			SkinMgr skins = root.GetComponent<SkinMgr>();
+			if (skins != null)
+				skins.textures = Array.ConvertAll(cityMaterials, name => new SkinMgr.SkinTextures { materials = new[] {
+					new SkinMgr.SkinTextures.SkinTexture { matName = name, mat = BlankMaterial(name, skins.transform) } } });
+		}
 		hud.bnSpawner = Placeholder<CurrencySpawner>("BNSpawner", t, s => {
 			s.gameObject.AddComponent<UIPanel>();
 			s.maxToSpawn = 10;
@@ -41,6 +48,29 @@ public static partial class Program {
 				p.gameObject.AddComponent<Rigidbody2D>();
 				p.lifetime = 1f;
 			}).gameObject;
+		});
+	}
+
+	// The city's material in each skin (VisualSkins order).
+	static readonly string[] cityMaterials = { "city", "city_winter" };
+
+	// A material asset: the engine stand-in makes a blank one for a renderer, which holds it here.
+	static Material BlankMaterial(string name, Transform parent) {
+		Material mat = Placeholder<MeshRenderer>(name, parent).material;
+		mat.name = name;
+		return mat;
+	}
+
+	// A part of the city that the skin switches: its material, and whether it shows when shown is given (Default, Winter).
+	internal static void Skinned(string name, Transform parent, bool[] shown) {
+		Placeholder<SkinnedMaterial>(name, parent, m => {
+			m.gameObject.AddComponent<MeshRenderer>();
+			m.skins = cityMaterials;
+			if (shown != null) {
+				SkinnedObject o = m.gameObject.AddComponent<SkinnedObject>();
+				o.skins = shown;
+				o.targets = new GameObject[0];
+			}
 		});
 	}
 
@@ -64,6 +94,10 @@ public static partial class Program {
 		nav.navRect = new Rect(-20f, -5f, 40f, 10f);
 		nav.isFixedCam = false;
 		City city = root.AddComponent<City>();
+		// The skin's parts and music: the season's decorations, and the city's music in each skin.
+		Skinned("DefaultDecor", t, new[] { true, false });
+		Skinned("WinterDecor", t, new[] { false, true });
+		scene.audioSkins = new[] { "city_bgm", "city_winter_bgm" };
 
 		Placeholder<CitySkies>("Skies", t, s => {
 			s.sky = Blank("Sky", s.transform);
@@ -109,6 +143,7 @@ public static partial class Program {
 				b.buildingName = name;
 				b.animator = b.gameObject.AddComponent<Animator>();
 				b.buildAnim = name + "_build";
+				UnityHost.SetExitTransition(b.animator, b.buildAnim, name + "_idle");
 				b.gameObject.AddComponent<AudioSource>();
 				b.inProgressBuilding = inProgress;
 				b.inProgressAnimator = inProgress.AddComponent<Animator>();
@@ -231,7 +266,11 @@ public static partial class Program {
 		store.conveyorBeltPreview = Blank("ConveyorBeltPreview", t);
 		store.conveyorBeltPreview.AddComponent<MeshRenderer>();
 		store.conveyorBeltPreviewAnimator = store.conveyorBeltPreview.AddComponent<Animator>();
-		store.itemAddedAnim = Prefab<Animator>("ItemAdded", prefabs, a => { });
+		store.itemAddedAnim = Prefab<Animator>("ItemAdded", prefabs, a => {
+			a.gameObject.AddComponent<ClipEnd>();
+			UnityHost.SetDefaultState(a, "item_added");
+			UnityHost.AddStateEvent(a, "item_added", 1f, "End");
+		});
 	}
 
 	static void BuildFurnitureStore(GameObject root) {
@@ -260,6 +299,11 @@ public static partial class Program {
 		Scene scene = CityScene(root);
 		Transform prefabs = Blank("Prefabs", root.transform, false).transform;
 		setup(root.AddComponent<T>(), scene, Blank(uiName, prefabs));
+	}
+
+	// The receiver of an effect prefab's last clip event: the effect ends itself.
+	class ClipEnd : MonoBehaviour {
+		public void End() { Destroy(gameObject); }
 	}
 
 	// A list cell: a button with an icon and a label; the lists name each copy for its item.

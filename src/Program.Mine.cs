@@ -118,6 +118,8 @@ public static partial class Program {
 			prop.gameObject.AddComponent<city_pokablescenery_Component>();
 			Blank("BeatNickelSpawner", p);
 			Placeholder<Animator>("Sprite", p);
+			// The prop's snow cap, cleared by a poke in the Winter skin.
+			Skinned("Snow", p, null);
 		});
 	}
 

@@ -74,6 +74,8 @@ public static partial class Program {
 		m.isActuallyAMinigame = true;
 		m.resultsMode = mode;
 		m.leaderboardId = tag;
+		// The scene's materials that take the pet's colours.
+		Placeholder<PlayerBeatNikShader>("PetColours", root.transform, s => s.materialsToShade = new[] { BlankMaterial("pet_colours", s.transform) });
 		m.resultsScreenPrefab = Prefab<MinigameResultsUI>("MinigameResults", root.transform, r => {
 			Transform t = r.transform;
 			r.gameObject.AddComponent<UIWidget>();
@@ -108,7 +110,7 @@ public static partial class Program {
 	}
 
 	// Bounce: the pet jumps from beat to beat on platforms the player turns on. The intro animation's end event calls
-	// BounceMgr.IntroAnimFinished (typed: send Bounce IntroAnimFinished).
+	// BounceMgr.IntroAnimFinished.
 	static void BuildBounce(GameObject root) {
 		Transform t = root.transform;
 		Camera cam = root.GetComponent<Scene>().sceneCam;
@@ -132,8 +134,9 @@ public static partial class Program {
 		mgr.halfStars = Blank("HalfStars", t);
 		mgr.quarterStars = Blank("QuarterStars", t);
 		mgr.eighthStars = Blank("EighthStars", t);
-		mgr.introAnimator = Placeholder<Animator>("Intro", t);
+		mgr.introAnimator = root.AddComponent<Animator>();
 		mgr.introAnimName = "bounce_intro";
+		UnityHost.AddStateEvent(mgr.introAnimator, mgr.introAnimName, 1f, "IntroAnimFinished");
 		mgr.pickASongPuff = Blank("PickASong", t);
 		mgr.pickASongText = Placeholder<TextMesh>("Text", mgr.pickASongPuff.transform);
 		mgr.perfectPoof = Placeholder<ParticleSystem>("PerfectPoof", t);

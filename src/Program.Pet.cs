@@ -17,6 +17,8 @@ public static partial class Program {
 
 	static partial void SetUpPetHud(HUDMgr hud) {
 		Transform t = hud.transform;
+		// The puff the pet's animator makes on the dirty_beatnik_puff event, a prefab under Resources.
+		UnityHost.AddResourcesPrefab("Prefabs/beatnik_dirty_puff");
 		// Tapping the bubble opens the pet's line; tapping it again once typed closes it.
 		hud.conversationBubble = Placeholder<ConversationBubble>("ConversationBubble", t, b => {
 			b.speechBubbleText = Placeholder<UILabel>("Text", b.transform);

@@ -120,7 +120,12 @@ public static partial class Program {
 			scene.beatnikTrans = Blank("BeatnikSpot", root.transform).transform;
 			scene.canBeatniksTalk = true;
 			EvolutionSpotlight spotlight = root.AddComponent<EvolutionSpotlight>();
-			spotlight.animator = Placeholder<Animator>("Spotlight", root.transform);
+			// The part's clip shows the new part half way and leaves at its end (events to the spotlight's script).
+			spotlight.animator = root.AddComponent<Animator>();
+			foreach (string clip in new[] { "arm_evolution", "leg_evolution", "back_evolution", "headpart_evolution" }) {
+				UnityHost.AddStateEvent(spotlight.animator, clip, 0.5f, "ShowNewLimb");
+				UnityHost.AddStateEvent(spotlight.animator, clip, 1f, "LeaveScene");
+			}
 			spotlight.minigameHooks = Placeholder<Minigame>("MinigameHooks", root.transform);
 		};
 	}

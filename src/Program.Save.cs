@@ -11,7 +11,11 @@ public static partial class Program {
 	}
 
 	static partial void SetUpSaveHud(HUDMgr hud) {
-		// The toast's animation calls ToastUIHelper at its keyframes.
-		Placeholder<ToastUIHelper>("Animation", hud.toastPrefab.transform);
+		// The toast's animation calls ToastUIHelper at its keyframes: the toast ends at the end of its clip.
+		Placeholder<ToastUIHelper>("Animation", hud.toastPrefab.transform, helper => {
+			Animator clip = helper.gameObject.AddComponent<Animator>();
+			UnityHost.SetDefaultState(clip, "toast");
+			UnityHost.AddStateEvent(clip, "toast", 1f, "DestroyToast");
+		});
 	}
 }

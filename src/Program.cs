@@ -163,9 +163,10 @@ public static partial class Program {
 		hud.currencyTarget = Blank("CurrencyTarget", t);
 		hud.currencyParent = Blank("CurrencyParent", t);
 		hud.newTaskIndicator = Blank("NewTaskIndicator", t);
-		hud.newNewsfeedIndicator = Blank("NewNewsfeedIndicator", t);
+		hud.newNewsfeedIndicator = Blank("NewNewsfeedIndicator", t, false);
 		hud.settingsUI = Blank("SettingsUI", t, false);
 		hud.leaderboardsUI = Blank("LeaderboardsUI", t, false);
+		hud.leaderboardRankLabel = Placeholder<UILabel>("Rank", hud.leaderboardsUI.transform);
 		hud.taskList = Blank("TaskList", t, false);
 		hud.xpAndCurrencyPanel = Placeholder<UIPanel>("XPAndCurrencyPanel", t);
 		hud.petcarePanel = Placeholder<UIPanel>("PetcarePanel", t);

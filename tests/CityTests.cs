@@ -87,6 +87,8 @@ public class CityTests : GameTest {
 		Tap("City/furniture_store_lot/BuildButtonSpot/BuildButton(Clone)");
 		Assert.True(Profile.GetValue("furniture_store_built", false));
 		Assert.Null(Find("City/furniture_store_lot/BuildButtonSpot/BuildButton(Clone)"));
+		UnityHost.Step(35);
+		Assert.Equal("Furniture Store", Find("City/BuildingName(Clone)").GetComponent<TextMesh>().text);
 
 		RestartInCity();
 		Assert.Null(Find("City/furniture_store_lot/BuildButtonSpot/BuildButton(Clone)"));

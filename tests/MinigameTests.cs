@@ -126,7 +126,6 @@ public class MinigameTests : GameTest {
 		Go("bounce");
 		PlayAndAnalyse();
 		BounceMgr bounce = BounceMgr.Instance;
-		bounce.SendMessage("IntroAnimFinished");
 		Until(() => BouncePlayer.Instance.NextPlatform() != null);
 		double[] halfBeats = BounceLevel.Instance.mPlatforms.Skip(1).Select(p => 2.0 * BeatClock.Instance.GetBeatFromSecs(p.mTime)).ToArray();
 		Assert.All(halfBeats, b => Assert.Equal(Math.Round(b), b, 3));

@@ -313,10 +313,9 @@ public class ProgressTests : GameTest {
 		Assert.True(spotlight.animator.GetCurrentAnimatorStateInfo(0).IsName("arm_evolution"));
 		Assert.Equal(string.Empty, pet.GetBuilder().GetPart(BeatnikParts.kArms));
 
-		spotlight.SendMessage("ShowNewLimb");
+		UnityHost.Step(12);
 		Assert.Equal("arms_short", pet.GetBuilder().GetPart(BeatnikParts.kArms));
-		spotlight.SendMessage("LeaveScene");
-		UnityHost.Step(2);
+		UnityHost.Step(17);
 		Tap("HUDMgr/ConversationBubble");
 		UnityHost.Step(120);
 		Tap("HUDMgr/ConversationBubble");

@@ -191,8 +191,7 @@ public class SaveTests : GameTest {
 		Assert.True(toasts[0].gameObject.activeInHierarchy);
 		Assert.False(toasts[1].gameObject.activeSelf);
 
-		toasts[0].GetComponentInChildren<ToastUIHelper>().SendMessage("DestroyToast");
-		UnityHost.Step(1);
+		UnityHost.Step(32);
 		Assert.True(toasts[0] == null);
 		Assert.True(toasts[1].gameObject.activeInHierarchy);
 	}

@@ -71,12 +71,15 @@ public class SocialTests : GameTest {
 		Play();
 		GameServicesMgr.Instance.LogOut();
 		AchievementMgr.Instance.AwardAchievement("first_photo");
+		UnityHost.Step(1);
+		Assert.Single(Toasts(), "Achievement unlocked: Say cheese");
 		UnityHost.Step(60);
 		Assert.Equal(new[] { "first_photo" }, Profile.GetPendingAchievements());
 
+		// The toast has ended with its clip, and the resend makes no other.
 		GameServicesMgr.Instance.EnsureLoggedIn(true);
 		Until(() => Profile.GetPendingAchievements().Count == 0);
-		Assert.Single(Toasts(), "Achievement unlocked: Say cheese");
+		Assert.Empty(Toasts());
 	}
 
 	[Fact]

@@ -168,6 +168,7 @@ public class TitleTests : GameTest {
 		Assert.True(HUDMgr.Instance.leaderboardsUI.activeSelf);
 		Assert.Equal("bounce", HUDMgr.Instance.leaderboardMinigameTag);
 		Assert.Equal(7, HUDMgr.Instance.leaderboardEvent.GetEventId());
+		Until(() => HUDMgr.Instance.leaderboardRankLabel.text == "-");
 	}
 
 	[Fact]

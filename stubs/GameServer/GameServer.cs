@@ -94,6 +94,8 @@ public sealed class GameServer : IDisposable {
 		this.listener = listener;
 		Url = "http://127.0.0.1:" + port + "/";
 		foreach (string key in BundleKeys) bundles[key] = new Bundle { Version = 1, Assets = new[] { "*" } };
+		// The audio bundle's clips with their lengths in seconds (the intro cutscene, the scenes' music and ambience); any other clip is empty.
+		bundles["audio"].Assets = new[] { "*", "Intro_Cutscene\t8", "city_bgm\t120", "city_winter_bgm\t120", "city_ambient\t30", "coffee_shop_bgm\t120", "coffee_shop_ambient\t30", "food_store_bgm\t120" };
 		AddGameSongs();
 		Task.Run(Serve);
 	}

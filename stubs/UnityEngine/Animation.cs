@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and AnimationCurve (Unity 4): an Animator records the state played, its triggers and bools; every state lasts one second
-// and stays current unless its controller has an exit transition from it (UnityHost.SetExitTransition).
+// and stays current unless its controller has an exit transition from it (UnityHost.SetExitTransition). A live animator starts in its
+// controller's default state and sends its states' clip events (UnityHost.SetDefaultState, AddStateEvent) as the clip plays.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,10 +13,22 @@ namespace UnityEngine
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		readonly HashSet<string> triggers = new HashSet<string>();
 		internal readonly Dictionary<string, string> exits = new Dictionary<string, string>();
+		// The controller asset's part, which copies share: the default state, and each state's clip events (time in the clip, message).
+		internal class Controller
+		{
+			internal string defaultState;
+			internal readonly Dictionary<string, List<(float time, string message)>> events = new Dictionary<string, List<(float, string)>>();
+		}
+		internal Controller controller = new Controller();
+		static readonly List<Animator> animators = new List<Animator>();
+		readonly List<string> due = new List<string>();
+		float played = -1f;
 		string state = "";
 		float markNormalizedTime;
 		float markTime = Time.time;
 		float speedField = 1f;
+
+		public Animator() { animators.Add(this); }
 
 		float normalizedTime { get { return markNormalizedTime + (Time.time - markTime) * speedField / StateLength; } }
 
@@ -42,6 +56,7 @@ namespace UnityEngine
 			state = stateName;
 			markNormalizedTime = normalizedTime;
 			markTime = Time.time;
+			played = normalizedTime - 0.0001f;
 		}
 
 		// The fade is instant: IsInTransition is always false.
@@ -59,12 +74,43 @@ namespace UnityEngine
 		void FollowExits()
 		{
 			string next;
-			while (speedField > 0f && exits.TryGetValue(state, out next) && normalizedTime >= 1f)
+			while (speedField > 0f && state != null && exits.TryGetValue(state, out next) && normalizedTime >= 1f)
 			{
 				float ended = markTime + (1f - markNormalizedTime) * StateLength / speedField;
+				Reach(1f);
 				state = next;
+				played = -1f;
 				markNormalizedTime = 0f;
 				markTime = ended;
+			}
+		}
+
+		// The events of the current state's clip from where it was last played to t (normalized) fall due.
+		void Reach(float t)
+		{
+			List<(float time, string message)> list;
+			if (state != null && controller.events.TryGetValue(state, out list))
+				due.AddRange(list.Where(e => e.time / StateLength > played && e.time / StateLength <= t).Select(e => e.message));
+			played = System.Math.Max(played, t);
+		}
+
+		// Each frame after Update, as Unity's animation step: a live animator plays on and its clips' events reach the scripts of its object.
+		internal static void Tick()
+		{
+			animators.RemoveAll(a => a.destroyed);
+			foreach (Animator a in animators.ToArray())
+			{
+				if (!a.isActiveAndEnabled)
+					continue;
+				if (a.state == "" && a.controller.defaultState != null)
+					a.Play(a.controller.defaultState, -1, 0f);
+				a.FollowExits();
+				a.Reach(a.normalizedTime);
+				string[] messages = a.due.ToArray();
+				a.due.Clear();
+				foreach (string message in messages)
+					if (!a.destroyed)
+						a.gameObject.SendMessage(message, SendMessageOptions.RequireReceiver);
 			}
 		}
 

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine's AudioSource, AudioClip and AudioListener (Unity 4): a source keeps its state and its play position follows game time; no sound.
+// Playing a clip that has a length prints where it plays from (the speaker's stand-in).
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -83,6 +84,8 @@ namespace UnityEngine
 				return;
 			Mark(isPlaying ? 0f : markPosition);
 			playing = true;
+			if (clipField.length > 0f)
+				Debug.Log("Audio " + name + ": " + clipField.name + " plays from " + markPosition.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " s of " + clipField.length.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public void Pause()

@@ -158,6 +158,7 @@ namespace UnityEngine {
 			RunStarts();
 			Broadcast("Update");
 			foreach (Coroutine c in coroutines.ToArray()) c.Resume(false);
+			Animator.Tick();
 			Broadcast("LateUpdate");
 			Broadcast("OnGUI");
 			tick++;
@@ -196,6 +197,18 @@ namespace UnityEngine {
 		// The animator controller's part that the code relies on: once the state from has played through, the
 		// animator goes on to the state to (as a transition with exit time does).
 		public static void SetExitTransition(Animator animator, string from, string to) { animator.exits[from] = to; }
+
+		// The animator controller's default state, which a live animator that has played nothing starts in.
+		public static void SetDefaultState(Animator animator, string state) { animator.controller.defaultState = state; }
+
+		// An event of the state's clip: at this time in the clip (seconds) the animator sends the message to its object's scripts.
+		public static void AddStateEvent(Animator animator, string state, float time, string message) {
+			if (!animator.controller.events.ContainsKey(state)) animator.controller.events[state] = new List<(float, string)>();
+			animator.controller.events[state].Add((time, message));
+		}
+
+		// A prefab under Resources: Resources.Load(path) gives a blank placeholder prefab.
+		public static void AddResourcesPrefab(string path) { if (!Resources.prefabs.ContainsKey(path)) Resources.prefabs[path] = null; }
 
 		// Makes an inactive object stand for a prefab asset: it stays out of play, and Instantiate gives active copies.
 		public static GameObject AsPrefab(GameObject go) {
