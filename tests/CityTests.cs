@@ -226,14 +226,13 @@ public class CityTests : GameTest {
 	}
 
 	// From the city: the food store's door, two dishes bought, then the kitchen, where each is dropped on the pet's
-	// mouth. The first meal is the kitchen's tutorial and costs nothing; the next one comes out of the stock.
+	// mouth. The first meal is the kitchen's tutorial and costs nothing; the next one comes out of the stock. The
+	// first meal also ends the care tutorial, so only the next one fills the pet.
 	[Fact]
 	public void J44_FoodBoughtInTheStoreAndDroppedOnTheMouthIsEatenWithItsRewards() {
 		StartInCity();
 		AdoptPet();
-		Profile.SetValue("petcare_tutorial", false);
-		PetcareMgr.Instance.ModifyActiveBeatnikFullness(-0.6f);
-		float fullness = PetcareMgr.Instance.GetFullness();
+		float fullness = 0;
 		Inventory.AddCurrency(40, false);
 		Tap("City/food_store/Door");
 		UnityHost.Step(3);
@@ -244,9 +243,13 @@ public class CityTests : GameTest {
 
 		Go("kitchen");
 		Tap("HUDMgr/UIRoot/FoodInventoryUI/FoodTab");
-		GameObject food = Find("Kitchen/Food");
 		for (int meal = 1; meal <= 2; meal++) {
+			if (meal == 2) {
+				PetcareMgr.Instance.ModifyActiveBeatnikFullness(-0.5f);
+				fullness = PetcareMgr.Instance.GetFullness();
+			}
 			Tap("HUDMgr/UIRoot/FoodInventoryUI/Grid/pancake");
+			GameObject food = Find("Kitchen/Food");
 			food.SendMessage("OnMouseDown");
 			food.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<Kitchen>().GetFeedZone());
 			food.SendMessage("OnMouseUp");
@@ -254,7 +257,7 @@ public class CityTests : GameTest {
 			Assert.False(food.activeSelf);
 		}
 		Assert.Equal(1, Inventory.GetNumFood("pancake"));
-		Assert.Equal(fullness + 0.5f, PetcareMgr.Instance.GetFullness(), 3);
+		Assert.Equal(fullness + 0.25f, PetcareMgr.Instance.GetFullness(), 3);
 		Assert.False(Profile.GetValue("kitchen_tutorial", true));
 	}
 

@@ -54,8 +54,8 @@ public class MinigameTests : GameTest {
 		BeatnikMgr.Instance.AddBeatnikToSaveData(pet);
 		BeatnikMgr.Instance.SetCurrentBeatnik(pet);
 		Profile.SetValue("xp_tutorial", false);
-		Profile.SetValue("minigame_tutorial", false);
-		Profile.SetValue("petcare_tutorial", false);
+		TaskMgr.Instance.GetTask("first_meal").CompleteTask();
+		TaskMgr.Instance.GetTask("first_minigame").CompleteTask();
 		UnityHost.Step(2);
 	}
 

@@ -102,10 +102,9 @@ public class PetTests : GameTest {
 		SaveData.Instance.OnDataPresave += (s, e) => Profile.SetLastAppTime(TimeMgr.Instance.GetUtcSeconds() - (long)(hours * 3600));
 	}
 
-	// The pet care tutorial is over (a tutorial task's reward): the meters move.
+	// The pet care tutorial is over (the first meal's task and its rewards): the meters move.
 	void CareTutorialDone() {
-		Profile.SetValue("petcare_tutorial", false);
-		Profile.SetValue("petcare_critical_enabled", true);
+		TaskMgr.Instance.GetTask("first_meal").CompleteTask();
 	}
 
 	// A press and a release of the finger at a point of the screen.
@@ -301,7 +300,7 @@ public class PetTests : GameTest {
 		}
 		Application.targetFrameRate = 30;
 		Assert.Contains("max_bored_1", said);
-		Assert.All(said, s => Assert.Contains(s, new[] { "max_bored_1", "gen_chat_react_1" }));
+		Assert.All(said, s => Assert.Contains(s, new[] { "max_bored_1", "gen_chat_react_1", "wanna_play_mini_D_1" }));
 	}
 
 	[Fact]

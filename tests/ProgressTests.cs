@@ -112,7 +112,7 @@ public class ProgressTests : GameTest {
 		LevelMapLevelIcon[] levels = map.GetComponentsInChildren<LevelMapLevelIcon>();
 		Assert.Equal(5, levels.Length);
 		Assert.Equal(new[] { true, true, true, false, false }, levels.Select(l => l.activeIcon.activeSelf));
-		Assert.Equal(9, map.GetComponentsInChildren<LevelMapRewardIcon>().Length);
+		Assert.Equal(12, map.GetComponentsInChildren<LevelMapRewardIcon>().Length);
 		Assert.Equal(2, map.transform.Cast<Transform>().Count(c => c.name.EndsWith("Path(Clone)")));
 		Assert.Equal(8f, map.GetComponent<Scene>().sceneCam.transform.position.x);
 	}
@@ -332,7 +332,7 @@ public class ProgressTests : GameTest {
 		server.AddEvent(new GameServer.Event { Id = 8, Type = "beat_high_score", Minigame = "bounce", RewardType = "bb", RewardValue = 3 });
 		server.AddEvent(new GameServer.Event { Id = 9, Type = "beat_high_score", Minigame = "hotdiggity", RewardType = "xp" });
 		StartWithPet();
-		UnlockMgr.Instance.Unlock("timed_events");
+		TaskMgr.Instance.GetTask("pet_named").CompleteTask();
 		Profile.SetValue("bounce_high_score", 500);
 		TimedEventMgr.Instance.RequestEventUpdate();
 		UnityHost.Step(30);
@@ -380,8 +380,7 @@ public class ProgressTests : GameTest {
 	[Fact]
 	public void J57_AGroupPicksATaskWhenItsTimerEndsAndAgainAfterItsResetTime_ThreeUncollectedTasksBringTheReminder() {
 		StartWithPet();
-		UnlockMgr.Instance.Unlock("task_toasts");
-		Award("task_group daily 0");
+		TaskMgr.Instance.GetTask("pet_named").CompleteTask();
 		UnityHost.Step(2);
 		Task poke = TaskMgr.Instance.GetTask("daily_poke");
 		Assert.Equal(TaskState.kActivated, poke.GetTaskState());
@@ -518,8 +517,8 @@ public class ProgressTests : GameTest {
 		Assert.True(UnlockMgr.Instance.GetData("building_coffee_shop").GetUnlocked());
 		Assert.True(CityNewBlinger.IsBlingerOn(CityNewBlinger.BlingerType.kFurniture));
 
-		// The pet's meters (once past the care tutorial) and lines.
-		Profile.SetValue("petcare_tutorial", false);
+		// The pet's meters (once past the care tutorial, which the first meal's task ends) and lines.
+		TaskMgr.Instance.GetTask("first_meal").CompleteTask();
 		Award("happiness_set 0.9", "fullness_set 0.9", "cleanliness_set 0.9");
 		Assert.Equal(0.9f, pet.GetBrain().GetHappiness(), 3);
 		Assert.Equal(0.9f, pet.GetBrain().GetCleanliness(), 3);

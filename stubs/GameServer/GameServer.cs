@@ -95,6 +95,8 @@ public sealed class GameServer : IDisposable {
 		Url = "http://127.0.0.1:" + port + "/";
 		foreach (string key in BundleKeys) bundles[key] = new Bundle { Version = 1, Assets = new[] { "*" } };
 		AddGameSongs();
+		// One event runs from the start, so a new player has one to take part in (tests add their own).
+		events.Add(new Event { Id = 1, Minigame = "wheelofstuff", Title = "Spin to win" });
 		Task.Run(Serve);
 	}
 

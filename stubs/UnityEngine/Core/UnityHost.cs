@@ -228,7 +228,8 @@ namespace UnityEngine {
 			return null;
 		}
 
-		// The screen's stand-in: every active object, indented under its parent, with the text its components show.
+		// The screen's stand-in: every active object, indented under its parent, with the text its components show
+		// (and the clip an audio source is playing, in parentheses).
 		public static string Tree() {
 			var sb = new StringBuilder();
 			foreach (GameObject root in Roots()) Describe(root, 0, sb);
@@ -246,6 +247,7 @@ namespace UnityEngine {
 					string value = text.GetValue(c) as string;
 					if (!string.IsNullOrEmpty(value)) sb.Append(" \"").Append(value.Replace("\n", "\\n")).Append('"');
 				}
+				if (c is AudioSource a && a.isPlaying && a.clip != null) sb.Append(" (").Append(a.clip.name).Append(')');
 			}
 			sb.AppendLine();
 			foreach (Transform child in go.transform.children.ToArray()) Describe(child.gameObject, depth + 1, sb);
