@@ -267,7 +267,7 @@ public class TaskMgr : MonoBehaviour
             if (hasCreatedTasks && UnlockMgr.Instance.GetData("task_toasts").GetUnlocked() && !HUDMgr.Instance.taskList.activeSelf)
             {
                 string toastString = TextDataMgr.Instance.GetString("toast_task_activated");
-                toastString = toastString.Replace("%0", TextDataMgr.Instance.GetString(t.GetTitleToken()));
+                toastString = toastString.Replace("%0", t.GetTitleString());
                 HUDMgr.Instance.CreateToast(toastString, ToastType.kTask, null, true);
             }
         }      

@@ -332,7 +332,8 @@ public class ProgressTests : GameTest {
 		server.AddEvent(new GameServer.Event { Id = 8, Type = "beat_high_score", Minigame = "bounce", RewardType = "bb", RewardValue = 3 });
 		server.AddEvent(new GameServer.Event { Id = 9, Type = "beat_high_score", Minigame = "hotdiggity", RewardType = "xp" });
 		StartWithPet();
-		TaskMgr.Instance.GetTask("pet_named").CompleteTask();
+		TaskMgr.Instance.GetTask("welcome").CompleteTask();
+		TaskMgr.Instance.GetTask("welcome").RedeemTask(false, Vector3.zero);
 		Profile.SetValue("bounce_high_score", 500);
 		TimedEventMgr.Instance.RequestEventUpdate();
 		UnityHost.Step(30);
@@ -380,7 +381,9 @@ public class ProgressTests : GameTest {
 	[Fact]
 	public void J57_AGroupPicksATaskWhenItsTimerEndsAndAgainAfterItsResetTime_ThreeUncollectedTasksBringTheReminder() {
 		StartWithPet();
-		TaskMgr.Instance.GetTask("pet_named").CompleteTask();
+		// Task toasts come with the first meal; the daily group starts with the welcome task's rewards.
+		TaskMgr.Instance.GetTask("first_meal").CompleteTask();
+		Award("task_group daily 0");
 		UnityHost.Step(2);
 		Task poke = TaskMgr.Instance.GetTask("daily_poke");
 		Assert.Equal(TaskState.kActivated, poke.GetTaskState());
@@ -434,7 +437,7 @@ public class ProgressTests : GameTest {
 		Flips(() => TaskMgr.Instance.GetTask("chores").GetObjective("earn_coins").CompleteObjective(),
 			"objective_complete earn_coins", "objective_completed chores earn_coins");
 		Flips(() => { SceneMgr.Instance.GoToScene("level_map"); UnityHost.Step(5); }, "location level_map");
-		Flips(() => UnlockMgr.Instance.Unlock("timed_events"), "is_unlocked timed_events");
+		Flips(() => UnlockMgr.Instance.Unlock("scene_bounce"), "is_unlocked scene_bounce");
 		Flips(() => {
 			EvolutionMgr.Instance.EnqueueActiveBeatnikEvolution(BeatnikParts.kArms);
 			EvolutionMgr.Instance.CompleteActiveBeatnikEvolution(BeatnikParts.kArms);
