@@ -200,6 +200,10 @@ public static partial class Program {
 			f.gameObject.AddComponent<BoxCollider>();
 			f.gameObject.AddComponent<MeshRenderer>();
 			f.kitchen = kitchen;
+			// On the table, away from the pet's mouth (the feed zone) and the box that takes food back; held while dragged,
+			// not taken for a pan of the camera.
+			f.transform.position = new Vector3(4f, -3f, 0f);
+			f.stickySelection = true;
 		});
 		kitchen.tastyCrumbles = Placeholder<Animator>("TastyCrumbles", t);
 		kitchen.untastyCrumbles = Placeholder<Animator>("UntastyCrumbles", t);
@@ -207,6 +211,7 @@ public static partial class Program {
 		kitchen.returnToInventoryZone = Placeholder<BoxCollider>("ReturnBox", t, b => {
 			b.gameObject.AddComponent<Animator>();
 			b.gameObject.AddComponent<SpriteRenderer>();
+			b.transform.position = new Vector3(-5f, -3f, 0f);
 		});
 		kitchen.craftingPoof = Placeholder<ParticleSystem>("CraftingPoof", t);
 		kitchen.badCraftingPoof = Placeholder<ParticleSystem>("BadCraftingPoof", t);

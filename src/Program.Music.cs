@@ -77,7 +77,7 @@ public static partial class Program {
 		ui.gameObject.AddComponent<Focusable>().layer = 10;
 		ui.PlayerToggle = ToggleTo("PlayerTabToggle", root, 11, ui, "OnActiveTabChanged");
 		ui.PassiveListeningToggle = ToggleTo("ListeningTabToggle", root, 11, ui, "OnActiveTabChanged");
-		Button("CloseButton", root, ui, "CancelButtonPressed");
+		Button("CloseButton", root, ui, "CancelButtonPressed").AddComponent<CloseButton>();
 		ui.PlayerTab = Blank("PlayerTab", root);
 		Transform t = ui.PlayerTab.transform;
 		ui.LocalSongPopulator = ListOf<SongListItem>("Songs", "SongRow", t, (row, bars) => {

@@ -36,6 +36,8 @@ public static partial class Program {
 			?? Placeholder<SharedResources>("SharedResources", t);
 		shared.beatnikPrefab = PetPrefab(Blank("PetPrefabs", shared.transform, false).transform);
 		if (hud.GetComponentsInChildren<PopupMgr>(true).Length == 0) NarratorPopups(t);
+		// The back key takes the player back to the last scene (while no dialog or screen above the HUD holds focus).
+		Blank("BackButton", t).AddComponent<BackButton>();
 	}
 
 	static void NeedMeter(Unlockable meter, string unlockName) {

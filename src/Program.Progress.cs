@@ -44,7 +44,7 @@ public static partial class Program {
 		// The task list: a row a listed task, each with its objectives; opened from the HUD's task button.
 		TaskListUI list = hud.taskList.AddComponent<TaskListUI>();
 		list.table = Placeholder<TaskTable>("Table", hud.taskList.transform);
-		Button("CloseButton", hud.taskList.transform, list, "CloseClicked");
+		Button("CloseButton", hud.taskList.transform, list, "CloseClicked").AddComponent<CloseButton>();
 		Button("TaskListButton", t, hud, "OpenTaskList");
 
 		// The level-up popup (SharedResources.levelUpPopup) and its reward widgets, indexed by LevelRewardType.
@@ -57,7 +57,7 @@ public static partial class Program {
 			p.bottomRight.localPosition = new Vector3(1f, -1f, 0f);
 			p.elementRoot = Blank("Rewards", u).transform;
 			p.scalePerCount = new[] { 1f, 1f, 1f, 1f, 0.8f, 0.7f };
-			Button("CloseButton", u, p, "Close");
+			Button("CloseButton", u, p, "Close").AddComponent<CloseButton>();
 		});
 		GameObject special = Prefab<LevelUpUISpecialReward>("SpecialReward", prefabs, r => {
 			r.evolutionObject = Blank("Evolution", r.transform);

@@ -32,7 +32,7 @@ public static partial class Program {
 			Button("BuyButton", u, s, "BuyPressed");
 			Button("NextButton", u, s, "NextTab");
 			Button("PreviousButton", u, s, "PreviousTab");
-			Button("CloseButton", u, s, "Close");
+			Button("CloseButton", u, s, "Close").AddComponent<CloseButton>();
 		});
 		hud.storeUI.gameObject.SetActive(false);
 
@@ -59,7 +59,7 @@ public static partial class Program {
 			s.saveDisable = ShareButton("SaveButton", r, s, "SaveButtonPressed");
 			s.submitButton = Button("SubmitButton", r, s, "SubmitButtonPressed");
 			Button("BackButton", r, s, "BackButtonPressed");
-			Button("CancelButton", r, s, "CancelButtonPressed");
+			Button("CancelButton", r, s, "CancelButtonPressed").AddComponent<CloseButton>();
 			s.submittedCheck = Blank("SubmittedCheck", r);
 			s.failedX = Blank("FailedX", r);
 			s.loadingCircle = Blank("LoadingCircle", r);

@@ -5,7 +5,8 @@ using UnityEngine;
 
 // The start: plays the host's part and no more. It builds the first scene around ApplicationLoader, holds the
 // scene builder that Application.LoadLevel* call, and runs frames while it reads typed lines, the stand-in for
-// the touch screen: frames N, tap PATH, send PATH MESSAGE [ARG], scene TYPE, tree, quit.
+// the touch screen: frames N, tap PATH, press PATH, move PATH or DX DY, release, back, send PATH MESSAGE [ARG],
+// pause, resume, scene TYPE, tree, quit.
 // Engine scenes and prefabs are not written: where a job needs an object that a scene or prefab would have
 // wired, the start gives it a blank placeholder carrying just the components that the code looks up.
 public static partial class Program {
@@ -262,12 +263,28 @@ public static partial class Program {
 			case "frames":
 				UnityHost.Step(words.Length > 1 ? int.Parse(words[1]) : 1);
 				break;
+			case "move" when words.Length > 2:
+				UnityHost.Move(new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f));
+				break;
 			case "tap":
+			case "press":
+			case "move":
 			case "send":
 				GameObject target = words.Length > 1 ? UnityHost.FindPath(words[1]) : null;
 				if (target == null) Console.WriteLine("no active object at " + (words.Length > 1 ? words[1] : "(none)"));
-				else if (words[0] == "tap") UnityHost.Tap(target);
-				else if (words.Length > 2) target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.DontRequireReceiver);
+				else if (words[0] == "move") UnityHost.MoveTo(target);
+				else if (words[0] == "send") { if (words.Length > 2) target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.DontRequireReceiver); }
+				else if (!(words[0] == "tap" ? UnityHost.Tap(target) : UnityHost.Press(target))) Console.WriteLine("can't touch " + words[1] + ": its collider is off");
+				break;
+			case "release":
+				UnityHost.Release();
+				break;
+			case "back":
+				UnityHost.Back();
+				break;
+			case "pause":
+			case "resume":
+				UnityHost.SendApplicationMessage("OnApplicationPause", words[0] == "pause");
 				break;
 			case "scene":
 				if (words.Length > 1) SceneMgr.Instance.GoToScene(words[1]);

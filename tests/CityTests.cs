@@ -247,9 +247,9 @@ public class CityTests : GameTest {
 		GameObject food = Find("Kitchen/Food");
 		for (int meal = 1; meal <= 2; meal++) {
 			Tap("HUDMgr/UIRoot/FoodInventoryUI/Grid/pancake");
-			food.SendMessage("OnMouseDown");
-			food.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<Kitchen>().GetFeedZone());
-			food.SendMessage("OnMouseUp");
+			UnityHost.Press(food);
+			UnityHost.MoveTo(UnityEngine.Object.FindObjectOfType<Kitchen>().GetFeedZone().gameObject);
+			UnityHost.Release();
 			UnityHost.Step(2);
 			Assert.False(food.activeSelf);
 		}

@@ -152,8 +152,8 @@ public class CoreTests : GameTest {
 		GenericDialogUI second = HUDMgr.Instance.CreateGenericDialog(HUDMgr.Instance.GetNegativeDialogPrefab()).GetComponent<GenericDialogUI>();
 		second.SetCloseCallback(() => closed = true);
 		UnityHost.Step(1);
-		Input.PressButton("Cancel");
-		UnityHost.Step(2);
+		UnityHost.Back();
+		UnityHost.Step(1);
 		Assert.True(closed);
 		Assert.True(second == null);
 	}

@@ -22,9 +22,12 @@ public static class EtceteraAndroid {
 	public static void scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText, string extraData, string smallIcon, string largeIcon, int requestCode) {
 		scheduled.RemoveAll(n => n.requestCode == requestCode);
 		scheduled.Add(new AndroidNotificationConfiguration { secondsFromNow = secondsFromNow, title = title, subtitle = subtitle, tickerText = tickerText, extraData = extraData, smallIcon = smallIcon, largeIcon = largeIcon, requestCode = requestCode });
+		Debug.Log("Etcetera: notification " + requestCode + " in " + secondsFromNow + " s: " + title);
 	}
 
-	public static void cancelNotification(int requestCode) { scheduled.RemoveAll(n => n.requestCode == requestCode); }
+	public static void cancelNotification(int requestCode) {
+		if (scheduled.RemoveAll(n => n.requestCode == requestCode) > 0) Debug.Log("Etcetera: notification " + requestCode + " cancelled");
+	}
 
 	// Copies the image into the gallery folder as title.png; false when there is no such image.
 	public static bool saveImageToGallery(string pathToPhoto, string title) {

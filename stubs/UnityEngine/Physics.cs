@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's physics (Unity 4): colliders answer rays and area queries by their axis-aligned bounds; no simulation.
+// Stand-in for UnityEngine's physics (Unity 4): colliders answer rays and area queries by their axis-aligned bounds, and
+// tell when they meet and part (trigger messages); no simulation of bodies.
 using System;
 using System.Collections.Generic;
 
@@ -56,6 +57,37 @@ namespace UnityEngine
 			}
 			d = near;
 			return true;
+		}
+
+		// Pairs of colliders that overlapped at the last physics step.
+		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		// The physics step's trigger messages: a collider's object hears OnTriggerEnter(other) when its bounds come to
+		// overlap another enabled collider's, and OnTriggerExit(other) when they part.
+		internal static void SendTriggers()
+		{
+			List<Collider> live = new List<Collider>();
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+				if (c.enabled && c.gameObject.activeInHierarchy)
+					live.Add(c);
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			foreach (Collider a in live)
+				foreach (Collider b in live)
+					if (a != b && Overlap(a.bounds, b.bounds))
+						now.Add((a, b));
+			HashSet<(Collider, Collider)> before = touching;
+			touching = now;
+			foreach (var pair in now)
+				if (!before.Contains(pair) && pair.Item1)
+					pair.Item1.SendMessage("OnTriggerEnter", pair.Item2, SendMessageOptions.DontRequireReceiver);
+			foreach (var pair in before)
+				if (!now.Contains(pair) && pair.Item1 && pair.Item1.gameObject.activeInHierarchy)
+					pair.Item1.SendMessage("OnTriggerExit", pair.Item2, SendMessageOptions.DontRequireReceiver);
+		}
+
+		static bool Overlap(Bounds a, Bounds b)
+		{
+			return a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y && a.min.z <= b.max.z && a.max.z >= b.min.z;
 		}
 
 		internal static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }

@@ -156,6 +156,7 @@ namespace UnityEngine {
 			AndroidBridge.Pump();
 			tick++;
 			RunStarts();
+			Physics.SendTriggers();
 			Broadcast("Update");
 			foreach (Coroutine c in coroutines.ToArray()) c.Resume(false);
 			Broadcast("LateUpdate");
@@ -206,14 +207,70 @@ namespace UnityEngine {
 
 		// --- the touch screen's stand-in --------------------------------------------------------
 
-		// Presses and releases on an object, as a finger on the touch screen would: NGUI's OnPress/OnClick and the OnMouse messages.
-		public static void Tap(GameObject go) {
+		// A press and a release on an object, as a finger on the touch screen would: Input's button 0 held at the object's
+		// screen point for a frame, NGUI's OnPress/OnClick and the OnMouse messages. False when its collider is off.
+		public static bool Tap(GameObject go) {
+			if (!Press(go)) return false;
+			Step(1);
+			Release();
+			return true;
+		}
+
+		// The finger: put down on an object (not on one whose collider is off), slid over frames, lifted. A finger that
+		// slid is a drag: lifting it clicks nothing.
+		static GameObject pressed;
+		static bool slid;
+
+		public static bool Press(GameObject go) {
+			Collider collider = go.GetComponent<Collider>();
+			if (collider != null && !collider.enabled) return false;
+			Input.mousePosition = ScreenPoint(go);
+			Input.SetMouseButton(0, true);
+			Input.touchCount = 1;
+			pressed = go;
+			slid = false;
 			UICamera.selectedObject = go;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+			return true;
+		}
+
+		// Slides the finger by offset (screen pixels), evenly over the frames.
+		public static void Move(Vector3 offset, int frames = 10) {
+			Vector3 from = Input.mousePosition;
+			slid = true;
+			for (int i = 1; i <= frames; i++) {
+				Input.mousePosition = from + offset * ((float)i / frames);
+				Step(1);
+			}
+		}
+
+		public static void MoveTo(GameObject go, int frames = 10) { Move(ScreenPoint(go) - Input.mousePosition, frames); }
+
+		public static void Release() {
+			Input.SetMouseButton(0, false);
+			Input.touchCount = 0;
+			GameObject go = pressed;
+			pressed = null;
+			if (go == null) return;
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			if (!slid) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// The device's back key, pressed for a frame.
+		public static void Back() {
+			Input.PressButton("Cancel");
+			Step(1);
+		}
+
+		// Where an object shows on the screen: its collider's centre (or its position) through the camera of its own root
+		// (a scene's camera, the HUD's UI camera), else the main camera.
+		static Vector3 ScreenPoint(GameObject go) {
+			Camera cam = go.transform.root.GetComponentsInChildren<Camera>().FirstOrDefault(c => c.enabled) ?? Camera.main;
+			Collider collider = go.GetComponent<Collider>();
+			Vector3 at = collider != null ? collider.bounds.center : go.transform.position;
+			return cam != null ? cam.WorldToScreenPoint(at) : Vector3.zero;
 		}
 
 		// Finds an active object by its path of names from a root ("Root/Child/Grandchild").
@@ -238,7 +295,9 @@ namespace UnityEngine {
 		static void Describe(GameObject go, int depth, StringBuilder sb) {
 			if (!go.activeInHierarchy) return;
 			sb.Append(new string(' ', depth * 2)).Append(go.name);
-			var scripts = go.components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
+			// A collider or renderer that is off is marked: it can't be touched, or isn't drawn.
+			var scripts = go.components.Where(c => !(c is Transform))
+				.Select(c => c.GetType().Name + ((c is Collider col && !col.enabled) || (c is Renderer r && !r.enabled) ? " off" : "")).ToArray();
 			if (scripts.Length > 0) sb.Append(" [").Append(string.Join(", ", scripts)).Append(']');
 			foreach (Component c in go.components) {
 				PropertyInfo text = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));
@@ -246,6 +305,9 @@ namespace UnityEngine {
 					string value = text.GetValue(c) as string;
 					if (!string.IsNullOrEmpty(value)) sb.Append(" \"").Append(value.Replace("\n", "\\n")).Append('"');
 				}
+				// A bar's fill (a slider, a progress bar), from 0 to 1.
+				PropertyInfo fill = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "value" && p.PropertyType == typeof(float));
+				if (fill != null && c is MonoBehaviour bar && bar.awoken) sb.Append(" =").Append(((float)fill.GetValue(c)).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
 			}
 			sb.AppendLine();
 			foreach (Transform child in go.transform.children.ToArray()) Describe(child.gameObject, depth + 1, sb);
@@ -270,6 +332,7 @@ namespace UnityEngine {
 			Time.Reset();
 			PlayerPrefs.Reset();
 			Input.Reset();
+			pressed = null;
 			GUI.Reset();
 			Screen.Reset();
 			AudioListener.Reset();
