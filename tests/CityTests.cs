@@ -252,9 +252,9 @@ public class CityTests : GameTest {
 			}
 			Tap("HUDMgr/UIRoot/FoodInventoryUI/Grid/pancake");
 			GameObject food = Find("Kitchen/Food");
-			food.SendMessage("OnMouseDown");
-			food.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<Kitchen>().GetFeedZone());
-			food.SendMessage("OnMouseUp");
+			UnityHost.Press(food);
+			UnityHost.MoveTo(UnityEngine.Object.FindObjectOfType<Kitchen>().GetFeedZone().gameObject);
+			UnityHost.Release();
 			UnityHost.Step(2);
 			Assert.False(food.activeSelf);
 		}
