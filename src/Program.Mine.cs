@@ -85,6 +85,7 @@ public static partial class Program {
 			float angle = i * Mathf.PI / 4;
 			Placeholder<WoS_target_Component>("Item" + i, wheel.transform, item => {
 				item.gameObject.AddComponent<SpriteRenderer>();
+				item.marker = Blank("Marker", item.transform, false);
 				item.transform.localPosition = new Vector3((float)Math.Cos(angle) * 4, (float)Math.Sin(angle) * 4, 0);
 			});
 		}

@@ -118,6 +118,8 @@ public static partial class Program {
 		cam.transform.position = new Vector3(0f, 0f, -10f);
 		root.AddComponent<AudioSource>();
 		AddMinigame(root, "bounce", Minigame.ResultsMode.kManualSession);
+		// The pet waits below the screen's middle, where the platforms are tapped (BounceMgr takes each hit as a platform's part).
+		root.GetComponent<Scene>().beatnikTrans.localPosition = new Vector3(0f, -3f, 0f);
 		root.AddComponent<BounceLevel>();
 		root.AddComponent<BounceScoreMgr>();
 		BounceMgr mgr = root.AddComponent<BounceMgr>();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// One item of the wheel (the component of the WoS_target graph). is_targeted marks it as a target
-/// of the current round. Between RoundStart and the round's end a tap on it sends TargetHit when it
+/// of the current round, and shows its marker. Between RoundStart and the round's end a tap on it sends TargetHit when it
 /// is a target (once) and RoundLose when it is not.
 /// </summary>
 public class WoS_target_Component : MonoBehaviour
@@ -14,10 +14,20 @@ public class WoS_target_Component : MonoBehaviour
 	uScript_CustomEvent customEvent;
 	readonly uScriptAct_SendCustomEvent sendCustomEvent = new uScriptAct_SendCustomEvent();
 
+	/// <summary>
+	/// Shown while the item is a target.
+	/// </summary>
+	public GameObject marker;
+
 	public bool is_targeted
 	{
 		get { return targeted; }
-		set { targeted = value; }
+		set
+		{
+			targeted = value;
+			if (marker)
+				marker.SetActive(value);
+		}
 	}
 
 	void OnEnable()

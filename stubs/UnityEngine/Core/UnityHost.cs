@@ -224,12 +224,11 @@ namespace UnityEngine {
 		// screen point for a frame, NGUI's OnPress/OnClick and the OnMouse messages. False when its collider is off.
 		public static bool Tap(GameObject go) {
 			if (!Press(go)) return false;
-			Step(1);
 			Release();
 			return true;
 		}
 
-		// The finger: put down on an object (not on one whose collider is off), slid over frames, lifted. A finger that
+		// The finger: put down on an object (not on one whose collider is off) for a frame, slid over frames, lifted. A finger that
 		// slid is a drag: lifting it clicks nothing.
 		static GameObject pressed;
 		static bool slid;
@@ -245,6 +244,7 @@ namespace UnityEngine {
 			UICamera.selectedObject = go;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+			Step(1);
 			return true;
 		}
 
@@ -313,6 +313,10 @@ namespace UnityEngine {
 			var scripts = go.components.Where(c => !(c is Transform))
 				.Select(c => c.GetType().Name + ((c is Collider col && !col.enabled) || (c is Renderer r && !r.enabled) ? " off" : "")).ToArray();
 			if (scripts.Length > 0) sb.Append(" [").Append(string.Join(", ", scripts)).Append(']');
+			// Where a touchable object stands, when not at the world's origin.
+			Vector3 at = go.transform.position;
+			if (go.GetComponent<Collider>() != null && at != Vector3.zero)
+				sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, " @({0:0.##}, {1:0.##}, {2:0.##})", at.x, at.y, at.z));
 			foreach (Component c in go.components) {
 				PropertyInfo text = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));
 				if (text != null && text.CanRead && !(c is MonoBehaviour mb && !mb.awoken)) {
