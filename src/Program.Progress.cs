@@ -42,6 +42,7 @@ public static partial class Program {
 		Button("LevelMapButton", m, ui, "GoToLevelMap");
 
 		// The task list: a row a listed task, each with its objectives; opened from the HUD's task button.
+		hud.taskList.AddComponent<Focusable>().layer = 10;
 		TaskListUI list = hud.taskList.AddComponent<TaskListUI>();
 		list.table = Placeholder<TaskTable>("Table", hud.taskList.transform);
 		Button("CloseButton", hud.taskList.transform, list, "CloseClicked").AddComponent<CloseButton>();

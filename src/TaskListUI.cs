@@ -34,11 +34,20 @@ public class TaskListUI : MonoBehaviour
 			TaskMgr.Instance.OnTaskRedeemed += Instance_OnTaskChanged;
 			subscribed = true;
 		}
+		// The list holds the focus while open, as the other HUD screens do, so the back key closes it.
+		if (GetComponent<Focusable>() && FocusMgr.Instance)
+		{
+			FocusMgr.Instance.RegisterFocusable(GetComponent<Focusable>());
+		}
 		Rebuild();
 	}
 
 	void OnDisable()
 	{
+		if (GetComponent<Focusable>() && FocusMgr.Instance)
+		{
+			FocusMgr.Instance.UnregisterFocusable(GetComponent<Focusable>());
+		}
 		Unsubscribe();
 		foreach (TaskListUITask row in rows)
 		{
