@@ -209,24 +209,24 @@ public class ProgressTests : GameTest {
 
 	[Fact]
 	public void J53_TheLabShowsTheLockoutWithTooFewCoinsAndWithEnoughPaysOnceAndOpensTheEvolutionRoom() {
-		StartWithPet(4, 3);
-		XP.ReceiveRewards(4);
-		Assert.Equal(100, InventoryMgr.Instance.GetCurrency());
+		StartWithPet(2, 1);
+		XP.ReceiveRewards(2);
+		Assert.Equal(50, InventoryMgr.Instance.GetCurrency());
 		SceneMgr.Instance.GoToScene("lab");
 		UnityHost.Step(5);
 		EvolutionRequirements req = Find<EvolutionRequirements>();
-		Assert.Equal("300", req.costLabel.text);
+		Assert.Equal("60", req.costLabel.text);
 		Assert.True(req.levelCheck.activeSelf && req.costUncheck.activeSelf);
 
 		Tap("HUDMgr/UIRoot/EvolutionRequirements/EvolveButton");
 		Assert.Equal("Not enough Beatnickels", Find<GenericDialogUI>().titleText.text);
 		Assert.Equal("lab", SceneMgr.Instance.currentSceneType);
 
-		InventoryMgr.Instance.AddCurrency(250, false);
+		InventoryMgr.Instance.AddCurrency(10, false);
 		Assert.True(req.costCheck.activeSelf);
 		Tap("HUDMgr/UIRoot/EvolutionRequirements/EvolveButton");
 		UnityHost.Step(5);
-		Assert.Equal(50, InventoryMgr.Instance.GetCurrency());
+		Assert.Equal(0, InventoryMgr.Instance.GetCurrency());
 		Assert.True(EvolutionMgr.Instance.GetActiveBeatnikHasPaidForEvolution());
 		Assert.Equal("evolution_room", SceneMgr.Instance.currentSceneType);
 	}
