@@ -97,6 +97,11 @@ public static partial class Program {
 		// The skin's parts and music: the season's decorations, and the city's music in each skin.
 		Skinned("DefaultDecor", t, new[] { true, false });
 		Skinned("WinterDecor", t, new[] { false, true });
+		Placeholder<SpriteRenderer>("Sign", t).gameObject.AddComponent<SkinnedSprite>().skins = Array.ConvertAll(cityMaterials, name => {
+			Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			sprite.name = name;
+			return sprite;
+		});
 		scene.audioSkins = new[] { "city_bgm", "city_winter_bgm" };
 
 		Placeholder<CitySkies>("Skies", t, s => {

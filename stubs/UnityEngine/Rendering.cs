@@ -160,6 +160,8 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		internal Sprite() { }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
 	}
 
 	public class Texture : Object

@@ -299,7 +299,7 @@ namespace UnityEngine {
 		}
 
 		// The screen's stand-in: every active object, indented under its parent, with the text its components show
-		// (and the clip an audio source is playing, in parentheses).
+		// (and the clip an audio source is playing or the sprite a sprite renderer shows, in parentheses).
 		public static string Tree() {
 			var sb = new StringBuilder();
 			foreach (GameObject root in Roots()) Describe(root, 0, sb);
@@ -324,6 +324,7 @@ namespace UnityEngine {
 					if (!string.IsNullOrEmpty(value)) sb.Append(" \"").Append(value.Replace("\n", "\\n")).Append('"');
 				}
 				if (c is AudioSource a && a.isPlaying && a.clip != null) sb.Append(" (").Append(a.clip.name).Append(')');
+				if (c is SpriteRenderer sr && sr.sprite != null) sb.Append(" (").Append(sr.sprite.name).Append(')');
 				// A bar's fill (a slider, a progress bar), from 0 to 1.
 				PropertyInfo fill = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "value" && p.PropertyType == typeof(float));
 				if (fill != null && c is MonoBehaviour bar && bar.awoken) sb.Append(" =").Append(((float)fill.GetValue(c)).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
