@@ -29,12 +29,9 @@ public static partial class Program {
 		hud.currencyParent.AddComponent<Animator>();
 		hud.currencyParent.AddComponent<CurrencyBarUI>();
 		// SkinMgr's materials: a blank one for each skin, by the names the city's SkinnedMaterials give.
-		foreach (GameObject root in UnityHost.Roots()) {
-			SkinMgr skins = root.GetComponent<SkinMgr>();
-			if (skins != null)
-				skins.textures = Array.ConvertAll(cityMaterials, name => new SkinMgr.SkinTextures { materials = new[] {
-					new SkinMgr.SkinTextures.SkinTexture { matName = name, mat = BlankMaterial(name, skins.transform) } } });
-		}
+		SkinMgr skins = Singleton<SkinMgr>();
+		skins.textures = Array.ConvertAll(cityMaterials, name => new SkinMgr.SkinTextures { materials = new[] {
+			new SkinMgr.SkinTextures.SkinTexture { matName = name, mat = BlankMaterial(name, skins.transform) } } });
 		hud.bnSpawner = Placeholder<CurrencySpawner>("BNSpawner", t, s => {
 			s.gameObject.AddComponent<UIPanel>();
 			s.maxToSpawn = 10;

@@ -19,12 +19,10 @@ public static partial class Program {
 	static partial void SetUpMinigameHud(HUDMgr hud) {
 		hud.minigameHUD.gameObject.AddComponent<MinigameUI>();
 		// The games' Google Play leaderboards, by the high score names that LeaderboardMgr submits under.
-		foreach (GameObject root in UnityHost.Roots()) {
-			GameServicesMgr services = root.GetComponent<GameServicesMgr>();
-			if (services != null && services.Leaderboards == null)
-				services.Leaderboards = Array.ConvertAll(minigameTags, tag => new GameServicesMgr.LeaderboardEntry {
-					BeatniksID = Minigame.GetHighScoreProfileIntName(tag), GooglePlayID = "leaderboard_" + tag });
-		}
+		GameServicesMgr services = Singleton<GameServicesMgr>();
+		if (services.Leaderboards == null)
+			services.Leaderboards = Array.ConvertAll(minigameTags, tag => new GameServicesMgr.LeaderboardEntry {
+				BeatniksID = Minigame.GetHighScoreProfileIntName(tag), GooglePlayID = "leaderboard_" + tag });
 	}
 
 	// The arcade's screen: a button for each game (its unlock, its buff timer, its event blinger) and the event

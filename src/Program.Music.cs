@@ -46,12 +46,9 @@ public static partial class Program {
 	static partial void SetUpMusicHud(HUDMgr hud) {
 		Transform t = hud.transform;
 		// AudioMgr's two sources, children of its object in the main scene.
-		foreach (GameObject root in UnityHost.Roots()) {
-			AudioMgr audio = root.GetComponent<AudioMgr>();
-			if (audio == null) continue;
-			audio.bgmSource = Placeholder<AudioSource>("BGM", audio.transform);
-			audio.ambientSource = Placeholder<AudioSource>("Ambient", audio.transform);
-		}
+		AudioMgr audio = Singleton<AudioMgr>();
+		audio.bgmSource = Placeholder<AudioSource>("BGM", audio.transform);
+		audio.ambientSource = Placeholder<AudioSource>("Ambient", audio.transform);
 
 		hud.musicPlayerUI = MusicPlayerScreen(t);
 		Placeholder<MusicPlayerButtonUI>("MusicPlayerButton", t, b => {

@@ -11,8 +11,7 @@ public static partial class Program {
 		Transform prefabs = Blank("ProgressPrefabs", t, false).transform;
 
 		// The scene holds TaskMgr's tutorial arrow prefabs.
-		GameObject[] holders = UnityHost.Roots().ToArray();
-		TaskMgr taskMgr = holders.First(g => g.name == "TaskMgr").GetComponent<TaskMgr>();
+		TaskMgr taskMgr = Singleton<TaskMgr>();
 		taskMgr.tutorialTapPrefab = ArrowPrefab("TutorialTap", prefabs);
 		taskMgr.tutorialPokePrefab = ArrowPrefab("TutorialPoke", prefabs);
 		taskMgr.tutorialPetPrefab = ArrowPrefab("TutorialPet", prefabs);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -247,6 +248,11 @@ public static partial class Program {
 		if (setup != null) setup(component);
 		if (parent != null) go.SetActive(true);
 		return component;
+	}
+
+	// A singleton's component, on its holder object among the roots (inactive while the HUD is built).
+	internal static T Singleton<T>() where T : Component {
+		return UnityHost.Roots().Select(root => root.GetComponent<T>()).First(c => c != null);
 	}
 
 	internal static GameObject Blank(string name, Transform parent, bool active = true) {

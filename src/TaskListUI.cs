@@ -35,18 +35,20 @@ public class TaskListUI : MonoBehaviour
 			subscribed = true;
 		}
 		// The list holds the focus while open, as the other HUD screens do, so the back key closes it.
-		if (GetComponent<Focusable>() && FocusMgr.Instance)
+		Focusable focusable = GetComponent<Focusable>();
+		if (focusable && FocusMgr.Instance)
 		{
-			FocusMgr.Instance.RegisterFocusable(GetComponent<Focusable>());
+			FocusMgr.Instance.RegisterFocusable(focusable);
 		}
 		Rebuild();
 	}
 
 	void OnDisable()
 	{
-		if (GetComponent<Focusable>() && FocusMgr.Instance)
+		Focusable focusable = GetComponent<Focusable>();
+		if (focusable && FocusMgr.Instance)
 		{
-			FocusMgr.Instance.UnregisterFocusable(GetComponent<Focusable>());
+			FocusMgr.Instance.UnregisterFocusable(focusable);
 		}
 		Unsubscribe();
 		foreach (TaskListUITask row in rows)
