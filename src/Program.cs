@@ -264,14 +264,18 @@ public static partial class Program {
 
 	// Runs one typed line; returns false on quit.
 	public static bool Command(string line) {
-		string[] words = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+		// A word in double quotes may hold spaces ("Root/Active Platforms").
+		string[] words = System.Text.RegularExpressions.Regex.Replace(line.Trim(), "\"([^\"]*)\"", m => m.Groups[1].Value.Replace(' ', '\0'))
+			.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries).Select(w => w.Replace('\0', ' ')).ToArray();
 		if (words.Length == 0) return true;
+		int frames = 1;
 		switch (words[0]) {
-			case "frames":
-				UnityHost.Step(words.Length > 1 ? int.Parse(words[1]) : 1);
+			case "frames" when words.Length == 1 || int.TryParse(words[1], out frames):
+				UnityHost.Step(frames);
 				break;
 			case "move" when words.Length > 2:
-				UnityHost.Move(new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f));
+				if (!float.TryParse(words[1], out float dx) || !float.TryParse(words[2], out float dy)) goto default;
+				UnityHost.Move(new Vector3(dx, dy, 0f));
 				break;
 			case "tap":
 			case "press":
@@ -302,7 +306,7 @@ public static partial class Program {
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("unknown command: " + words[0]);
+				Console.WriteLine("unknown command: " + line.Trim());
 				break;
 		}
 		return true;

@@ -27,6 +27,15 @@ public class CoreTests : GameTest {
 	}
 
 	[Fact]
+	public void ABadNumberInATypedLineIsAnUnknownCommandAndTheLinesAfterItRun() {
+		int frame = Time.frameCount;
+		Assert.True(Program.Command("frames 3x"));
+		Assert.True(Program.Command("move 1 2x"));
+		Assert.True(Program.Command("frames 2"));
+		Assert.Equal(frame + 2, Time.frameCount);
+	}
+
+	[Fact]
 	public void J5_TokensAreLookedUpWithThePetsNameAndAProfaneNameIsCaught() {
 		StartWithSave();
 		string toast = TextDataMgr.Instance.GetString("toast_new_song").Replace("%0", "Song").Replace("%1", "Band");

@@ -145,6 +145,18 @@ public class MinigameTests : GameTest {
 		Assert.Equal("700", results.scoreText[0].text);
 	}
 
+	// bounce.txt's typed lines: the second song's row (Name#2) and the platform under "Active Platforms" (a quoted path).
+	[Fact]
+	public void J77_TypedLinesPickTheSecondSongAndSwipeThePlatformOn_TheResultsShowTheScore() {
+		Song("First", "Ana", 2001, 3f);
+		Song("Second", "Ben", 2001, 3f);
+		StartWithPet();
+		foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "examples", "bounce.txt")))
+			Assert.True(Program.Command(line));
+		Assert.Equal("Second", MasterMusicPlayer.Instance.GetCurrentSong().GetTitle());
+		Assert.Equal("50", Results.scoreText[0].text);
+	}
+
 	[Fact]
 	public void J78_HighFiveHandsComeOnBeatsFourToSevenOfEachBar_AFullRoundRaisesStreakAndPay_AMissResetsIt() {
 		Song("Clicks", "Band", 2001, 60f);

@@ -70,6 +70,16 @@ namespace UnityEngine
 			return new AnimatorStateInfo(state, StateLength, normalizedTime);
 		}
 
+		// What the host's tree shows: the current state and how far into it the animator is (normalized time); "" before any.
+		internal string Shown
+		{
+			get
+			{
+				FollowExits();
+				return string.IsNullOrEmpty(state) ? "" : state + " " + normalizedTime.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+			}
+		}
+
 		// A state with an exit transition hands over to the next state once it has played through.
 		void FollowExits()
 		{

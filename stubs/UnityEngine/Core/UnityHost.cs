@@ -286,16 +286,21 @@ namespace UnityEngine {
 			return cam != null ? cam.WorldToScreenPoint(at) : Vector3.zero;
 		}
 
-		// Finds an active object by its path of names from a root ("Root/Child/Grandchild").
+		// Finds an active object by its path of names from a root ("Root/Child/Grandchild"), each name as Tree shows it.
 		public static GameObject FindPath(string path) {
-			string[] parts = path.Split(new[] { '/' }, 2);
-			foreach (GameObject root in Roots()) {
-				if (root.name != parts[0] || !root.activeInHierarchy) continue;
-				if (parts.Length == 1) return root;
-				Transform t = root.transform.Find(parts[1]);
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			GameObject found = null;
+			foreach (string part in path.Split('/')) {
+				found = (found == null ? Roots() : found.transform.children.Select(c => c.gameObject)).FirstOrDefault(g => g.activeInHierarchy && Label(g) == part);
+				if (found == null) return null;
 			}
-			return null;
+			return found;
+		}
+
+		// An active object's name, with "#n" for the n-th (from the second) of active siblings of that name.
+		static string Label(GameObject go) {
+			IEnumerable<GameObject> siblings = go.transform.parent == null ? Roots() : go.transform.parent.children.Select(c => c.gameObject);
+			int n = siblings.TakeWhile(g => g != go).Count(g => g.activeInHierarchy && g.name == go.name) + 1;
+			return n > 1 ? go.name + "#" + n : go.name;
 		}
 
 		// The screen's stand-in: every active object, indented under its parent, with the text its components show
@@ -308,14 +313,14 @@ namespace UnityEngine {
 
 		static void Describe(GameObject go, int depth, StringBuilder sb) {
 			if (!go.activeInHierarchy) return;
-			sb.Append(new string(' ', depth * 2)).Append(go.name);
-			// A collider or renderer that is off is marked: it can't be touched, or isn't drawn.
+			sb.Append(new string(' ', depth * 2)).Append(Label(go));
+			// A collider, renderer or script that is off is marked: it can't be touched, isn't drawn, or does nothing.
 			var scripts = go.components.Where(c => !(c is Transform))
-				.Select(c => c.GetType().Name + ((c is Collider col && !col.enabled) || (c is Renderer r && !r.enabled) ? " off" : "")).ToArray();
+				.Select(c => c.GetType().Name + ((c is Collider col && !col.enabled) || (c is Renderer r && !r.enabled) || (c is Behaviour b && !b.enabled) ? " off" : "")).ToArray();
 			if (scripts.Length > 0) sb.Append(" [").Append(string.Join(", ", scripts)).Append(']');
 			// Where a touchable object stands, when not at the world's origin.
 			Vector3 at = go.transform.position;
-			if (go.GetComponent<Collider>() != null && at != Vector3.zero)
+			if ((go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null) && at != Vector3.zero)
 				sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, " @({0:0.##}, {1:0.##}, {2:0.##})", at.x, at.y, at.z));
 			foreach (Component c in go.components) {
 				PropertyInfo text = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));
@@ -325,6 +330,8 @@ namespace UnityEngine {
 				}
 				if (c is AudioSource a && a.isPlaying && a.clip != null) sb.Append(" (").Append(a.clip.name).Append(')');
 				if (c is SpriteRenderer sr && sr.sprite != null) sb.Append(" (").Append(sr.sprite.name).Append(')');
+				// An animator's state and how far into it it is (normalized time).
+				if (c is Animator an && an.Shown != "") sb.Append(" <").Append(an.Shown).Append('>');
 				// A bar's fill (a slider, a progress bar), from 0 to 1.
 				PropertyInfo fill = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "value" && p.PropertyType == typeof(float));
 				if (fill != null && c is MonoBehaviour bar && bar.awoken) sb.Append(" =").Append(((float)fill.GetValue(c)).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
