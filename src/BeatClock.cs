@@ -251,7 +251,7 @@ public class BeatClock : MonoBehaviour
 		data = d;
 		errorState = false;
 		evenBeatsDown = d.evenBeatsDown;
-		BeatniksDebugMgr.Log("BeatClock: " + d.beats.Length + " beats at " + d.bpm.ToString("0.0") + " bpm in " + Path.GetFileName(d.path));
+		BeatniksDebugMgr.Log("BeatClock: " + d.beats.Length + " beats at " + d.bpm.ToString("0.0") + " bpm");
 		RaiseUpdated();
 	}
 

@@ -123,11 +123,16 @@ public class HUDMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A dialog that stays across scene switches until it closes itself.
+	/// A dialog that stays across scene switches until it closes itself. While open it holds the
+	/// focus (its Focusable unregisters itself when destroyed), so the back key closes it alone.
 	/// </summary>
 	public GameObject CreateGenericDialog(GameObject prefab)
 	{
-		return CreateUI(prefab, dialogRoot);
+		GameObject dialog = CreateUI(prefab, dialogRoot);
+		Focusable focusable = dialog.GetComponent<Focusable>();
+		if (focusable)
+			FocusMgr.Instance.RegisterFocusable(focusable);
+		return dialog;
 	}
 
 	/// <summary>
@@ -428,6 +433,7 @@ public class HUDMgr : MonoBehaviour
 			return;
 		}
 		leaderboardsUI.SetActive(true);
+		FocusMgr.Instance.RegisterFocusable(leaderboardsUI.GetComponent<Focusable>());
 		leaderboardRankLabel.text = string.Empty;
 		LeaderboardMgr.Instance.GetEventRank(ev.GetEventId(), rank => leaderboardRankLabel.text = rank > 0 ? rank.ToString() : "-", () => { });
 	}
@@ -436,17 +442,20 @@ public class HUDMgr : MonoBehaviour
 	{
 		PlayClickOff();
 		leaderboardsUI.SetActive(false);
+		FocusMgr.Instance.UnregisterFocusable(leaderboardsUI.GetComponent<Focusable>());
 	}
 
 	public void OpenSettings()
 	{
 		PlayClickOn();
 		settingsUI.SetActive(true);
+		FocusMgr.Instance.RegisterFocusable(settingsUI.GetComponent<Focusable>());
 	}
 
 	public void CloseSettings()
 	{
 		settingsUI.SetActive(false);
+		FocusMgr.Instance.UnregisterFocusable(settingsUI.GetComponent<Focusable>());
 	}
 
 	/// <summary>

@@ -50,6 +50,7 @@ public static partial class Program {
 		// The level-up popup (SharedResources.levelUpPopup) and its reward widgets, indexed by LevelRewardType.
 		LevelUpUI popup = Prefab<LevelUpUI>("LevelUpPopup", prefabs, p => {
 			Transform u = p.transform;
+			p.gameObject.AddComponent<Focusable>().layer = 20;
 			p.levelLabel = Placeholder<UILabel>("Level", u);
 			p.topLeft = Blank("TopLeft", u).transform;
 			p.topLeft.localPosition = new Vector3(-1f, 1f, 0f);

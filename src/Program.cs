@@ -165,9 +165,14 @@ public static partial class Program {
 		hud.currencyTarget = Blank("CurrencyTarget", t);
 		hud.currencyParent = Blank("CurrencyParent", t);
 		hud.newTaskIndicator = Blank("NewTaskIndicator", t);
-		hud.newNewsfeedIndicator = Blank("NewNewsfeedIndicator", t, false);
+		// The newsfeed button carries the indicator; the settings (newsfeed) and leaderboards screens hold the focus while open.
+		hud.newNewsfeedIndicator = Blank("NewNewsfeedIndicator", Button("NewsfeedButton", t, hud, "OpenSettings").transform, false);
 		hud.settingsUI = Blank("SettingsUI", t, false);
+		hud.settingsUI.AddComponent<Focusable>().layer = 10;
+		Button("CloseButton", hud.settingsUI.transform, hud, "CloseSettings").AddComponent<CloseButton>();
 		hud.leaderboardsUI = Blank("LeaderboardsUI", t, false);
+		hud.leaderboardsUI.AddComponent<Focusable>().layer = 10;
+		Button("CloseButton", hud.leaderboardsUI.transform, hud, "CloseLeaderboards").AddComponent<CloseButton>();
 		hud.leaderboardRankLabel = Placeholder<UILabel>("Rank", hud.leaderboardsUI.transform);
 		hud.taskList = Blank("TaskList", t, false);
 		hud.xpAndCurrencyPanel = Placeholder<UIPanel>("XPAndCurrencyPanel", t);
@@ -199,10 +204,11 @@ public static partial class Program {
 		return go;
 	}
 
-	// A generic dialog prefab with its labels and buttons.
+	// A generic dialog prefab with its labels and buttons; above the HUD's screens in focus while open.
 	internal static GameObject DialogPrefab(string name, Transform parent) {
 		return Prefab<GenericDialogUI>(name, parent, d => {
 			Transform t = d.transform;
+			d.gameObject.AddComponent<Focusable>().layer = 20;
 			d.titleObj = Blank("Title", t);
 			d.titleText = Placeholder<UILabel>("TitleText", d.titleObj.transform);
 			d.descText = Placeholder<UILabel>("DescText", t);

@@ -227,6 +227,20 @@ public class CityTests : GameTest {
 		Assert.Equal(BeatnikConversation.ConversationType.kAccessory, pet.conversation.GetConversationType());
 	}
 
+	// The back key closes the dialog on top and nothing else: the scene stays.
+	[Fact]
+	public void J11_TheBackKeyClosesTheFoodStoresNotEnoughMoneyDialogOnly() {
+		StartInCity();
+		AdoptPet();
+		foreach (string line in new[] { "tap City/food_store/Door", "frames 3", "tap HUDMgr/UIRoot/FoodStoreUI/Grid/pancake", "tap HUDMgr/UIRoot/FoodStoreUI/BuyButton", "frames 2" })
+			Program.Command(line);
+		Assert.NotNull(Find("HUDMgr/DialogRoot/PositiveChoiceDialog"));
+		Program.Command("back");
+		Program.Command("frames 10");
+		Assert.Null(Find("HUDMgr/DialogRoot/PositiveChoiceDialog"));
+		Assert.Equal("food_store", SceneMgr.Instance.GetCurrentSceneType());
+	}
+
 	// From the city: the food store's door, two dishes bought, then the kitchen, where each is dropped on the pet's
 	// mouth. The first meal is the kitchen's tutorial and costs nothing; the next one comes out of the stock. The
 	// first meal also ends the care tutorial, so only the next one fills the pet.

@@ -181,6 +181,9 @@ public class MinigameTests : GameTest {
 		Song("Beta", "Bob", 1992, 12f);
 		Song("Gamma", "Cid", 1993, 12f);
 		Song("Delta", "Dee", 1994, 12f);
+		var log = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(log);
 		StartWithPet();
 		Go("whatthatsong");
 		WhatThatSongButton[] buttons = SceneMgr.Instance.GetCurrentScene().GetComponent<WhatThatSong>().buttons;
@@ -196,7 +199,11 @@ public class MinigameTests : GameTest {
 			}
 		}
 		Until(() => Results);
+		Console.SetOut(stdout);
 		Assert.False(Game.InSession());
+		// The beat analysis's line names no song file.
+		Assert.Contains("BeatClock: ", log.ToString());
+		Assert.DoesNotContain(".wav", log.ToString());
 	}
 
 	// Hot Diggity: the pet eats what it falls onto; a dash past a bird dodges it; a bird hit ends the run.
@@ -247,7 +254,6 @@ public class MinigameTests : GameTest {
 
 	[Fact]
 	public void J76_ResultsPayCurrencyAndXPOnce_NoXPOnceTheDaysPlaysAreUsedUpButForAVideo() {
-		Chartboost.TestProvideRewardedVideo(CBLocation.Default, 1);
 		StartWithPet();
 		int coins = InventoryMgr.Instance.GetCurrency(), xp = XPMgr.Instance.GetCurrentBeatnikXPThisLevel();
 		Go("omg");
@@ -316,20 +322,19 @@ public class MinigameTests : GameTest {
 	}
 
 	[Fact]
-	public void J85_WithNoAdTheVideoButtonDoesNothing_ATestsOwnAdPaysPremiumCurrency() {
+	public void J85_TheVideoButtonPlaysAVideoThatPaysPremiumCurrency_WithNoAdItDoesNothing() {
 		StartWithPet();
 		Go("arcade");
 		int premium = InventoryMgr.Instance.GetPremiumCurrency();
 		Tap("Arcade/VideoButton");
-		UnityHost.Step(5);
-		Assert.Null(Dialog);
-
-		Chartboost.TestProvideRewardedVideo(CBLocation.Default, 1);
-		UnityHost.Step(31 * 30);
-		Tap("Arcade/VideoButton");
 		Assert.Equal("Watch a video for 1 Beatbux?", Dialog.descText.text);
+		Chartboost.TestNoRewardedVideo(CBLocation.Default);
 		UnityHost.Tap(Dialog.centerButton);
 		UnityHost.Step(150);
 		Assert.Equal(premium + 1, InventoryMgr.Instance.GetPremiumCurrency());
+
+		Tap("Arcade/VideoButton");
+		UnityHost.Step(5);
+		Assert.Null(Dialog);
 	}
 }

@@ -368,6 +368,7 @@ public class PetTests : GameTest {
 		SceneMgr.Instance.GoToScene("bathroom");
 		UnityHost.Step(2);
 		Assert.Equal("apartment", SceneType);
+		Tap("HUDMgr/DialogRoot/NegativeDialog/CloseButton");
 
 		DirtySpot[] spots = UnityEngine.Object.FindObjectsOfType<DirtySpot>().Where(d => d.gameObject.activeInHierarchy).ToArray();
 		Assert.Equal(3, spots.Length);

@@ -282,7 +282,7 @@ public class ProgressTests : GameTest {
 		Assert.True(machine.retryButton.activeSelf && machine.finishButton.activeSelf);
 
 		Tap("EvolutionRoom/RetryButton");
-		Assert.NotNull(UnityHost.FindPath("HUDMgr/DialogRoot/PositiveChoiceDialog"));
+		Tap("HUDMgr/DialogRoot/PositiveChoiceDialog/CloseButton");
 		InventoryMgr.Instance.AddPremiumCurrency(3);
 		Tap("EvolutionRoom/RetryButton");
 		Assert.Equal(1, InventoryMgr.Instance.GetPremiumCurrency());

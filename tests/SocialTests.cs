@@ -181,12 +181,12 @@ public class SocialTests : GameTest {
 
 	[Fact]
 	public void J94_TheInputBlockerHoldsInputWhileAnAdShowsAndTheBillboardShowsWhileOneIsReady() {
-		Chartboost.TestProvideRewardedVideo(CBLocation.Default, 1);
 		Play();
 		ChartboostInputBlocker blocker = HUDMgr.Instance.adInputBlocker;
-		// The city's billboard shows its art while an ad is ready.
+		// The city's billboard shows its art while an ad is ready; the network has no next one.
 		SceneMgr.Instance.GoToScene("city");
 		Find("City/Billboard/BillboardArt");
+		Chartboost.TestNoRewardedVideo(CBLocation.Default);
 		BeatniksChartboostMgr.Instance.ShowVideoInterstitial();
 		Assert.True(blocker.gameObject.activeSelf && BeatniksChartboostMgr.Instance.IsImpressionVisible());
 		Assert.Same(blocker.focusable, FocusMgr.Instance.GetTopFocusable());

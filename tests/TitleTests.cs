@@ -152,7 +152,7 @@ public class TitleTests : GameTest {
 	}
 
 	[Fact]
-	public void J64_NewsfeedCardsComeFromTheServerNewestFirstAndAnEventLinkOpensItsLeaderboard() {
+	public void J64_NewsfeedCardsComeFromTheServerNewestFirst_BackClosesTheFeed_AnEventLinkOpensItsBoardThatItsButtonCloses() {
 		StartServer();
 		server.AddEvent(new GameServer.Event { Id = 7, Minigame = "bounce" });
 		server.AddNewsfeedCard(new GameServer.NewsfeedCard { Id = 1, Title = "Old news" });
@@ -160,15 +160,20 @@ public class TitleTests : GameTest {
 		Start();
 		Play();
 		Until(() => Profile.GetTimedEvents().ContainsKey(7));
-		HUDMgr.Instance.OpenSettings();
+		Program.Command("tap HUDMgr/NewsfeedButton");
 
 		Transform table = UnityHost.FindPath("HUDMgr/SettingsUI/Newsfeed/ScrollView/Table").transform;
 		Assert.Equal(new[] { "Bounce event", "Old news" }, Enumerable.Range(0, table.childCount).Select(i => table.GetChild(i).Find("Collapsed/Title").GetComponent<UILabel>().text));
+		Program.Command("back");
+		Assert.False(HUDMgr.Instance.settingsUI.activeSelf);
+		Program.Command("tap HUDMgr/NewsfeedButton");
 		UnityHost.Tap(table.GetChild(0).Find("URL").gameObject);
 		Assert.True(HUDMgr.Instance.leaderboardsUI.activeSelf);
 		Assert.Equal("bounce", HUDMgr.Instance.leaderboardMinigameTag);
 		Assert.Equal(7, HUDMgr.Instance.leaderboardEvent.GetEventId());
 		Until(() => HUDMgr.Instance.leaderboardRankLabel.text == "-");
+		Program.Command("tap HUDMgr/LeaderboardsUI/CloseButton");
+		Assert.False(HUDMgr.Instance.leaderboardsUI.activeSelf);
 	}
 
 	[Fact]

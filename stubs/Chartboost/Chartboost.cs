@@ -1,4 +1,4 @@
-// Stand-in for the Chartboost Unity SDK (ChartboostSDK: Chartboost, CBLocation, CBImpressionError): rewarded videos only, and no ad exists unless a test's own call (Chartboost.TestProvideRewardedVideo) provides one.
+// Stand-in for the Chartboost Unity SDK (ChartboostSDK: Chartboost, CBLocation, CBImpressionError): rewarded videos only. The network has a rewarded video to cache at every location, unless a test's own call (Chartboost.TestNoRewardedVideo) says it has none; a shown video plays for a few seconds and is watched to its end.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +17,7 @@ namespace ChartboostSDK {
 	}
 
 	public static class Chartboost {
-		static readonly Dictionary<string, int> provided = new Dictionary<string, int>();
+		static readonly HashSet<string> withoutAds = new HashSet<string>();
 		static readonly HashSet<string> cached = new HashSet<string>();
 		static bool impressionVisible;
 
@@ -31,34 +31,40 @@ namespace ChartboostSDK {
 
 		public static void cacheRewardedVideo(CBLocation location) {
 			PluginCallbacks.Later(() => {
-				if (provided.ContainsKey(location.ToString())) { cached.Add(location.ToString()); didCacheRewardedVideo?.Invoke(location); }
+				if (!withoutAds.Contains(location.ToString())) { cached.Add(location.ToString()); didCacheRewardedVideo?.Invoke(location); }
 				else didFailToLoadRewardedVideo?.Invoke(location, CBImpressionError.NoAdFound);
 			});
 		}
 
 		public static bool hasRewardedVideo(CBLocation location) { return cached.Contains(location.ToString()); }
 
-		// The video shows for one frame, is watched to its end, and closes.
+		// The video plays for videoSeconds of real time, is watched to its end, and closes; the network's reward (set on
+		// its dashboard) is 1.
+		const float videoSeconds = 3f;
 		public static void showRewardedVideo(CBLocation location) {
-			string key = location.ToString();
-			if (!cached.Remove(key) || !provided.TryGetValue(key, out int reward)) {
+			if (!cached.Remove(location.ToString())) {
 				PluginCallbacks.Later(() => didFailToLoadRewardedVideo?.Invoke(location, CBImpressionError.NoAdFound));
 				return;
 			}
-			provided.Remove(key);
 			impressionVisible = true;
-			PluginCallbacks.Later(() => {
-				didCompleteRewardedVideo?.Invoke(location, reward);
+			Debug.Log("Chartboost: rewarded video at " + location + " plays for " + videoSeconds + " s");
+			float end = Time.realtimeSinceStartup + videoSeconds;
+			Action played = null;
+			played = () => {
+				if (Time.realtimeSinceStartup < end) { PluginCallbacks.Later(played); return; }
+				Debug.Log("Chartboost: rewarded video at " + location + " completed");
+				didCompleteRewardedVideo?.Invoke(location, 1);
 				impressionVisible = false;
 				didDismissRewardedVideo?.Invoke(location);
 				didCloseRewardedVideo?.Invoke(location);
-			});
+			};
+			PluginCallbacks.Later(played);
 		}
 
-		// Test hook: the ad network has one rewarded video for this location, worth reward.
-		public static void TestProvideRewardedVideo(CBLocation location, int reward) { provided[location.ToString()] = reward; }
+		// Test hook: the ad network has no rewarded video for this location (a video already cached still shows).
+		public static void TestNoRewardedVideo(CBLocation location) { withoutAds.Add(location.ToString()); }
 
-		// Test hook: back to no ads.
-		public static void TestReset() { provided.Clear(); cached.Clear(); impressionVisible = false; }
+		// Test hook: back to a network with ads.
+		public static void TestReset() { withoutAds.Clear(); cached.Clear(); impressionVisible = false; }
 	}
 }

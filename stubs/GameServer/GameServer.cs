@@ -97,8 +97,9 @@ public sealed class GameServer : IDisposable {
 		// The audio bundle's clips with their lengths in seconds (the intro cutscene, the scenes' music and ambience); any other clip is empty.
 		bundles["audio"].Assets = new[] { "*", "Intro_Cutscene\t8", "city_bgm\t120", "city_winter_bgm\t120", "city_ambient\t30", "coffee_shop_bgm\t120", "coffee_shop_ambient\t30", "food_store_bgm\t120" };
 		AddGameSongs();
-		// One event runs from the start, so a new player has one to take part in (tests add their own).
+		// One event runs from the start, so a new player has one to take part in, and a newsfeed card links to its board (tests add their own).
 		events.Add(new Event { Id = 1, Minigame = "wheelofstuff", Title = "Spin to win" });
+		newsfeed.Add(new NewsfeedCard { Id = 1, Title = "Spin to win", Body = "Top the Wheel of Stuff board today.", UrlText = "Play", Url = "event://wheelofstuff/1" });
 		Task.Run(Serve);
 	}
 
