@@ -123,6 +123,9 @@ public static partial class Program {
 		GameObject namePrefab = Prefab<CityBuildingName>("BuildingName", prefabs, n => {
 			n.animator = n.gameObject.AddComponent<Animator>();
 			n.animationName = "building_name";
+			// The label's clip plays from its start and ends in Destroy (its trigger may then show it again).
+			UnityHost.SetDefaultState(n.animator, n.animationName);
+			UnityHost.AddStateEvent(n.animator, n.animationName, 1f, "Destroy");
 			n.text = n.gameObject.AddComponent<TextMesh>();
 		}).gameObject;
 
@@ -151,6 +154,9 @@ public static partial class Program {
 				b.inProgressAnimator = inProgress.AddComponent<Animator>();
 				b.inProgressIdle = "in_progress_idle";
 				b.inProgressDestroy = "in_progress_destroy";
+				// The lot's work in progress goes at the end of its destroy clip.
+				inProgress.AddComponent<ClipEnd>();
+				UnityHost.AddStateEvent(b.inProgressAnimator, b.inProgressDestroy, 1f, "End");
 				b.onDeckValue = name + "_on_deck";
 				b.buildButtonPrefab = buildButtonPrefab;
 				b.buildButtonTrans = buttonSpot.gameObject;
@@ -211,6 +217,17 @@ public static partial class Program {
 		Scene scene = CityScene(root);
 		Transform t = root.transform;
 		Transform prefabs = Blank("Prefabs", t, false).transform;
+		// The food comes before the kitchen's script, so its Start reads its table scale before the kitchen hides it.
+		// Garbage the pet refuses plays "foodTrash", whose end throws it away.
+		KitchenFood food = Placeholder<KitchenFood>("Food", t, f => {
+			UnityHost.AddStateEvent(f.gameObject.AddComponent<Animator>(), "foodTrash", 1f, "Discard");
+			f.gameObject.AddComponent<BoxCollider>();
+			f.gameObject.AddComponent<MeshRenderer>();
+			// On the table, away from the pet's mouth (the feed zone) and the box that takes food back; held while dragged,
+			// not taken for a pan of the camera.
+			f.transform.position = new Vector3(4f, -3f, 0f);
+			f.stickySelection = true;
+		});
 		Kitchen kitchen = root.AddComponent<Kitchen>();
 		kitchen.myScene = scene;
 		kitchen.uiPrefab = Prefab<FoodInventoryUI>("FoodInventoryUI", prefabs, ui => {
@@ -232,16 +249,8 @@ public static partial class Program {
 			Button("RemoveLeft", u, ui, "RemoveLeftIngredient");
 			Button("RemoveRight", u, ui, "RemoveRightIngredient");
 		}).gameObject;
-		kitchen.food = Placeholder<KitchenFood>("Food", t, f => {
-			f.gameObject.AddComponent<Animator>();
-			f.gameObject.AddComponent<BoxCollider>();
-			f.gameObject.AddComponent<MeshRenderer>();
-			f.kitchen = kitchen;
-			// On the table, away from the pet's mouth (the feed zone) and the box that takes food back; held while dragged,
-			// not taken for a pan of the camera.
-			f.transform.position = new Vector3(4f, -3f, 0f);
-			f.stickySelection = true;
-		});
+		kitchen.food = food;
+		food.kitchen = kitchen;
 		kitchen.tastyCrumbles = Placeholder<Animator>("TastyCrumbles", t);
 		kitchen.untastyCrumbles = Placeholder<Animator>("UntastyCrumbles", t);
 		kitchen.feedZone = Placeholder<BoxCollider>("FeedZone", t);
@@ -308,7 +317,7 @@ public static partial class Program {
 		setup(root.AddComponent<T>(), scene, Blank(uiName, prefabs));
 	}
 
-	// The receiver of an effect prefab's last clip event: the effect ends itself.
+	// The receiver of a clip's last event (an effect prefab's, the lot's work in progress): the object ends itself.
 	class ClipEnd : MonoBehaviour {
 		public void End() { Destroy(gameObject); }
 	}

@@ -69,7 +69,7 @@ public static partial class Program {
 		pet.AddComponent<Animator>();
 		pet.AddComponent<AudioSource>();
 		pet.AddComponent<BoxCollider>();
-		foreach (string mesh in new[] { "Body_blob", "Body_tall", "Eyes", "Mouth", "Forehead", "LegL", "LegR" })
+		foreach (string mesh in new[] { "Body_blob", "Body_tall", "Eyes", "Mouth", "Forehead", "Arms", "LegL", "LegR" })
 			Placeholder<MeshRenderer>(mesh, t);
 		Beatnik beatnik = pet.AddComponent<Beatnik>();
 		beatnik.conversationBubbleParent = Blank("BubbleAnchor", t).transform;

@@ -104,8 +104,10 @@ public static partial class Program {
 				r.costLabel = Placeholder<UILabel>("Cost", u);
 				r.evolveLabel = Placeholder<UILabel>("Evolve", u);
 				r.fullyEvolved = Blank("FullyEvolved", u, false);
-				r.fullyEvolvedHide = new[] { r.levelLabel.gameObject, r.costLabel.gameObject };
 				GameObject button = Button("EvolveButton", u, r, "GoToEvolutionMachine");
+				// A fully evolved pet's lab shows none of the next evolution's parts.
+				r.fullyEvolvedHide = new[] { r.levelCheck, r.levelUncheck, r.costCheck, r.costUncheck, r.levelLabel.gameObject,
+					r.costLabel.gameObject, r.evolveLabel.gameObject, button };
 				r.button = button.AddComponent<DisableButton>();
 				r.button.buttonBackground = Placeholder<UI2DSprite>("Background", button.transform);
 				r.button.additionalSprites = new UI2DSprite[0];

@@ -89,6 +89,11 @@ public class CityTests : GameTest {
 		Assert.Null(Find("City/furniture_store_lot/BuildButtonSpot/BuildButton(Clone)"));
 		UnityHost.Step(35);
 		Assert.Equal("Furniture Store", Find("City/BuildingName(Clone)").GetComponent<TextMesh>().text);
+		Assert.Null(Find("City/furniture_store_lot/InProgress"));
+		UnityHost.Step(30);
+		Assert.Null(Find("City/BuildingName(Clone)"));
+		Tap("City/furniture_store");
+		Assert.NotNull(Find("City/BuildingName(Clone)"));
 
 		RestartInCity();
 		Assert.Null(Find("City/furniture_store_lot/BuildButtonSpot/BuildButton(Clone)"));
@@ -261,6 +266,25 @@ public class CityTests : GameTest {
 		Assert.Equal(1, Inventory.GetNumFood("pancake"));
 		Assert.Equal(fullness + 0.25f, PetcareMgr.Instance.GetFullness(), 3);
 		Assert.False(Profile.GetValue("kitchen_tutorial", true));
+	}
+
+	// Garbage the full pet refuses goes at the end of its clip; the next dish, picked at its table scale, is dragged
+	// onto the return box in one move, then picked again and fed.
+	[Fact]
+	public void J44_RefusedGarbageGoesAndTheNextDishIsReturnedToTheBoxThenFed() {
+		StartInCity();
+		AdoptPet();
+		Profile.SetValue("kitchen_tutorial", false);
+		Inventory.ModifyNumIngredients("egg", 2);
+		var events = new System.Collections.Generic.List<string>();
+		EventMgr.Instance.OnEvent += events.Add;
+		Go("kitchen");
+		const string ui = "tap HUDMgr/UIRoot/FoodInventoryUI/";
+		foreach (string line in new[] { ui + "Grid/egg", ui + "Grid/egg", "tap HUDMgr/UIRoot/KitchenMixUI/MixButton", "frames 40",
+			ui + "Grid/apple", "press Kitchen/Food", "move Kitchen/ReturnBox", "release", "frames 5",
+			ui + "Grid/apple", "press Kitchen/Food", "move ActiveBeatnik/MouthBone/FeedZone", "release" })
+			Program.Command(line);
+		Assert.Equal(new[] { "food_returned_apple", "food_eaten_apple" }, events.Where(e => e.StartsWith("food_")));
 	}
 
 	[Fact]

@@ -181,6 +181,10 @@ public class PetTests : GameTest {
 		BeatnikBuilder builder = Pet.builder;
 		Func<string, Material> mesh = name => Pet.transform.Find(name).renderer.material;
 
+		// Arms show only once evolved (the part set).
+		Assert.False(Pet.transform.Find("Arms").renderer.enabled);
+		builder.SetPart(BeatnikParts.kArms, "arms_short");
+		Assert.True(Pet.transform.Find("Arms").renderer.enabled);
 		builder.SetPart(BeatnikParts.kBody, "blob");
 		builder.SetColorPalette("sunny");
 		builder.SetSliderValue("height", 0.25f);

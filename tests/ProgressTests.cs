@@ -231,6 +231,17 @@ public class ProgressTests : GameTest {
 		Assert.Equal("evolution_room", SceneMgr.Instance.currentSceneType);
 	}
 
+	// Past its last evolution, a pet's lab shows FullyEvolved and nothing of a next evolution to pay for.
+	[Fact]
+	public void J53_AFullyEvolvedPetsLabShowsFullyEvolvedAndNoEvolveButton() {
+		StartWithPet(2, 2);
+		Program.Command("scene lab");
+		UnityHost.Step(5);
+		Assert.NotNull(UnityHost.FindPath("HUDMgr/UIRoot/EvolutionRequirements/FullyEvolved"));
+		Assert.Null(UnityHost.FindPath("HUDMgr/UIRoot/EvolutionRequirements/EvolveButton"));
+		Assert.Null(UnityHost.FindPath("HUDMgr/UIRoot/EvolutionRequirements/LevelCheck"));
+	}
+
 	[Fact]
 	public void J56_AnEvolutionIsEnqueuedCompletedAndUndoneWithItsPaidFlagAndTheLabMarker() {
 		StartWithPet();
