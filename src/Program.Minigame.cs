@@ -290,7 +290,7 @@ public static partial class Program {
 		return Placeholder<PrefabPool>(prefab.name + "Pool", parent, p => { p.prefab = prefab; p.startingPoolSize = 3; });
 	}
 
-	// A course piece: walls at the given x, and two target slots above its middle.
+	// A course piece: walls at the given x, and two target slots below them, which cross the miss line before the piece is recalled.
 	static GameObject CoursePiecePrefab(Transform parent, string name, params float[] walls) {
 		return Prefab<DK_ObstacleMover>(name, parent, piece => {
 			Transform t = piece.transform;
@@ -307,8 +307,8 @@ public static partial class Program {
 					w.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.5f);
 				});
 			}
-			Blank("top", t).transform.localPosition = new Vector3(0f, 3f, 0f);
-			Blank("bottom", t).transform.localPosition = new Vector3(0f, 1.5f, 0f);
+			Blank("top", t).transform.localPosition = new Vector3(0f, -1.5f, 0f);
+			Blank("bottom", t).transform.localPosition = new Vector3(0f, -3f, 0f);
 		}).gameObject;
 	}
 

@@ -131,9 +131,9 @@ public class TimeMgr : MonoBehaviour {
 		BeatniksDebugMgr.Log("Current time: " +  GetTimeFromSeconds(GetUtcSeconds()));
 		BeatniksDebugMgr.Log("Last time: " + GetTimeFromSeconds(lastUtcTimeStamp));
 		
-		// A save with no stored time, or a device clock set back, gives a difference of zero or
-		// less. SetTimeElapsedWhileAway clamps the reported value to 0.
-		SetTimeElapsedWhileAway(GetUtcSeconds() - lastUtcTimeStamp);
+		// A save with no stored time (0) gives zero. A device clock set back gives a difference
+		// below zero, and SetTimeElapsedWhileAway clamps the reported value to 0.
+		SetTimeElapsedWhileAway(lastUtcTimeStamp == 0 ? 0 : GetUtcSeconds() - lastUtcTimeStamp);
 
 	}
 

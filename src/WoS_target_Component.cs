@@ -69,7 +69,7 @@ public class WoS_target_Component : MonoBehaviour
 		if (targeted)
 		{
 			hit = true;
-			targeted = false;
+			is_targeted = false;
 			sendCustomEvent.SendCustomEvent("TargetHit", uScriptCustomEvent.SendGroup.All, gameObject);
 		}
 		else

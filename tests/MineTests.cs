@@ -68,7 +68,10 @@ public class MineTests : GameTest {
 		StartAt("wheelofstuff");
 		UnityHost.Step(270);
 		Assert.Equal("3 to hit", TargetsLeft());
-		foreach (WoS_target_Component item in Items().Where(i => i.is_targeted).ToList())
+		WoS_target_Component[] targets = Items().Where(i => i.is_targeted).ToArray();
+		Tap("MinigameWheelOfStuff/wheel/" + targets[0].name);
+		Assert.False(targets[0].marker.activeSelf);
+		foreach (WoS_target_Component item in targets.Skip(1))
 			Tap("MinigameWheelOfStuff/wheel/" + item.name);
 		Assert.Equal("Get ready", TargetsLeft());
 		UnityHost.Step(270);

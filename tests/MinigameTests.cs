@@ -280,6 +280,7 @@ public class MinigameTests : GameTest {
 	[Fact]
 	public void J81_HotDiggityEatsDodgesAndCrashes_PayIsCappedAtMaxPayout_TheScoreGoesToTheEventBoard() {
 		StartServer();
+		server.RemoveEvent(1);
 		server.AddEvent(new GameServer.Event { Id = 9, Type = "leaderboard_rush", Minigame = "hotdiggity" });
 		StartWithPet();
 		Go("omg");
@@ -303,6 +304,15 @@ public class MinigameTests : GameTest {
 		Assert.Equal(eaten + 1, Minigame.GetHighScore("hotdiggity"));
 		Assert.True(results.eventBlinger.activeSelf);
 		Assert.Contains(server.Requests, r => r.Path.EndsWith("/events/9/score/") && r.Body.Contains((eaten + 1).ToString()));
+	}
+
+	[Fact]
+	public void J81_AHotDogOfTheCoursePassedUneatenEndsTheRound() {
+		StartWithPet();
+		Go("omg");
+		UnityEngine.Random.Seed(1);
+		Until(() => !DK_SceneManager.Instance.obstacleSpawner.gameRunning);
+		Assert.Equal("You missed a hot dog!", UnityHost.FindPath("Omg/Instruction").GetComponent<TextMesh>().text);
 	}
 
 	[Fact]

@@ -270,6 +270,16 @@ public class PetTests : GameTest {
 	}
 
 	[Fact]
+	public void J7_ANewSaveHasNoTimeAway_ItsPetIsNotWelcomedBack() {
+		NewPet();
+		Say();
+		Application.targetFrameRate = 1;
+		UnityHost.Step(241);
+		Application.targetFrameRate = 30;
+		Assert.NotEqual("welcome_back_1", Pet.conversation.HasSomethingToSay() ? Say() : null);
+	}
+
+	[Fact]
 	public void J24_ChatterWelcomesBackForgetsPastHolidaysAndComplainsWhenBored() {
 		NewPet();
 		Say();

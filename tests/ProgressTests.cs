@@ -355,6 +355,30 @@ public class ProgressTests : GameTest {
 	}
 
 	[Fact]
+	public void J63_TheServersOwnEventBeganBeforeTheStart_ARestartKeepsItsProgress_AHotDiggityScoreMeetsItForItsReward() {
+		StartServer();
+		StartWithPet();
+		TaskMgr.Instance.GetTask("welcome").CompleteTask();
+		TaskMgr.Instance.GetTask("welcome").RedeemTask(false, Vector3.zero);
+		Until(() => TaskMgr.Instance.tasks.ContainsKey("event_1"));
+		SceneMgr.Instance.GoToScene("omg");
+		Until(() => TaskMgr.Instance.GetTask("event_1").GetObjective("a").GetState() == TaskState.kCompleted);
+
+		Restart();
+		bool fetched = false;
+		TimedEventMgr.Instance.OnEventsUpdated += (s, e) => fetched = true;
+		LoadSave();
+		Until(() => fetched);
+		UnityHost.Step(2);
+		Assert.Equal(TaskState.kCompleted, TaskMgr.Instance.GetTask("event_1").GetObjective("a").GetState());
+		LeaderboardMgr.Instance.SetScore("hotdiggity", 1);
+		Assert.Equal(TaskState.kCompleted, TaskMgr.Instance.GetTaskState("event_1"));
+		int coins = InventoryMgr.Instance.GetCurrency();
+		TaskMgr.Instance.GetTask("event_1").RedeemTask(false, Vector3.zero);
+		Assert.Equal(coins + 100, InventoryMgr.Instance.GetCurrency());
+	}
+
+	[Fact]
 	public void J67_OnPauseTheRemindersAreScheduledWithNoThreeWithinADayAndOnResumeCancelled() {
 		StartWithPet();
 		BeatnikBrain brain = BeatnikMgr.Instance.currentBeatnik.GetBrain();

@@ -97,8 +97,9 @@ public sealed class GameServer : IDisposable {
 		// The audio bundle's clips with their lengths in seconds (the intro cutscene, the scenes' music and ambience); any other clip is empty.
 		bundles["audio"].Assets = new[] { "*", "Intro_Cutscene\t8", "city_bgm\t120", "city_winter_bgm\t120", "city_ambient\t30", "coffee_shop_bgm\t120", "coffee_shop_ambient\t30", "food_store_bgm\t120" };
 		AddGameSongs();
-		// One event runs from the start, so a new player has one to take part in (tests add their own).
-		events.Add(new Event { Id = 1, Minigame = "wheelofstuff", Title = "Spin to win" });
+		// One event, begun an hour before the server started, so a new player has one to take part in and a later start
+		// finds it running as it was; a Hot Diggity score beats it (tests add their own).
+		events.Add(new Event { Id = 1, Minigame = "hotdiggity", Title = "Top dog", Starts = DateTime.UtcNow.AddHours(-1) });
 		Task.Run(Serve);
 	}
 
