@@ -282,21 +282,21 @@ public class CityTests : GameTest {
 		Assert.False(Profile.GetValue("kitchen_tutorial", true));
 	}
 
-	// Garbage the full pet refuses goes at the end of its clip; the next dish, picked at its table scale, is dragged
+	// Garbage the full pet refuses (twice) goes at the end of its clip; the next dish, picked at its table scale, is dragged
 	// onto the return box in one move, then picked again and fed.
 	[Fact]
 	public void J44_RefusedGarbageGoesAndTheNextDishIsReturnedToTheBoxThenFed() {
 		StartInCity();
 		AdoptPet();
 		Profile.SetValue("kitchen_tutorial", false);
-		Inventory.ModifyNumIngredients("egg", 2);
+		Inventory.ModifyNumIngredients("egg", 4);
 		var events = new System.Collections.Generic.List<string>();
 		EventMgr.Instance.OnEvent += events.Add;
 		Go("kitchen");
 		const string ui = "tap HUDMgr/UIRoot/FoodInventoryUI/";
-		foreach (string line in new[] { ui + "Grid/egg", ui + "Grid/egg", "tap HUDMgr/UIRoot/KitchenMixUI/MixButton", "frames 40",
-			ui + "Grid/apple", "press Kitchen/Food", "move Kitchen/ReturnBox", "release", "frames 5",
-			ui + "Grid/apple", "press Kitchen/Food", "move ActiveBeatnik/MouthBone/FeedZone", "release" })
+		string[] garbage = { ui + "IngredientsTab", ui + "Grid/egg", ui + "Grid/egg", "tap HUDMgr/UIRoot/KitchenMixUI/MixButton", "frames 40" };
+		foreach (string line in garbage.Concat(garbage).Concat(new[] { ui + "FoodTab", ui + "Grid/apple", "press Kitchen/Food", "move Kitchen/ReturnBox", "release", "frames 5",
+			ui + "Grid/apple", "press Kitchen/Food", "move ActiveBeatnik/MouthBone/FeedZone", "release" }))
 			Program.Command(line);
 		Assert.Equal(new[] { "food_returned_apple", "food_eaten_apple" }, events.Where(e => e.StartsWith("food_")));
 	}

@@ -110,8 +110,12 @@ namespace UnityEngine
 			animators.RemoveAll(a => a.destroyed);
 			foreach (Animator a in animators.ToArray())
 			{
+				// An animator that is off or inactive starts again from its default state once back on, as Unity rebinds it.
 				if (!a.isActiveAndEnabled)
+				{
+					a.state = "";
 					continue;
+				}
 				if (a.state == "" && a.controller.defaultState != null)
 					a.Play(a.controller.defaultState, -1, 0f);
 				a.FollowExits();
