@@ -38,7 +38,7 @@ namespace ChartboostSDK {
 
 		public static bool hasRewardedVideo(CBLocation location) { return cached.Contains(location.ToString()); }
 
-		// The video plays for videoSeconds of real time, is watched to its end, and closes; the network's reward (set on
+		// The video plays for videoSeconds of unscaled time (realtimeSinceStartup), is watched to its end, and closes; the network's reward (set on
 		// its dashboard) is 1.
 		const float videoSeconds = 3f;
 		public static void showRewardedVideo(CBLocation location) {

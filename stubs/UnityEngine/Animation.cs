@@ -70,13 +70,13 @@ namespace UnityEngine
 			return new AnimatorStateInfo(state, StateLength, normalizedTime);
 		}
 
-		// What the host's tree shows: the current state and how far into it the animator is (normalized time); "" before any.
+		// What the host's tree shows: the current state and how far into it the animator is (normalized time); null before any.
 		internal string Shown
 		{
 			get
 			{
 				FollowExits();
-				return string.IsNullOrEmpty(state) ? "" : state + " " + normalizedTime.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+				return string.IsNullOrEmpty(state) ? null : state + " " + normalizedTime.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 

@@ -331,7 +331,7 @@ namespace UnityEngine {
 				if (c is AudioSource a && a.isPlaying && a.clip != null) sb.Append(" (").Append(a.clip.name).Append(')');
 				if (c is SpriteRenderer sr && sr.sprite != null) sb.Append(" (").Append(sr.sprite.name).Append(')');
 				// An animator's state and how far into it it is (normalized time).
-				if (c is Animator an && an.Shown != "") sb.Append(" <").Append(an.Shown).Append('>');
+				if (c is Animator an && an.Shown is string shown) sb.Append(" <").Append(shown).Append('>');
 				// A bar's fill (a slider, a progress bar), from 0 to 1.
 				PropertyInfo fill = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "value" && p.PropertyType == typeof(float));
 				if (fill != null && c is MonoBehaviour bar && bar.awoken) sb.Append(" =").Append(((float)fill.GetValue(c)).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
