@@ -246,6 +246,7 @@ public static partial class Program {
 			ui.rightAnimator = ui.right.gameObject.AddComponent<Animator>();
 			ui.rightAnimationName = "mix_slot_right";
 			ui.mixButton = Button("MixButton", u, ui, "Mix");
+			ui.mixButton.SetActive(false);
 			Button("RemoveLeft", u, ui, "RemoveLeftIngredient");
 			Button("RemoveRight", u, ui, "RemoveRightIngredient");
 		}).gameObject;

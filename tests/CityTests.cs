@@ -214,22 +214,31 @@ public class CityTests : GameTest {
 
 	[Fact]
 	public void J41_TheClothingStoreAndClosetOpenTheirScreensAndNewClothesAreRemarkedOnLeaving() {
-		StartInCity();
-		Beatnik pet = AdoptPet();
-		Award("(unlock_outfit parisian)");
-		Go("clothing_store");
-		Assert.NotNull(Find("HUDMgr/UIRoot/ClothingStoreUI"));
-		Assert.False(CityNewBlinger.IsBlingerOn(CityNewBlinger.BlingerType.kClothing));
+		// The local clock at 2 a.m., when a new pet starts with its late-night line: a bubble to tap away first.
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (12 - (2 - DateTime.UtcNow.Hour + 36) % 24).ToString("+0;-0"));
+		TimeZoneInfo.ClearCachedData();
+		try {
+			StartInCity();
+			Beatnik pet = AdoptPet();
+			Award("(unlock_outfit parisian)");
+			Go("clothing_store");
+			Assert.NotNull(Find("HUDMgr/UIRoot/ClothingStoreUI"));
+			Assert.False(CityNewBlinger.IsBlingerOn(CityNewBlinger.BlingerType.kClothing));
 
-		Tap("HUDMgr/ConversationBubble");
-		UnityHost.Step(120);
-		Tap("HUDMgr/ConversationBubble");
-		pet.GetBuilder().SetAccessory(BeatnikAccessories.kHat, "beret");
-		Go("closet");
-		Assert.Null(Find("HUDMgr/UIRoot/ClothingStoreUI"));
-		Assert.NotNull(Find("HUDMgr/UIRoot/ClosetUI"));
-		Assert.True(pet.conversation.HasSomethingToSay());
-		Assert.Equal(BeatnikConversation.ConversationType.kAccessory, pet.conversation.GetConversationType());
+			Tap("HUDMgr/ConversationBubble");
+			UnityHost.Step(120);
+			Tap("HUDMgr/ConversationBubble");
+			pet.GetBuilder().SetAccessory(BeatnikAccessories.kHat, "beret");
+			Go("closet");
+			Assert.Null(Find("HUDMgr/UIRoot/ClothingStoreUI"));
+			Assert.NotNull(Find("HUDMgr/UIRoot/ClosetUI"));
+			Assert.True(pet.conversation.HasSomethingToSay());
+			Assert.Equal(BeatnikConversation.ConversationType.kAccessory, pet.conversation.GetConversationType());
+		} finally {
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	// The back key closes the dialog on top and nothing else: the scene stays.
@@ -309,6 +318,7 @@ public class CityTests : GameTest {
 		Inventory.ModifyNumIngredients("flour", 1);
 		Go("kitchen");
 		const string ui = "HUDMgr/UIRoot/";
+		Assert.Null(UnityHost.FindPath(ui + "KitchenMixUI/MixButton"));
 		Tap(ui + "FoodInventoryUI/Grid/flour");
 		Tap(ui + "FoodInventoryUI/Grid/egg");
 		Tap(ui + "KitchenMixUI/MixButton");

@@ -125,7 +125,8 @@ public class SocialTests : GameTest {
 		Play();
 		SceneMgr.Instance.GoToScene("coffee_shop");
 		Tap("CoffeeShop/PhotoboothButton");
-		Until(() => SceneType == "photobooth");
+		Until(() => UnityHost.FindPath("Photobooth/PhotoButton") != null);
+		UnityHost.Step(1);
 		Assert.Null(UnityHost.FindPath("Photobooth/SwitchCameraButton"));
 		Tap("Photobooth/PhotoButton");
 		Find("HUDMgr/SocialShareUI/Root");
