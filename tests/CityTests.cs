@@ -399,7 +399,6 @@ public class CityTests : GameTest {
 		Assert.Equal("", stranger.nameMesh.text);
 
 		UnityHost.Tap(friend.beatnik.gameObject);
-		UnityHost.Step(1);
 		Assert.Equal(friend.playerName, friend.nameMesh.text);
 		Assert.Equal(1, Profile.GetValue("city_unique_poke_count", 0));
 		Assert.Equal(1, Profile.GetValue("city_friend_unique_poke_count", 0));
