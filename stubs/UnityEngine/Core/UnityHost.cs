@@ -221,8 +221,8 @@ namespace UnityEngine {
 		// --- the touch screen's stand-in --------------------------------------------------------
 
 		// A press and a release on an object, as a finger on the touch screen would: Input's button 0 held at the object's
-		// screen point for a frame, then a frame that sees it lifted, NGUI's OnPress/OnClick and the OnMouse messages. False
-		// when its collider is off.
+		// screen point for a frame, NGUI's OnPress/OnClick and the OnMouse messages, then a frame that sees the finger lifted.
+		// False when its collider is off.
 		public static bool Tap(GameObject go) {
 			if (!Press(go)) return false;
 			Release();
