@@ -215,8 +215,9 @@ public class CityTests : GameTest {
 	[Fact]
 	public void J41_TheClothingStoreAndClosetOpenTheirScreensAndNewClothesAreRemarkedOnLeaving() {
 		// The local clock at 2 a.m., when a new pet starts with its late-night line: a bubble to tap away first.
+		// Etc/GMT+N is N hours behind UTC, so N is the UTC hour less 2, kept within -12..11.
 		string zone = Environment.GetEnvironmentVariable("TZ");
-		Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (12 - (2 - DateTime.UtcNow.Hour + 36) % 24).ToString("+0;-0"));
+		Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + ((DateTime.UtcNow.Hour + 10) % 24 - 12).ToString("+0;-0"));
 		TimeZoneInfo.ClearCachedData();
 		try {
 			StartInCity();
