@@ -14,10 +14,12 @@ public class CityTests : GameTest {
 	}
 
 	// From the start as a player: the title's Play button, the downloads, then the city.
-	void StartInCity() {
+	void StartInCity(bool friendsFirst = false) {
 		if (server == null) StartServer();
 		Start();
 		UnityHost.Step(70);
+		// Friends' saves come over the network after sign-in; the city's walkers are built from those that have come by then.
+		for (int i = 0; i < 900 && friendsFirst && FriendDataMgr.Instance.friendSavesWithBeatniks.Count == 0; i++) UnityHost.Step(1);
 		Tap("Title/UIRoot/PlayButton");
 		for (int i = 0; i < 900 && SceneMgr.Instance.GetCurrentSceneType() == "title"; i++) UnityHost.Step(1);
 		Go("city");
@@ -32,10 +34,10 @@ public class CityTests : GameTest {
 		return pet;
 	}
 
-	void RestartInCity() {
+	void RestartInCity(bool friendsFirst = false) {
 		Program.Quit();
 		UnityHost.Reset();
-		StartInCity();
+		StartInCity(friendsFirst);
 	}
 
 	static void Go(string scene) {
@@ -391,7 +393,7 @@ public class CityTests : GameTest {
 		SaveData.Instance.Save();
 		for (int i = 0; i < 100 && server.PutCount < puts + 2; i++) UnityHost.Step(1);
 		server.AddFriend("friend1", server.LastPublicSave);
-		RestartInCity();
+		RestartInCity(friendsFirst: true);
 
 		CityWalkingBeatnik[] walkers = UnityEngine.Object.FindObjectsOfType<CityWalkingBeatnik>();
 		CityWalkingBeatnik friend = walkers.Single(w => w.isSomePlayersBeatnik);
