@@ -14,12 +14,10 @@ public class CityTests : GameTest {
 	}
 
 	// From the start as a player: the title's Play button, the downloads, then the city.
-	void StartInCity(bool friendsFirst = false) {
+	void StartInCity() {
 		if (server == null) StartServer();
 		Start();
 		UnityHost.Step(70);
-		// Friends' saves come over the network after sign-in; the city's walkers are built from those that have come by then.
-		for (int i = 0; i < 900 && friendsFirst && FriendDataMgr.Instance.friendSavesWithBeatniks.Count == 0; i++) UnityHost.Step(1);
 		Tap("Title/UIRoot/PlayButton");
 		for (int i = 0; i < 900 && SceneMgr.Instance.GetCurrentSceneType() == "title"; i++) UnityHost.Step(1);
 		Go("city");
@@ -34,10 +32,10 @@ public class CityTests : GameTest {
 		return pet;
 	}
 
-	void RestartInCity(bool friendsFirst = false) {
+	void RestartInCity() {
 		Program.Quit();
 		UnityHost.Reset();
-		StartInCity(friendsFirst);
+		StartInCity();
 	}
 
 	static void Go(string scene) {
@@ -393,9 +391,12 @@ public class CityTests : GameTest {
 		SaveData.Instance.Save();
 		for (int i = 0; i < 100 && server.PutCount < puts + 2; i++) UnityHost.Step(1);
 		server.AddFriend("friend1", server.LastPublicSave);
-		RestartInCity(friendsFirst: true);
+		RestartInCity();
 
 		CityWalkingBeatnik[] walkers = UnityEngine.Object.FindObjectsOfType<CityWalkingBeatnik>();
+		// The friend's save comes over the network after the Play button's sign-in, while the city loads; a walker
+		// shows it once it is built or rebuilt after that.
+		Until(() => walkers.Any(w => w.isSomePlayersBeatnik));
 		CityWalkingBeatnik friend = walkers.Single(w => w.isSomePlayersBeatnik);
 		CityWalkingBeatnik stranger = walkers.Single(w => !w.isSomePlayersBeatnik);
 		Assert.Equal("Ziggy", friend.nameMesh.text);
