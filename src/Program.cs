@@ -304,7 +304,11 @@ public static partial class Program {
 				UnityHost.SendApplicationMessage("OnApplicationPause", words[0] == "pause");
 				break;
 			case "scene":
-				if (words.Length > 1) SceneMgr.Instance.GoToScene(words[1]);
+				if (words.Length < 2) break;
+				// As on the device, the first frame (SceneMgr's Start reads the scenes data) runs before the player can act.
+				if (Time.frameCount == 0) UnityHost.Step(1);
+				if (DataMgr.Instance.GetFileArray("scenes").GetArrayWithTag("scenes").GetArrayWithTag(words[1]) == null) goto default;
+				SceneMgr.Instance.GoToScene(words[1]);
 				break;
 			case "tree":
 				Console.Write(UnityHost.Tree());

@@ -36,6 +36,15 @@ public class CoreTests : GameTest {
 	}
 
 	[Fact]
+	public void SceneAsTheFirstTypedLineGoesThereAndATypeTheScenesDataLacksIsAnUnknownCommand() {
+		Start();
+		Assert.True(Program.Command("scene arcade"));
+		Until(() => SceneMgr.Instance.currentSceneType == "arcade");
+		Assert.True(Program.Command("scene nowhere"));
+		Assert.Equal("arcade", SceneMgr.Instance.currentSceneType);
+	}
+
+	[Fact]
 	public void J5_TokensAreLookedUpWithThePetsNameAndAProfaneNameIsCaught() {
 		StartWithSave();
 		string toast = TextDataMgr.Instance.GetString("toast_new_song").Replace("%0", "Song").Replace("%1", "Band");
