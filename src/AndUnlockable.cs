@@ -54,8 +54,8 @@ public class AndUnlockable : Unlockable {
 			}
 		}
 		data.Clear();
-		for (int i = 0 ; i < unlockNames.Length ; i++) {
-			string unlockName = unlockNames[i];
+		for (int i = 0 ; i < unlockNameList.Count ; i++) {
+			string unlockName = unlockNameList[i];
 			if (unlockName != string.Empty && UnlockMgr.Instance) {
 				UnlockSerializedData d = UnlockMgr.Instance.GetData(unlockName);
 				data.Add(d);
@@ -68,14 +68,18 @@ public class AndUnlockable : Unlockable {
 	}
 
 	/// <summary>
-	/// Only OnUnlocked is removed here; OnLocked and OnWitnessedUnlock stay attached to the
-	/// records.
+	/// OnUnlocked, OnLocked and OnWitnessedUnlock are all removed from the records here.
 	/// </summary>
 	protected override void OnDestroy () {
 		foreach (UnlockSerializedData d in data) {
 			if (d != null) {
 				d.OnUnlocked -= new DefaultHandler(data_OnUnlocked);
+				d.OnLocked -= new DefaultHandler(data_OnLocked);
+				d.OnWitnessedUnlock -= new DefaultHandler(data_OnWitnessedUnlock);
 			}
+		}
+		if (SaveData.Instance) {
+			SaveData.Instance.OnDataLoaded -= new DefaultHandler(Instance_OnDataLoaded);
 		}
 		CheatMgr.OnCheatUnlock -= new DefaultHandler(CheatMgr_OnCheatUnlock);
 	}
