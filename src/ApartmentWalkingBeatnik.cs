@@ -48,10 +48,17 @@ public class ApartmentWalkingBeatnik : MonoBehaviour {
 			return;
 		}
 		var originalTarget = targetPosition;
+		var farEnd = (originalTarget - leftmostPos.position).magnitude > (originalTarget - rightmostPos.position).magnitude
+			? leftmostPos.position : rightmostPos.position;
 		// Keeps picking points until the new one is at least minWalkDistance away from the old
-		// target; if the two end points are closer together than that, this never ends.
-		while ((originalTarget - targetPosition).magnitude < minWalkDistance) {
-			targetPosition = UnityEngine.Vector3.Lerp(leftmostPos.position, rightmostPos.position, UnityEngine.Random.Range(0f, 100f)/100f);
+		// target; if no point on the span is that far, the farther end point is used instead.
+		if ((originalTarget - farEnd).magnitude <= minWalkDistance) {
+			targetPosition = farEnd;
+		}
+		else {
+			while ((originalTarget - targetPosition).magnitude < minWalkDistance) {
+				targetPosition = UnityEngine.Vector3.Lerp(leftmostPos.position, rightmostPos.position, UnityEngine.Random.Range(0f, 100f)/100f);
+			}
 		}
 		beatnik.animationController.ExternalRequestNextState(BeatnikAnimationController.AnimationState.kWalking);
 		var wasMovingLeft = movingLeft;
