@@ -399,7 +399,7 @@ public class BeatnikAnimationController : Pettable
                }
            }
 
-			if( beatnik.brain.IsSad() == true && MasterMusicPlayer.Instance.IsPlaying() == false )
+			if( beatnik.brain.IsSad() == true && MasterMusicPlayer.Instance && MasterMusicPlayer.Instance.IsPlaying() == false )
 			{
 				if( instant )
 				{
@@ -445,7 +445,7 @@ public class BeatnikAnimationController : Pettable
 			break;
 		case AnimationState.kPetting:
 
-			if( beatnik.brain.IsSad() == true && MasterMusicPlayer.Instance.IsPlaying() == false )
+			if( beatnik.brain.IsSad() == true && MasterMusicPlayer.Instance && MasterMusicPlayer.Instance.IsPlaying() == false )
 			{
 				if( instant )
 				{
