@@ -101,6 +101,12 @@ public class BeatnikAudioReactions : MonoBehaviour
         {
             _animCtrl.OnAnimStateChanged -= OnAnimStateChanged;
         }
+
+        if (TimeMgr.Instance)
+        {
+            TimeMgr.Instance.OnCountdownTimerStarted -= Instance_OnCountdownTimerStarted;
+            TimeMgr.Instance.OnCountdownTimerComplete -= Instance_OnCountdownTimerComplete;
+        }
     }
 
     void OnAnimStateChanged(BeatnikAnimationController sender, BeatnikAnimationController.AnimStateEventArgs e)
