@@ -138,6 +138,11 @@ public class BeatnikConversation : MonoBehaviour
         {
             SceneMgr.Instance.OnSceneSwitched -= Instance_OnSceneSwitched;
         }
+
+        if (BeatnikMgr.Instance)
+        {
+            BeatnikMgr.Instance.OnCurrentBeatnikChanged -= Instance_OnCurrentBeatnikChanged;
+        }
     }
 
 
