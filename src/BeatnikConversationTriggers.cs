@@ -164,7 +164,7 @@ public class BeatnikConversationTriggers : MonoBehaviour
         }
 
         // Whole days since creation, e.g. 200000 seconds is 2 days.
-        long secondsSince = TimeMgr.Instance.GetUtcSeconds() - beatnik.GetPrivateData().GetCreationTime();
+        long secondsSince = TimeMgr.Instance ? TimeMgr.Instance.GetUtcSeconds() - beatnik.GetPrivateData().GetCreationTime() : 0L;
         int days = (int)(secondsSince / 86400L);
 
         // Milestone day counts; token growing_friendship_N pairs with the Nth entry, so entries
