@@ -10,7 +10,7 @@ using System.Collections.Generic;
 [RequireComponent(typeof(Animator))]
 public class BeatnikCreator : MonoBehaviour
 {
-	public static BeatnikCreator Instance; // Singletonish. Set on start.
+	public static BeatnikCreator Instance; // Singletonish. Set on awake.
 
 	public Amoeba amoeba; // gameobject we wish to populate/drive
 	public BeatnikSongPlayer beatnikSongPlayer; // The object manager audio for us
@@ -58,12 +58,16 @@ public class BeatnikCreator : MonoBehaviour
 	public delegate void RandomizeSelectionHandler( object sender );
 	public RandomizeSelectionHandler OnSelectionRandomize;
 
+	// Other creation scripts reach this through Instance in their own Start, so it is set before
+	// any Start runs.
+	void Awake()
+	{
+		Instance = this;
+	}
+
 	void Start()
 	{
 		state = State.kPicking;
-        // Other creation scripts reach this through Instance in their own Start, so it must be set
-        // before those run or they will hit null.
-        Instance = this;
 
 		// Animation state for machine creation display
 		animator.Play( pickerAnimatorState, 0 );
@@ -347,6 +351,7 @@ public class BeatnikCreator : MonoBehaviour
 			state = State.kPicking;
 
 			amoeba.gameObject.SetActive( true );
+			animator.speed = 1;
 			animator.Play( pickerAnimatorState, 0 );
 
 			// Raised without a null check, so at least one button row must be subscribed before a

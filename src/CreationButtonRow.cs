@@ -9,8 +9,8 @@ public class CreationButtonRow : MonoBehaviour
 	public BeatnikCreator.Category partType; // Enum listing in beatnikCreator so we have a type with this row of buttons, and can send type-specifc envents
 
 	/// <summary>
-	/// Needs BeatnikCreator.Instance to be set, so the creator's Start must run first. These
-	/// handlers are never removed.
+	/// Needs BeatnikCreator.Instance, which the creator sets in Awake. These handlers are never
+	/// removed.
 	/// </summary>
 	void Start()
 	{
