@@ -47,6 +47,12 @@ public class BeatnikMgr : MonoBehaviour {
 
     void OnDestroy() {
         SharedResources.OnInstanceSet -= SharedResources_OnInstanceSet;
+        if(SaveData.Instance != null)
+            SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+        if(SceneMgr.Instance != null) {
+            SceneMgr.Instance.OnSceneSwitched -= Instance_OnSceneSwitched;
+            SceneMgr.Instance.OnLoadStateChanged -= Instance_OnLoadStateChanged;
+        }
         // Only clears the static when it still points here, so a newer manager that set Instance
         // is kept.
         if(Instance == this)
