@@ -176,7 +176,9 @@ public class BeatnikSongPlayer : MonoBehaviour
             track.Stop ();
         }
         track.clip = sound;
-        track.timeSamples = (int)(time * track.clip.frequency);
+        if (track.clip != null) {
+            track.timeSamples = (int)(time * track.clip.frequency);
+        }
         if (wasPlaying) {
             track.Play ();
         }
