@@ -295,7 +295,7 @@ public class BeatniksFacebookMgr : MonoBehaviour {
         });
         // This flag is cleared as soon as the permission fetch is started, before its callback
         // arrives, so a new reauthorization can begin while that fetch is still running.
-        requestingAuthorization = false;
+        SetInReauth(false);
     }
     void OnReuthorizationFailure(P31Error error){
         _curRequestState = RequestState.Error;
@@ -305,7 +305,7 @@ public class BeatniksFacebookMgr : MonoBehaviour {
             OnPermissionsUpdated(this, null);
         }
 
-        requestingAuthorization = false;
+        SetInReauth(false);
     }
 
     void OnPostImageComplete( string error, object result ){
