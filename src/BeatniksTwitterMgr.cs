@@ -46,7 +46,10 @@ public class BeatniksTwitterMgr : MonoBehaviour
     {
         // A nonzero "disable_social_sharing" value turns every Twitter call into an immediate
         // success.
-        _isSocialDisabled = Convert.ToBoolean(DataMgr.Instance.GetFileArray("global").GetTaggedInt("disable_social_sharing"));
+        if (DataMgr.Instance)
+        {
+            _isSocialDisabled = Convert.ToBoolean(DataMgr.Instance.GetFileArray("global").GetTaggedInt("disable_social_sharing"));
+        }
 
         Prime31.TwitterManager.loginSucceededEvent += OnLoginSuccess;
         Prime31.TwitterManager.loginFailedEvent += OnLoginFailure;
