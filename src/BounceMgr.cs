@@ -500,7 +500,8 @@ public class BounceMgr : MonoBehaviour {
 				ActivatePlatform(next);
 				// Moving to earlier platforms while they are back on screen, re-showing them.
 				next = topPlatformBelowCamera.mPrevPlatform;
-				topPlatformBelowCamera = next;
+				if(next != null)
+					topPlatformBelowCamera = next;
 			}
 		}
 		
