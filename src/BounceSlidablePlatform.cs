@@ -13,9 +13,9 @@ public class BounceSlidablePlatform : BouncePlatform {
 
 	void Update () {
 		float deltaProgress = slideProgress - smoothedSlideProgress;
-		// The smoothed value moves toward slideProgress by at most 1.5·deltaTime·slideProgress per
-		// frame, so it stays still while slideProgress is 0.
-		deltaProgress = deltaProgress < 0 ? Mathf.Max( deltaProgress, -1.5f * Time.deltaTime * slideProgress ) : Mathf.Min( deltaProgress, 1.5f * Time.deltaTime * slideProgress );
+		// The smoothed value moves toward slideProgress by at most 1.5·deltaTime per
+		// frame.
+		deltaProgress = deltaProgress < 0 ? Mathf.Max( deltaProgress, -1.5f * Time.deltaTime ) : Mathf.Min( deltaProgress, 1.5f * Time.deltaTime );
 		smoothedSlideProgress += deltaProgress;
 
 		// The value is capped just below 1, probably so Animator.Play at normalized time 1 does
