@@ -427,15 +427,14 @@ public class ConversationBubble : MonoBehaviour
 						emotionMap[i + bbLetterOffset] = emotionConfig.GetArray(emotion_index).GetString(0);
 						
 						str = str.Remove(i, textTrigger.Length);
-						// Steps back so the character that moved into position i is still checked
-						// below.
+						// Steps back so the character that moved into position i is still checked.
 						i--;//compensate for str being one character shorter.
 
 						break;
 					}
 				}
 			}
-			if (str[i] == '[')
+			else if (c == '[')
 			{
 				// A '[' with no closing ']' is left in the text as is.
 				for (int j = i + 1; j < str.Length; ++j)
@@ -446,6 +445,8 @@ public class ConversationBubble : MonoBehaviour
 						BBCodeTags[i + bbLetterOffset] = bbCode;
 						str = str.Remove(i, bbCode.Length);
 						bbLetterOffset += bbCode.Length;
+						// Steps back so the character that moved into position i is still checked.
+						i--;
 
 						break;
 					}
