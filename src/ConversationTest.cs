@@ -43,7 +43,10 @@ public class ConversationTest : MonoBehaviour
 		RandomBeatnikWithPersonality( "grumpy" );
 
 		SaveData.Instance.OnDataPresave += Instance_OnDataPresave;
-		DataMgr.Instance.OnDataUpdated += new DefaultHandler( Instance_OnDataUpdated );
+		if(DataMgr.Instance)
+		{
+			DataMgr.Instance.OnDataUpdated += new DefaultHandler( Instance_OnDataUpdated );
+		}
 
 		// Both lists stay null when DataMgr is missing, and the list buttons check for null.
 		DetermineAvailableSpeechTokens();
@@ -68,7 +71,10 @@ public class ConversationTest : MonoBehaviour
 		BeatnikMgr.Instance.SetCurrentBeatnik(realCurrentBeatnik);
 
 		SaveData.Instance.OnDataPresave -= Instance_OnDataPresave;
-		DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+		if(DataMgr.Instance)
+		{
+			DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+		}
 	}
 
 	void Instance_OnDataPresave( object sender, EventArgs args )
@@ -168,7 +174,7 @@ public class ConversationTest : MonoBehaviour
 			}
 		}
 
-		int count = mode == Mode.kBeatnik ? availableSpeechTokens.Length : availablePopups.Length;
+		int count = Math.Max( 1, mode == Mode.kBeatnik ? ( availableSpeechTokens != null ? availableSpeechTokens.Length : 0 ) : ( availablePopups != null ? availablePopups.Length : 0 ) );
 
 		if(GUI.Button(GetScreenRect(0, 5, 6, 6), "<<"))
 		{
