@@ -168,7 +168,7 @@ public class Credits : MonoBehaviour
 				
 				ret += TextDataMgr.Instance.GetString(replacement);
 
-				index = endIndex + 1;
+				index = endIndex < s.Length ? endIndex + 1 : -1;
 			}
 			else
 			{
