@@ -106,11 +106,12 @@ public class CurrencySpawner : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Keeps finishSpawning set for 0.1 seconds, long enough for running coroutines to see it; a
+	/// Keeps finishSpawning set for at least 0.1 seconds and one spawnRate, counted in unscaled
+	/// time as the spawn loops count their waits, long enough for running coroutines to see it; a
 	/// spawn started in that window also ends after a single pickup.
 	/// </summary>
 	IEnumerator ResetFinish() {
-		yield return new WaitForSeconds(0.1f);
+		yield return StartCoroutine(WaitForSecondsUnisgned.Wait(Mathf.Max(0.1f, spawnRate)));
 		finishSpawning = false;
 	}
 
