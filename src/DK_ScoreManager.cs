@@ -18,6 +18,8 @@ public class DK_ScoreManager : MonoBehaviour {
 	
 	private int maxPayout;
 	
+	private bool gameOverHandled;
+	
 	
 	private void Start ()
 	{
@@ -100,10 +102,15 @@ public class DK_ScoreManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Any game over pays out, so a second GameOver event would pay a second time.
+	/// The first game over pays out; later GameOver events in the same game are ignored.
 	/// </summary>
 	private void HandleGameOver()
 	{
+		if (gameOverHandled) {
+			return;
+		}
+		gameOverHandled = true;
+
 		minigame.UpdateCurrentScore (currentScore);
 
 		int totalWinnings = currentScore;

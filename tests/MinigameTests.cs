@@ -270,6 +270,8 @@ public class MinigameTests : GameTest {
 		int coins = InventoryMgr.Instance.GetCurrency(), xp = XPMgr.Instance.GetCurrentBeatnikXPThisLevel();
 		Go("omg");
 		Eat(4);
+		// A second bird in the same run pays nothing more.
+		Crash();
 		Crash();
 		MinigameResultsUI results = PaidResults();
 		Assert.Equal(coins + 4, InventoryMgr.Instance.GetCurrency());
