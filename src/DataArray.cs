@@ -67,15 +67,15 @@ public class DataArray
 	//find an array using the Tag
 	public DataArray GetArrayWithTag(string tag)
 	{
-		// Returns the first child array whose first node is a string equal to the tag; a nested
-		// empty array would throw at GetNode(0).
+		// Returns the first child array whose first node is a string equal to the tag; nested
+		// empty arrays are skipped.
 		for(int i = 0; i < nodes.Length; i++)
 		{
 			if(nodes[i].GetDataType() == DataNodeType.kArray)
 			{
 				DataArray childArray = nodes[i].Array();
 				
-				if(childArray.GetNode(0).GetDataType() == DataNodeType.kString)
+				if(childArray.GetNumNodes() > 0 && childArray.GetNode(0).GetDataType() == DataNodeType.kString)
 				{
 					if(tag == childArray.GetString(0))
 						return childArray;
@@ -95,7 +95,7 @@ public class DataArray
 			{
 				DataArray childArray = nodes[i].Array();
 				
-				if(childArray.GetNode(0).GetDataType() == DataNodeType.kInt)
+				if(childArray.GetNumNodes() > 0 && childArray.GetNode(0).GetDataType() == DataNodeType.kInt)
 				{
 					if(tag == childArray.GetInt(0))
 						return childArray;
