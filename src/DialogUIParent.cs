@@ -133,7 +133,7 @@ public class DialogUIParent : MonoBehaviour
         // Blockers are a set, so adding the same object twice needs only one removal.
         blockers.Remove(blocker);
 
-        if (turnOnWhenUnblocked && blockers.Count == 0)
+        if (turnOnWhenUnblocked && blockers.Count == 0 && children.Count > 0)
         {
             TurnOn();
         }
