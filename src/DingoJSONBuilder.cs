@@ -79,7 +79,7 @@ public class DingoJSONBuilder
     {
         if (needsComma)
             json += ",";
-        json += "\"" + name + "\":\"" + value + "\"";
+        json += "\"" + name + "\":\"" + value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\"";
         needsComma = true;
     }
     public void AddField(string name, DingoJSONBuilder value)
