@@ -575,8 +575,15 @@ public class DingoMgr : MonoBehaviour
             req.uri = new Uri(originalURL.Replace(GetDingoSessionPlaceholderString(), GetDingoSessionId()));
 
             yield return req.Send();
-            // The resend has no null check on the response, unlike the first send.
-            json = JSON.Parse(req.response.Text);
+            // The resend checks the response the same way as the first send.
+            json = null;
+            if (req.response != null)
+                json = JSON.Parse(req.response.Text);
+            if (json == null)
+            {
+                BeatniksDebugMgr.LogWarning("BAD RESPONSE");
+                yield break;
+            }
 
             if (json["result"].AsInt == (int)(DingoReturnCode.R_OAUTH_FAIL))
             {
