@@ -22,6 +22,7 @@ public class GenericUnlockable : MonoBehaviour {
 	public bool useWitnessedState;
 
 	private List<bool> childStates;
+	private bool childrenLocked;
 
 	private void Start () {
 		childStates = new List<bool>();
@@ -98,11 +99,12 @@ public class GenericUnlockable : MonoBehaviour {
 			if (!b) {
 				// Visibility is captured just before hiding, so children hidden on purpose stay
 				// hidden after unlock.
-				childStates.Clear();
+				if (!childrenLocked) { childStates.Clear(); }
 				for (int i = 0 ; i < transform.childCount ; i++) {
-					childStates.Add(transform.GetChild(i).gameObject.activeSelf);
+					if (!childrenLocked) { childStates.Add(transform.GetChild(i).gameObject.activeSelf); }
 					transform.GetChild(i).gameObject.SetActive(false);
 				}
+				childrenLocked = true;
 			}
 			else {
 				for (int i = 0 ; i < transform.childCount ; i++) {
@@ -110,6 +112,7 @@ public class GenericUnlockable : MonoBehaviour {
 					// last capture.
 					transform.GetChild(i).gameObject.SetActive(childStates[i]);
 				}
+				childrenLocked = false;
 			}
 		}
 		for (int i = 0 ; i < components.Length ; i++) {
