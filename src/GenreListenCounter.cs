@@ -33,6 +33,21 @@ public class GenreListenCounter : MonoBehaviour
 		{
 			Instance = null;
 		}
+
+		if (SaveData.Instance != null)
+		{
+			SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+		}
+
+		if (DataMgr.Instance != null)
+		{
+			DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+		}
+
+		if (SongCreditor.Instance != null)
+		{
+			SongCreditor.Instance.OnCreditSong -= Instance_OnCreditSong;
+		}
 	}
     
 	// Use this for initialization
