@@ -12,8 +12,8 @@ public class HasAvailableFurnitureOfTypeInStoreTaskCondition : TaskCondition
         type = arr.GetString(1);
     }
 
-    static int lastCheckedFrame = -1;
-    static bool wasSatisfied;
+    int lastCheckedFrame = -1;
+    bool wasSatisfied;
     public override bool IsSatisfied()
     {
         if (lastCheckedFrame == Time.frameCount)
