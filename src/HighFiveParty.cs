@@ -302,6 +302,8 @@ public class HighFiveParty : MonoBehaviour {
 		        {
 		            if( currentSequenceTargets != null )
 		            {
+		                SetStreak( 0 );
+		                
 		                if( OnSequenceNotHit != null )
 		                    OnSequenceNotHit( this, null );
 		                    
