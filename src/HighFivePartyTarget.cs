@@ -144,8 +144,7 @@ public class HighFivePartyTarget : Touchable {
 			// A touch outside the window counts as a miss right away, and the hand cannot be
 			// touched again.
 			missed = true;
-			wrongHand.enabled = true;
-			collider.enabled = false;
+			MissedTarget();
 		}
 	}
 
