@@ -43,13 +43,13 @@ public class IntroCutscene : MonoBehaviour {
         AnimatorStateInfo clipInfo = cutsceneAnimator.GetCurrentAnimatorStateInfo(0);
         float animationDuration = 0;
         if(clipInfo.length > 0) {
-            animationDuration = (float)audio.timeSamples / (float)audio.clip.frequency / clipInfo.length;
+            animationDuration = (float)cutsceneAudio.timeSamples / (float)cutsceneAudio.clip.frequency / clipInfo.length;
         }
         if(!finished)
             cutsceneAnimator.Play("introcutscene", 0, animationDuration);
         // The end is signalled by the audio stopping. The paused flag prevents an app pause, which
         // also stops audio, from being taken as the end.
-        if(!audio.isPlaying && !paused) {
+        if(!cutsceneAudio.isPlaying && !paused) {
             CutsceneFinished();
         }
     }
