@@ -64,6 +64,20 @@ public class InventoryMgr : MonoBehaviour
 	}
     private void OnDestroy()
     {
+        if (DataMgr.Instance != null)
+        {
+            DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+        }
+        if (SaveData.Instance != null)
+        {
+            SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+        }
+        if (TimeMgr.Instance != null)
+        {
+            TimeMgr.Instance.OnCountdownTimerStarted -= Instance_OnCountdownTimerStarted;
+            TimeMgr.Instance.OnCountdownTimerComplete -= Instance_OnCountdownTimerComplete;
+        }
+
         // The instance is cleared only when it is this one, so a newer instance that has already
         // registered keeps its reference.
         if (InventoryMgr.Instance == this)
