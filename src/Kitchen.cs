@@ -198,6 +198,9 @@ public class Kitchen : MonoBehaviour {
 		if (ui) {
 			Destroy (ui);
 		}
+		if (mixUI) {
+			Destroy (mixUI.gameObject);
+		}
 		ui = null;
 		foodUi = null;
 
