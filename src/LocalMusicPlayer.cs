@@ -152,12 +152,12 @@ public class LocalMusicPlayer : MusicPlayer
 	}
 	
 	/// <summary>
-	/// songList is null until PopulateSongList has run, so this needs Start to have built the list
-	/// first.
+	/// songList is null until PopulateSongList has run, so nothing is stored before Start has built
+	/// the list.
 	/// </summary>
 	private void UpdateSongCountIfReady()
 	{
-		if (DataMgr.Instance.hasFinalized && OTAAssetMgr.Instance.IsDone() && SaveData.Instance.hasLoaded)
+		if (songList != null && DataMgr.Instance.hasFinalized && OTAAssetMgr.Instance.IsDone() && SaveData.Instance.hasLoaded)
 			SaveData.Instance.GetPrivateData().GetLocalData().SetValue("local_song_count", songList.Length);
 	}
 	
@@ -233,6 +233,7 @@ public class LocalMusicPlayer : MusicPlayer
 		{
 			PopulateSongList(); // Convert the entries in the song list to our Song objects.
 			ExtractArtistsAndAlbums();
+			UpdateSongCountIfReady();
 		}
 		
 		started = true;
