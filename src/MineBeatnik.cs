@@ -312,7 +312,7 @@ public class MineBeatnik : MonoBehaviour
 			bufferedEdgeDistance = d.GetEdgeDistance() + buffer;
 
 		// Direction is worked out again, since the stop point may have switched sides.
-		countUp = bufferedEdgeDistance < d.GetEdgeDistance();
+		countUp = currentEdgeDistance < bufferedEdgeDistance;
 
 		Vector3 bufferedTarget = e.GetPositionAtDistance(bufferedEdgeDistance);
 
