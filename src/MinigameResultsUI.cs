@@ -173,6 +173,7 @@ public class MinigameResultsUI : MonoBehaviour {
 	public void AdButtonPressed() {
 		// Subscribed only on press; the handler unsubscribes itself so one ad grants XP at most
 		// once.
+		BeatniksChartboostMgr.Instance.OnGiveAdReward -= Instance_OnGiveAdReward;
 		BeatniksChartboostMgr.Instance.OnGiveAdReward += Instance_OnGiveAdReward;
 		BeatniksChartboostMgr.Instance.ShowVideoInterstitial();
 	}
