@@ -336,6 +336,17 @@ public class NewMusicPlayerUI : MonoBehaviour
 				MasterMusicPlayer.Instance.OnSongFinished -= OnSongFinished;
 			}
 			
+			if (LocalMusicPlayer.Instance != null)
+			{
+				LocalMusicPlayer.Instance.OnSongListPopulated -= Instance_OnSongListPopulated;
+			}
+			
+			if (BeatniksFacebookMgr.Instance != null)
+			{
+				BeatniksFacebookMgr.Instance.OnLoginStatusChanged -= this.Instance_OnLoginStatusChanged;
+				BeatniksFacebookMgr.Instance.OnPermissionsUpdated -= this.Instance_OnPermissionsUpdated;
+			}
+			
 			if (Instance == this)
 				Instance = null;
 		}
@@ -471,6 +482,11 @@ public class NewMusicPlayerUI : MonoBehaviour
 				{
 					playlist.Add(GetSongAtIndex(i));
 				}
+			}
+			
+			if (playlist.Count == 0)
+			{
+				return;
 			}
 			
 			// Only local songs are queued. The "as" cast leaves a null entry for any song that is
