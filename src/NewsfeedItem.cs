@@ -1,5 +1,6 @@
 using System.IO;
 using System;
+using System.Globalization;
 using SimpleJSON;
 
 /// <summary>
@@ -106,12 +107,12 @@ public class NewsfeedItem : SerializableData
     }
 
     /// <summary>
-    /// The "starts" text is parsed with the device's current culture settings.
+    /// The "starts" text is parsed with the invariant culture, independent of the device locale.
     /// </summary>
     public DateTime GetStartTime()
     {
         string startString = node["starts"];
-        DateTime startTime = DateTime.Parse(startString);
+        DateTime startTime = DateTime.Parse(startString, CultureInfo.InvariantCulture);
         return startTime;
     }
 
