@@ -49,6 +49,18 @@ public class NewsfeedItemUI : MonoBehaviour
 	{
 	}
 
+	void OnDestroy()
+	{
+		if( collapsedTex != null )
+		{
+			Destroy( collapsedTex );
+		}
+		if( expandedTex != null )
+		{
+			Destroy( expandedTex );
+		}
+	}
+
 	public void ConfigureFromNewsfeedItem(NewsfeedItem item)
 	{
 		this.item = item;
