@@ -378,8 +378,8 @@ public class OTAAssetMgr : MonoBehaviour {
 
 			DataArray songsFile = DataMgr.Instance.GetFileArray("songs");
 
-			// Iterates the songs data file, not songData; a song missing from songData throws here
-			// when its file is absent.
+			// Iterates the songs data file, not songData; a song missing from songData ends the run
+			// as an error when its file must be downloaded.
 			for(int i = 0; i < songsFile.GetNumNodes(); ++i) {
 
 				DataArray songArr = songsFile.GetArray(i);
@@ -387,7 +387,7 @@ public class OTAAssetMgr : MonoBehaviour {
 
 				string localPath = Application.persistentDataPath + "/Songs/" + songArr.GetTaggedString("path");
 
-				if(!System.IO.File.Exists(localPath)) {
+				if(!System.IO.File.Exists(localPath) || !SaveData.Instance.GetDeviceData().GetSongDownloadComplete(name)) {
 
 					//If caching is forced and we think we should download, this is a problem so just bail
 					if(forceCache) {
@@ -401,7 +401,22 @@ public class OTAAssetMgr : MonoBehaviour {
 
 					}
 
-					string remotePath = songData[name];
+					string remotePath;
+
+					if(!songData.TryGetValue(name, out remotePath)) {
+
+						BeatniksDebugMgr.LogError("No data for song " + name);
+
+						error = true;
+
+						if(errorCallback != null)
+							errorCallback();
+
+						yield break;
+
+					}
+
+					System.IO.File.Delete(localPath);
 
 					javaDownloader.Call("enqueueDownload", name, remotePath, "file:///" + localPath);
 
@@ -479,7 +494,7 @@ public class OTAAssetMgr : MonoBehaviour {
 
 			}
 
-			this.paused = paused;
+			this.paused = paused && !ready;
 
 			if(!ready) {
 				
