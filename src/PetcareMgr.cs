@@ -742,8 +742,8 @@ public class PetcareMgr : MonoBehaviour
 		}
 
 		// The flag is cleared before the top-up. If the new value is at or above the threshold,
-		// UpdateParameterState then sees no low-state change and raises no low-state event, but it
-		// still clears critical.
+		// UpdateParameterState then sees no low-state change, so the low-state event is raised
+		// here afterwards; it still clears critical.
 		isActiveBeatnikParamLow[param] = false;
 		if(GetParam(param) < paramPositiveResetAmount[param])
 		{
@@ -753,6 +753,10 @@ public class PetcareMgr : MonoBehaviour
 		}
 		
 		UpdateParameterState( param );
+		if( !isActiveBeatnikParamLow[param] )
+		{
+			OnActiveBeatnikParamChanged[param]();
+		}
 	}
 
 	public bool GetActiveBeatnikDirty( bool forceUpdate = false)
