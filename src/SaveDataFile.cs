@@ -22,6 +22,7 @@ public abstract class SaveDataFile : SerializableData
 		
 		string localPath = GetLocalSaveFilePath();
 		string tempFilePath = localPath+".temp";
+		bool saved = false;
 		
 		// Writes to a temp file first, so a failure while writing cannot corrupt the existing
 		// save.
@@ -30,6 +31,7 @@ public abstract class SaveDataFile : SerializableData
 			
 
 			SaveToStream(fs, formatter, encryptor);
+			saved = true;
 		}
 		catch (Exception e) {
 			BeatniksDebugMgr.LogError("Error saving " + DebugIdentifier() + " to file");
@@ -41,11 +43,12 @@ public abstract class SaveDataFile : SerializableData
 				fs.Dispose();
 			}
 			
-			// Runs even if the write failed, so a partly written temp file can still replace the
-			// old save.
+			// Only a fully written temp file replaces the old save.
 			try {
-				File.Delete(localPath);
-				CopySave(localPath, tempFilePath);
+				if (saved) {
+					File.Delete(localPath);
+					CopySave(localPath, tempFilePath);
+				}
 			}
 			catch (System.Exception e) {
 				BeatniksDebugMgr.LogError("Error copying temp " + DebugIdentifier() + " to file");
@@ -70,9 +73,8 @@ public abstract class SaveDataFile : SerializableData
 		try {
 			using (MemoryStream ms = new MemoryStream()) {
 				SaveToStream(ms, formatter, encryptor);
-				// GetBuffer returns the whole internal buffer, which can include unused trailing
-				// bytes past the written length.
-				return System.Convert.ToBase64String(ms.GetBuffer());
+				// ToArray returns only the bytes written to the stream.
+				return System.Convert.ToBase64String(ms.ToArray());
 			}
 		}
 		catch (Exception e) {
