@@ -242,9 +242,9 @@ public class Scene : MonoBehaviour {
 			return;
 		if (!AudioMgr.Instance)
 			return;
-		// Audio waits until over-the-air assets have loaded; OTA_OnLoadComplete runs this method
-		// again when they finish.
-		if (!OTAAssetMgr.Instance.IsDone())
+		// Audio waits until over-the-air assets have loaded, which needs the asset manager;
+		// OTA_OnLoadComplete runs this method again when they finish.
+		if (!OTAAssetMgr.Instance || !OTAAssetMgr.Instance.IsDone())
 			return;
 
 		// When skins are listed, the entry for the current skin replaces bgmName; the cast uses
