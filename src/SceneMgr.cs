@@ -250,7 +250,7 @@ public class SceneMgr : MonoBehaviour
 		
 		// Scenes tagged in_back_hierarchy false are skipped as a "last" scene, so "last_scene"
 		// returns past them. The tag defaults to true.
-		if (currentSceneType == string.Empty || currentSceneType == null || sceneData.GetArrayWithTag("scenes").GetArrayWithTag(currentSceneType).GetTaggedBool("in_back_hierarchy", true))
+		if (type != currentSceneType && (currentSceneType == string.Empty || currentSceneType == null || sceneData.GetArrayWithTag("scenes").GetArrayWithTag(currentSceneType).GetTaggedBool("in_back_hierarchy", true)))
 			lastSceneType = currentSceneType;
 		
 		currentSceneType = type;
@@ -261,9 +261,16 @@ public class SceneMgr : MonoBehaviour
 		// if the scene has already been loaded we don't need to re-load it, just send a message to it
 		if (IsSceneLoaded(type))
 		{
-			// A scene already loaded never raises OnSceneLoaded, which is where
-			// transitionInProgress is cleared.
+			// A scene already loaded never raises OnSceneLoaded, so transitionInProgress is
+			// cleared here.
 			this.UpdateActiveScene();
+			transitionInProgress = false;
+			if(!string.IsNullOrEmpty(loadingEnqueuedScene))
+			{
+				string nextScene = loadingEnqueuedScene;
+				loadingEnqueuedScene = null;
+				this.GoToScene(nextScene);
+			}
 		}
 		// load the level (only adding for rhythm game play for now)
 		else

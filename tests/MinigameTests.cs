@@ -262,6 +262,15 @@ public class MinigameTests : GameTest {
 		results.Exit();
 		UnityHost.Step(5);
 		Assert.Equal("city", SceneMgr.Instance.currentSceneType);
+
+		// After a replay, which reloads the game's scene, Back still asks before leaving.
+		Go("omg");
+		Crash();
+		PaidResults().Reset();
+		Until(() => Game.InSession());
+		HUDMgr.Instance.GoBack();
+		UnityHost.Step(2);
+		Assert.Equal("Quit?", Dialog.titleText.text);
 	}
 
 	[Fact]
