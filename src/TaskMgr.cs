@@ -83,6 +83,10 @@ public class TaskMgr : MonoBehaviour
     void Instance_OnDataUpdated(object sender, System.EventArgs e)
     {
         CreateTasks();
+        if(!hasCreatedTasks && SaveData.Instance.hasLoaded)
+        {
+            LoadTaskStates();
+        }
     }
 
     void Instance_OnDataLoaded(object sender, System.EventArgs e)
@@ -120,6 +124,10 @@ public class TaskMgr : MonoBehaviour
 
     void LoadTaskStates()
     {
+        if(tasks == null)
+        {
+            return;
+        }
         // Every task loads its saved state before any task refreshes. No refresh then sees another
         // task still in its unloaded default state.
         foreach(KeyValuePair<string, Task> kv in tasks)
@@ -259,7 +267,7 @@ public class TaskMgr : MonoBehaviour
             OnTaskActivating(this, new TaskArgs(t));
         }
 
-        if (t.IsEverVisible())
+        if (t.IsEverVisible() && HUDMgr.Instance)
         {
             HUDMgr.Instance.EnableNewTaskIndicator();
 
