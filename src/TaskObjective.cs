@@ -324,6 +324,6 @@ public class TaskObjective {
 	}
 	
 	bool ShouldFireCompleteEvent() {
-        return objectiveArr.GetTaggedBool("complete_event", false);
+        return objectiveArr != null && objectiveArr.GetTaggedBool("complete_event", false);
 	}
 }
