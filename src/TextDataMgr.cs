@@ -41,7 +41,7 @@ public class TextDataMgr : MonoBehaviour {
     {
         Color nameColor;
         // Uses black when there is no beatnik or its palette has no text color.
-        if(!BeatnikMgr.Instance.currentBeatnik) {
+        if(BeatnikMgr.Instance == null || !BeatnikMgr.Instance.currentBeatnik) {
             nameColor = Color.black;
         } else {
             if(!BeatnikDataMgr.Instance.paletteTextColor.TryGetValue(BeatnikMgr.Instance.currentBeatnik.GetBuilder().GetColorPalette(), out nameColor)) {
