@@ -20,7 +20,7 @@ public class TimerTaskCondition : TaskCondition
             totalTime = arr.GetFloat(2)*3600f;
         }else
         {
-            totalTime = 1f;
+            totalTime = 0f;
         }
     }
 
@@ -55,7 +55,7 @@ public class TimerTaskCondition : TaskCondition
 
     public override bool HasMeter()
     {
-        return true;
+        return totalTime > 0f;
     }
 
     public override float GetMeterVal()
@@ -67,7 +67,7 @@ public class TimerTaskCondition : TaskCondition
         else
         {
             // With 1800 left of 7200 the meter reads 0.75.
-            return 1.0f - (float)SaveData.Instance.GetPrivateData().GetLocalData().GetCountdownTimer(timer) / totalTime;
+            return totalTime > 0f ? 1.0f - (float)SaveData.Instance.GetPrivateData().GetLocalData().GetCountdownTimer(timer) / totalTime : 0f;
         }
     }
 }
