@@ -25,6 +25,8 @@ public class UIInfiniteScrollView : UIScrollView
         minLoadedItem = populator.GetMinLoadedItem();
         maxLoadedItem = populator.GetMaxLoadedItem();
         totalNumberItems = populator.GetDataListCount();
+
+        base.Start();
     }
     private void Instance_OnStoppedMoving()
     {
