@@ -767,9 +767,9 @@ public class WoS_roundcounter : uScriptLogic
    }
    
    /// <summary>
-   /// Compares the new count with 1. More than 1 refreshes the token for the new count. 1 or less
-   /// sends RoundWin, which then resets the count and shows the token for 0. Greater-than and
-   /// less-or-equal cover every value, so exactly one branch runs. For example, a count of 5 after
+   /// Compares the new count with 1. 1 or more refreshes the token for the new count. Less than 1
+   /// sends RoundWin, which then resets the count and shows the token for 0. Greater-or-equal and
+   /// less-than cover every value, so exactly one branch runs. For example, a count of 5 after
    /// a hit shows entry 5.
    /// </summary>
    void Relay_In_16()
@@ -787,11 +787,11 @@ public class WoS_roundcounter : uScriptLogic
          bool test6 = logic_uScriptCon_CompareInt_uScriptCon_CompareInt_16.LessThan;
       }
       
-      if ( (bool) logic_uScriptCon_CompareInt_uScriptCon_CompareInt_16.GreaterThan )
+      if ( (bool) logic_uScriptCon_CompareInt_uScriptCon_CompareInt_16.GreaterThanOrEqualTo )
       {
          Relay_AtIndex_24();
       }
-      if ( (bool) logic_uScriptCon_CompareInt_uScriptCon_CompareInt_16.LessThanOrEqualTo )
+      if ( (bool) logic_uScriptCon_CompareInt_uScriptCon_CompareInt_16.LessThan )
       {
          Relay_SendCustomEvent_5();
       }

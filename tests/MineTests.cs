@@ -71,8 +71,9 @@ public class MineTests : GameTest {
 		WoS_target_Component[] targets = Items().Where(i => i.is_targeted).ToArray();
 		Tap("MinigameWheelOfStuff/wheel/" + targets[0].name);
 		Assert.False(targets[0].marker.activeSelf);
-		foreach (WoS_target_Component item in targets.Skip(1))
-			Tap("MinigameWheelOfStuff/wheel/" + item.name);
+		Tap("MinigameWheelOfStuff/wheel/" + targets[1].name);
+		Assert.Equal("1 to hit", TargetsLeft());
+		Tap("MinigameWheelOfStuff/wheel/" + targets[2].name);
 		Assert.Equal("Get ready", TargetsLeft());
 		UnityHost.Step(270);
 		Assert.Equal("3 to hit", TargetsLeft());
