@@ -76,6 +76,19 @@ public class XPMgr : MonoBehaviour {
         if (Instance == this) {
             Instance                                                        = null;
         }
+
+        if (BeatnikMgr.Instance != null) {
+            BeatnikMgr.Instance.OnCurrentBeatnikChanged                     -= Instance_OnCurrentBeatnikChanged;
+        }
+        if (DataMgr.Instance != null) {
+            DataMgr.Instance.OnDataUpdated                                  -= Instance_OnDataUpdated;
+        }
+        if (SaveData.Instance != null) {
+            SaveData.Instance.OnDataLoaded                                  -= Instance_OnDataLoaded;
+        }
+        if (SongCreditor.Instance != null) {
+            SongCreditor.Instance.OnCreditSong                              -= Instance_OnCreditSong;
+        }
     }
 
     void Start()
@@ -325,7 +338,7 @@ public class XPMgr : MonoBehaviour {
         if (levelArray != null) {
             return levelArray.GetTaggedInt("xp");
         } else {
-            return xpToNextLevel                                    = 0;
+            return 0;
         }
     }
 
