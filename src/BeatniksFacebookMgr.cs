@@ -465,7 +465,7 @@ public class BeatniksFacebookMgr : MonoBehaviour {
                     // Each entry needs data.song.title, application.name and publish_time. The
                     // time is turned into whole seconds after Utl.epoch in UTC; for example, 90.7
                     // seconds after the epoch becomes 90.
-                    FacebookSong fbSong = new FacebookSong((string)o["data"]["song"]["title"], (string)o["application"]["name"], (long)(DateTime.Parse((string)o["publish_time"]).ToUniversalTime() - Utl.epoch).TotalSeconds);
+                    FacebookSong fbSong = new FacebookSong((string)o["data"]["song"]["title"], (string)o["application"]["name"], (long)(DateTime.Parse((string)o["publish_time"], System.Globalization.CultureInfo.InvariantCulture).ToUniversalTime() - Utl.epoch).TotalSeconds);
                     songs.Add(fbSong);                    
                 }
 
