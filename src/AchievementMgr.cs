@@ -18,6 +18,16 @@ public class AchievementMgr : MonoBehaviour
 		{
 			Instance = null;
 		}
+		if (GameServicesMgr.Instance)
+		{
+			GameServicesMgr.Instance.OnLoggedIn -= Instance_OnLoggedIn;
+			GameServicesMgr.Instance.OnAchievementSucceeded -= Instance_OnAchievementSucceeded;
+			GameServicesMgr.Instance.OnAchievementFailed -= Instance_OnAchievementFailed;
+		}
+		if (SaveData.Instance)
+		{
+			SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+		}
 	}
 
 	void Start()

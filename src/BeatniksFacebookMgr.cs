@@ -53,6 +53,12 @@ public class BeatniksFacebookMgr : MonoBehaviour {
         FacebookManager.reauthorizationFailedEvent -= OnReuthorizationFailure;
         FacebookManager.dialogCompletedWithUrlEvent -= OnDialogCompleted;
         FacebookManager.dialogFailedEvent -= OnDialogFailed;
+        if(DataMgr.Instance) {
+            DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+        }
+        if(SaveData.Instance) {
+            SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+        }
 
     }
 

@@ -80,6 +80,14 @@ public class BeatniksIAPMgr : MonoBehaviour
 		GoogleIABManager.consumePurchaseSucceededEvent -= OnConsumeSucceedEvent;
 		GoogleIABManager.consumePurchaseFailedEvent -= OnConsumeFailedEvent;
 		GoogleIABManager.purchaseSucceededEvent -= OnGooglePurchaseSucceededEvent;
+		if (DataMgr.Instance)
+		{
+			DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+		}
+		if (SaveData.Instance)
+		{
+			SaveData.Instance.OnDataLoaded -= SaveData_OnDataLoaded;
+		}
 
 		if (BeatniksIAPMgr.Instance == this)
 		{

@@ -37,6 +37,10 @@ public class BeatniksTwitterMgr : MonoBehaviour
         Prime31.TwitterManager.loginFailedEvent -= OnLoginFailure;
         Prime31.TwitterManager.requestDidFinishEvent -= OnPostSuccess;
         Prime31.TwitterManager.requestDidFailEvent -= OnPostFailure;
+        if (DataMgr.Instance)
+        {
+            DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+        }
         if (Instance == this)
         {
             Instance = null;

@@ -64,7 +64,7 @@ public class LocalMusicPlayer : MusicPlayer
 	
 	/// <summary>
 	/// Subscribes before the first readiness check so an import that becomes ready later still
-	/// happens; only OnDataUpdated is unsubscribed in OnDestroy.
+	/// happens; OnDestroy unsubscribes all three.
 	/// </summary>
 	private void CoreStart()
 	{
@@ -79,6 +79,10 @@ public class LocalMusicPlayer : MusicPlayer
 	{
 		if(DataMgr.Instance != null)
 			DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+		if(OTAAssetMgr.Instance != null)
+			OTAAssetMgr.Instance.OnLoadComplete -= Instance_OnLoadComplete;
+		if(SaveData.Instance != null)
+			SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
 		
 		if (Instance == this)
 			Instance = null;

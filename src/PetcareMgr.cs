@@ -162,6 +162,23 @@ public class PetcareMgr : MonoBehaviour
 		{
 			Instance = null;
 		}
+		if( TimeMgr.Instance )
+		{
+			TimeMgr.Instance.OnTimeElapsed -= Instance_OnTimeElapsed;
+			TimeMgr.Instance.OnCountdownTimerCompleteWhileAway -= Instance_OnCountdownTimerCompleteWhileAway;
+		}
+		if( BeatnikMgr.Instance )
+		{
+			BeatnikMgr.Instance.OnGeneratedFromSave -= Instance_OnGeneratedFromSave;
+		}
+		if( DataMgr.Instance )
+		{
+			DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
+		}
+		if( SceneMgr.Instance )
+		{
+			SceneMgr.Instance.OnSceneAboutToSwitch -= Instance_OnSceneAboutToSwitch;
+		}
 	}
 
 	void LoadConfig()

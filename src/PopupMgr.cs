@@ -52,6 +52,14 @@ public class PopupMgr : MonoBehaviour {
 		CloseDialogs();
 	}
 
+	void OnDestroy()
+	{
+		if (DataMgr.Instance)
+		{
+			DataMgr.Instance.OnDataUpdated -= new DefaultHandler(Instance_OnDataUpdated);
+		}
+	}
+
 	void Instance_OnDataUpdated (object sender, System.EventArgs e)
 	{
 		// Reloaded data clears the saved on-screen flag before rebuilding the popup table.

@@ -32,6 +32,18 @@ public class TaskMgr : MonoBehaviour
         {
             Instance = null;
         }
+        if(SaveData.Instance)
+        {
+            SaveData.Instance.OnDataLoaded -= new DefaultHandler(Instance_OnDataLoaded);
+        }
+        if(DataMgr.Instance)
+        {
+            DataMgr.Instance.OnDataUpdated -= new DefaultHandler(Instance_OnDataUpdated);
+        }
+        if(TimeMgr.Instance)
+        {
+            TimeMgr.Instance.OnCountdownTimerComplete -= Instance_OnCountdownTimerComplete;
+        }
     }
 
     void Start()

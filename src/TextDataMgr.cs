@@ -59,6 +59,9 @@ public class TextDataMgr : MonoBehaviour {
         if (DataMgr.Instance != null) {
             DataMgr.Instance.OnDataUpdated -= Instance_OnDataUpdated;
         }
+        if (BeatnikMgr.Instance != null) {
+            BeatnikMgr.Instance.OnCurrentBeatnikChanged -= Instance_OnCurrentBeatnikChanged;
+        }
     }
 
     void Instance_OnDataUpdated(object sender, EventArgs e) {

@@ -69,6 +69,13 @@ public class TimeMgr : MonoBehaviour {
 		if (Instance == this) {
 			Instance = null;
 		}
+		if (SaveData.Instance) {
+			SaveData.Instance.OnDataPresave -= Instance_OnLocalDataPreSave;
+			SaveData.Instance.OnDataLoaded -= Instance_OnLocalDataPostLoad;
+		}
+		if (SceneMgr.Instance) {
+			SceneMgr.Instance.OnSceneSwitched -= Instance_OnSceneSwitched;
+		}
 	}
 
 	void Instance_OnSceneSwitched (object sender, EventArgs e)

@@ -28,6 +28,15 @@ public class TimedEventMgr : MonoBehaviour {
 		if ( Instance == this ) {
 			Instance = null;
 		}
+		if ( TimeMgr.Instance ) {
+			TimeMgr.Instance.OnTimeElapsed -= Instance_OnTimeElapsed;
+		}
+		if ( SaveData.Instance ) {
+			SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+		}
+		if ( TaskMgr.Instance ) {
+			TaskMgr.Instance.OnTasksCreated -= Instance_OnTasksCreated;
+		}
 	}
 
 	void Start() {

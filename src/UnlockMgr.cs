@@ -13,6 +13,9 @@ public class UnlockMgr : MonoBehaviour {
 		if ( Instance == this ) {
 			Instance = null;
 		}
+		if ( SaveData.Instance ) {
+			SaveData.Instance.OnDataLoaded -= Instance_OnDataLoaded;
+		}
 	}
 
 	/// <summary>

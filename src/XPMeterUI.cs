@@ -92,6 +92,7 @@ public class XPMeterUI : MonoBehaviour
     {
         if ((bool)XPMgr.Instance)
         {
+            XPMgr.Instance.OnLevelUp -= Instance_OnLevelUp;
             XPMgr.Instance.OnActiveBeatnikXPGained -= Instance_OnActiveBeatnikXPGained;
         }
         GetComponent<Unlockable>().OnAvailable -= Instance_OnAvailable;
