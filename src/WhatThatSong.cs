@@ -119,8 +119,9 @@ public class WhatThatSong : MonoBehaviour
 	
 	void MinigameResultsChanged(object sender, System.EventArgs e)
 	{
-		// Fires on every result-state change; only a close of the results screen after a finished
-		// session, not an exit, counts as a replay request.
+		// Fires on every result-state change. Closing the results screen, not by exit, after a
+		// session cut short by quitting reloads the scene; after a finished session the game loop
+		// has already reset and starts the next session itself.
 		if(!minigame.GetResultScreenActive() && !readyToReplay && !minigame.GetExitingFromResults())
 		{
 			// the player is asking to play again, so restart the game, but skip intro
@@ -528,8 +529,8 @@ public class WhatThatSong : MonoBehaviour
 					
 					yield return new WaitForSeconds(2.0f);
 					
-					// Set before EndSession so the results-state handler sees a finished session
-					// and treats a close as a replay.
+					// Set before EndSession so the results-state handler sees a finished session,
+					// which this loop restarts without a reload once the results close.
 					readyToReplay = true;
 					
 					minigame.EndSession();
