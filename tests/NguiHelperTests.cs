@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J11's NGUI list and label helpers, each through its own code on the NGUI stand-in.
+// The NGUI list and label helpers, each through its own code on the NGUI stand-in.
 public class NguiHelperTests : GameTest {
 	static UIPanel ClippedPanel(float width) {
 		return Program.Make<UIPanel>("Panel", p => {
