@@ -550,14 +550,10 @@ public class DingoMgr : MonoBehaviour
 
             yield return req.Send();
     
-            if (req.response != null)
-                json = JSON.Parse(req.response.Text);
+            json = ParseResponse(req);
             // Also ends when no response arrived; response.data is left unset.
             if (json == null)
-            {
-                BeatniksDebugMgr.LogWarning("BAD RESPONSE");
                 yield break;
-            }
         }
 
         if (isAuthenticated == false || json["result"].AsInt == (int)(DingoReturnCode.R_OAUTH_FAIL))
@@ -576,14 +572,9 @@ public class DingoMgr : MonoBehaviour
 
             yield return req.Send();
             // The resend checks the response the same way as the first send.
-            json = null;
-            if (req.response != null)
-                json = JSON.Parse(req.response.Text);
+            json = ParseResponse(req);
             if (json == null)
-            {
-                BeatniksDebugMgr.LogWarning("BAD RESPONSE");
                 yield break;
-            }
 
             if (json["result"].AsInt == (int)(DingoReturnCode.R_OAUTH_FAIL))
             {
@@ -597,6 +588,15 @@ public class DingoMgr : MonoBehaviour
         }
     }
     
+    // The response's JSON, or null, with a warning, when no response or no JSON came back.
+    JSONNode ParseResponse(HTTP.Request req)
+    {
+        JSONNode json = req.response != null ? JSON.Parse(req.response.Text) : null;
+        if (json == null)
+            BeatniksDebugMgr.LogWarning("BAD RESPONSE");
+        return json;
+    }
+
     public bool GetLocalSaveDataOnly()
     {
         return localSaveDataOnly;
