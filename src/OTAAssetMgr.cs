@@ -824,8 +824,6 @@ public class OTAAssetMgr : MonoBehaviour {
 
 		if(System.IO.File.Exists(localPath) && SaveData.Instance.GetDeviceData().GetSongDownloadComplete(name)) {
 
-			// Only songs found already cached are added; freshly downloaded ones are not, so
-			// HasLoadedSong is false for them in this run.
 			loadedSongs.Add(name);
 
 			songDownloaded[i] = true;
@@ -895,6 +893,8 @@ public class OTAAssetMgr : MonoBehaviour {
 			}
 
 		}
+
+		loadedSongs.Add(name);
 
 		songDownloaded[i] = true;
 

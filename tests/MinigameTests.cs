@@ -145,7 +145,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal("700", results.scoreText[0].text);
 	}
 
-	// bounce.txt's typed lines: the second song's row (Name#2) and the platform under "Active Platforms" (a quoted path).
+	// bounce.txt's typed lines: the second library song's row (Name#4, after the game's own two songs) and the platform under "Active Platforms" (a quoted path).
 	[Fact]
 	public void J77_TypedLinesPickTheSecondSongAndSwipeThePlatformOn_TheResultsShowTheScore() {
 		Song("First", "Ana", 2001, 3f);
@@ -191,8 +191,6 @@ public class MinigameTests : GameTest {
 	public void J79_WhatsThatSongAsksAboutLibraryClips_ARightAnswerPays_ThreeWrongEndTheSession() {
 		Song("Alpha", "Ann", 1991, 12f);
 		Song("Beta", "Bob", 1992, 12f);
-		Song("Gamma", "Cid", 1993, 12f);
-		Song("Delta", "Dee", 1994, 12f);
 		var log = new StringWriter();
 		TextWriter stdout = Console.Out;
 		Console.SetOut(log);
@@ -202,7 +200,7 @@ public class MinigameTests : GameTest {
 		for (int question = 0; question < 4; question++) {
 			Until(() => MasterMusicPlayer.Instance.GetPlaybackState() == PlaybackState.kPlaying);
 			string playing = MasterMusicPlayer.Instance.GetCurrentSong().GetTitle();
-			Assert.Equal(new[] { "Alpha", "Beta", "Delta", "Gamma" }, buttons.Select(b => b.text.text).OrderBy(t => t));
+			Assert.Equal(new[] { "Alpha", "Beta", "First Steps", "Lullaby" }, buttons.Select(b => b.text.text).OrderBy(t => t));
 			UnityHost.Tap(buttons.First(b => (b.text.text == playing) == (question == 0)).gameObject);
 			UnityHost.Step(30);
 			if (question == 0) {

@@ -116,28 +116,29 @@ public class MusicTests : GameTest {
 		UnityHost.Step(2);
 
 		Assert.True(Profile.GetValue("music_player_open", false));
-		Assert.Equal(new[] { "Apples", "Bananas", "Cherries" }, Titles);
+		// The game's own songs, downloaded at the start, follow the phone's.
+		Assert.Equal(new[] { "Apples", "Bananas", "Cherries", "First Steps", "Lullaby" }, Titles);
 
 		NewMusicPlayerUI ui = HUDMgr.Instance.musicPlayerUI;
 		ui.InputField.value = "BEN";
 		Assert.Equal(new[] { "Cherries" }, Titles);
 		ui.InputField.value = "";
-		Assert.Equal(3, Titles.Length);
+		Assert.Equal(5, Titles.Length);
 
 		UnityHost.Tap(ui.ByArtistToggle.gameObject);
-		Assert.Equal(new[] { "Bananas", "Cherries", "Apples" }, Titles);
+		Assert.Equal(new[] { "Bananas", "Cherries", "Apples", "First Steps", "Lullaby" }, Titles);
 
 		UnityHost.Tap(Rows[1].gameObject);
 		UnityHost.Step(2);
 		Assert.Equal("Cherries", Player.GetCurrentSong().GetTitle());
-		Assert.Equal(2, Player.GetCurrentPlaylist().GetNumSongs());
+		Assert.Equal(4, Player.GetCurrentPlaylist().GetNumSongs());
 		Assert.Empty(Toasts);
 
 		UnityHost.Tap(ui.ShuffleToggle.gameObject);
 		UnityHost.Step(2);
 		Playlist shuffled = Player.GetCurrentPlaylist();
 		Assert.Equal("Cherries", shuffled.GetSong(0).GetTitle());
-		Assert.Equal(3, shuffled.GetNumSongs());
+		Assert.Equal(5, shuffled.GetNumSongs());
 
 		UnityHost.Tap(ui.PlayButton.gameObject);
 		Assert.Equal(PlaybackState.kPaused, Player.GetPlaybackState());
@@ -162,7 +163,7 @@ public class MusicTests : GameTest {
 		Player.isCreditSuppressed = true;
 		Assert.False(XPMgr.Instance.HasActiveMusicBuff());
 		UnityHost.Step(100);
-		Assert.Equal(PlaybackState.kFinished, Player.GetPlaybackState());
+		Assert.Equal("First Steps", Player.GetCurrentSong().GetTitle());
 		Assert.Equal(1, Profile.GetValue("songs_finished", 0));
 		Assert.Equal(2, Profile.GetValue("in_app_songs_finished", 0));
 		Assert.Equal(0, Profile.GetValue("pop_genre_listens", 0));
@@ -194,14 +195,13 @@ public class MusicTests : GameTest {
 	[Fact]
 	public void J72_TheSongQuizIsRefusedWithTooFewSongs() {
 		Song("Ana", "One", "Rock", 3f);
-		Song("Ben", "Two", "Pop", 3f);
 		StartInShop();
 
 		SceneMgr.Instance.GoToScene("whatthatsong");
 		UnityHost.Step(5);
 
 		Assert.Equal("coffee_shop", SceneMgr.Instance.currentSceneType);
-		Assert.Equal("More music needed: You have 2 songs. This game needs at least 4.", Assert.Single(Dialogs));
+		Assert.Equal("More music needed: You have 3 songs. This game needs at least 4.", Assert.Single(Dialogs));
 	}
 
 	[Fact]

@@ -75,6 +75,7 @@ public class TitleTests : GameTest {
 		Assert.True(fill > 0);
 		Assert.Equal(7, BundleGets);
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Bundles", "scenes.unity3d")));
+		Assert.True(OTAAssetMgr.Instance.HasLoadedSong("first_steps"));
 
 		Restart();
 		Play();
