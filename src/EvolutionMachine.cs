@@ -243,6 +243,8 @@ public class EvolutionMachine : MonoBehaviour {
 			evolveButton.gameObject.SetActive(false);
 		}
 
+		retryCost = EvolutionMgr.Instance.GetTotalSkipCostForPart(currentPart);
+
 		// Restores a pending confirm from a previous visit, with both buttons and tiles locked so
 		// only confirm or retry remain.
 		if (isConfirmingPart) {
@@ -253,8 +255,6 @@ public class EvolutionMachine : MonoBehaviour {
 				rows[i].tile.collider.enabled = false;
 			}
 		}
-
-		retryCost = EvolutionMgr.Instance.GetTotalSkipCostForPart(currentPart);
 	}
 
 

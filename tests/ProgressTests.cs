@@ -292,6 +292,15 @@ public class ProgressTests : GameTest {
 		UnityHost.Step(60);
 		Assert.True(machine.retryButton.activeSelf && machine.finishButton.activeSelf);
 
+		// Reopened after a restart while the part awaits its confirm, the retry shows its real cost.
+		Restart();
+		LoadSave();
+		SceneMgr.Instance.GoToScene("evolution_room");
+		UnityHost.Step(5);
+		machine = Find<EvolutionMachine>();
+		Assert.True(machine.retryButton.activeSelf);
+		Assert.Equal("2", machine.retryCostLabel.text);
+
 		Tap("EvolutionRoom/RetryButton");
 		Tap("HUDMgr/DialogRoot/PositiveChoiceDialog/CloseButton");
 		InventoryMgr.Instance.AddPremiumCurrency(3);
