@@ -488,15 +488,12 @@ public class Apartment : MonoBehaviour {
 		CheckIfDoneCleaning();
 	}
 	
-	/// <summary>
-	/// "beatnik_got_cleaned" is set on every call, not just when the count reaches zero.
-	/// </summary>
 	void CheckIfDoneCleaning () {
 		if (numDirtySpots == 0) {
 			SaveData.Instance.GetPrivateData().GetLocalData().SetValue("apartment_got_cleaned", true);
 			Analytics.Instance.PostEvent("beatnik_apartment_clean");
+			SaveData.Instance.GetPrivateData().GetLocalData().SetValue("beatnik_got_cleaned", true);
 		}
-		SaveData.Instance.GetPrivateData().GetLocalData().SetValue("beatnik_got_cleaned", true);
 
 		// Only a cleaning started on activation returns the pet to clean.
 		if (numDirtySpots == 0 && apartmentNeedsCleaning) {

@@ -388,13 +388,14 @@ public class PetTests : GameTest {
 		Assert.Equal(3, spots.Length);
 		foreach (DirtySpot spot in spots) {
 			Assert.True(PetcareMgr.Instance.GetActiveBeatnikDirty());
+			Assert.False(Profile.GetValue("beatnik_got_cleaned", false));
 			Rub(spot.gameObject, 1.5f);
 		}
 		UnityHost.Step(20);
 		Assert.All(spots, d => Assert.False(d.gameObject.activeSelf));
 		Assert.False(PetcareMgr.Instance.GetActiveBeatnikDirty() || PetcareMgr.Instance.GetActiveBeatnikDirtyCritical());
 		Assert.Equal(0.5f, Pet.brain.GetCleanliness(), 3);
-		Assert.True(Profile.GetValue("apartment_got_cleaned", false));
+		Assert.True(Profile.GetValue("apartment_got_cleaned", false) && Profile.GetValue("beatnik_got_cleaned", false));
 	}
 
 	[Fact]
