@@ -61,6 +61,11 @@ public class InventoryMgr : MonoBehaviour
             TimeMgr.Instance.OnCountdownTimerStarted += Instance_OnCountdownTimerStarted;
             TimeMgr.Instance.OnCountdownTimerComplete += Instance_OnCountdownTimerComplete;
         }
+
+        if (SongCreditor.Instance)
+        {
+            SongCreditor.Instance.OnCreditMusicTime += Instance_OnCreditMusicTime;
+        }
 	}
     private void OnDestroy()
     {
@@ -76,6 +81,10 @@ public class InventoryMgr : MonoBehaviour
         {
             TimeMgr.Instance.OnCountdownTimerStarted -= Instance_OnCountdownTimerStarted;
             TimeMgr.Instance.OnCountdownTimerComplete -= Instance_OnCountdownTimerComplete;
+        }
+        if (SongCreditor.Instance != null)
+        {
+            SongCreditor.Instance.OnCreditMusicTime -= Instance_OnCreditMusicTime;
         }
 
         // The instance is cleared only when it is this one, so a newer instance that has already
