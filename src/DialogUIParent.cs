@@ -77,7 +77,7 @@ public class DialogUIParent : MonoBehaviour
 
     private void TurnOn()
     {
-        if (!enqueueChildren)
+        if (!enqueueChildren && blockers.Count == 0)
         {
             gameObject.SetActive(true);
             if (GetComponent<Focusable>() != null)
